@@ -1,41 +1,6 @@
 namespace Automation.LordaVia
 {
     using System;
-
-    /// <summary>
-    /// Indicates that the event occurred in a counter.
-    /// </summary>
-    public class CntrEventArgs : EventArgs
-    {
-        #region Fields
-        /// <summary>
-        /// Empty uses channel -1, which never names a real counter channel.
-        /// </summary>
-        public static readonly CntrEventArgs Empty = new CntrEventArgs(-1);
-        private int m_ch;
-        #endregion
-
-        #region Constructor and Destructor
-        /// <summary>
-        /// Initializes a new instance of the <see cref="CntrEventArgs"/> class.
-        /// </summary>
-        public CntrEventArgs(int ch)
-        {
-            Channel = ch;
-        }
-        #endregion
-
-        #region Properties
-        /// <summary>
-        /// Gets the counter Channel for the event.
-        /// </summary>
-        public int Channel
-        {
-            get { return m_ch; }
-            set { m_ch = value; }
-        }
-        #endregion
-    }
     /// <summary>
     /// An object that can be used for indexing the counter capabilities.
     /// </summary>

@@ -743,9 +743,9 @@ namespace Automation.LordaVia
         {
             switch (id)
             {
-                case EventId.EvtDeviceRemoved: OnRemoved(DeviceEventArgs.Empty); break;
-                case EventId.EvtDeviceReconnected: OnReconnected(DeviceEventArgs.Empty); break;
-                case EventId.EvtPropertyChanged: OnPropertyChanged(DeviceEventArgs.Empty); break;
+                case EventId.EvtDeviceRemoved: OnRemoved(new DeviceEventArgs(id)); break;
+                case EventId.EvtDeviceReconnected: OnReconnected(new DeviceEventArgs(id)); break;
+                case EventId.EvtPropertyChanged: OnPropertyChanged(new DeviceEventArgs(id)); break;
             }
         }
 
@@ -905,15 +905,53 @@ namespace Automation.LordaVia
         {
             // NotifyPropertyChanged is passed on every write. It tells the driver whether to
             // signal EvtPropertyChanged for this change.
-            return LordaViaApi.ObdelixPropertyWrite(m_parent.Handle, id, 4/* sizeof(int32) */, &data, NotifyPropertyChanged);
+            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, 4/* sizeof(int32) */, &data, NotifyPropertyChanged);
         }
         public unsafe ErrorCode Set(PropertyId id, double data)
         {
-            return LordaViaApi.ObdelixPropertyWrite(m_parent.Handle, id, 8/* sizeof(double) */, &data, NotifyPropertyChanged);
+            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, 8/* sizeof(double) */, &data, NotifyPropertyChanged);
         }
         public unsafe ErrorCode Set(PropertyId id, MathInterval data)
         {
-            return LordaViaApi.ObdelixPropertyWrite(m_parent.Handle, id, System.Runtime.InteropServices.Marshal.SizeOf(typeof(MathInterval)), &data, NotifyPropertyChanged);
+            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, System.Runtime.InteropServices.Marshal.SizeOf(typeof(MathInterval)), &data, NotifyPropertyChanged);
+        }
+
+        public unsafe ErrorCode Get(PropertyId id, out int data)
+        {
+            int value = 0;
+            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, 4/* sizeof(int32) */, &value, null, null);
+            data = value;
+            return err;
+        }
+        public unsafe ErrorCode Get(PropertyId id, out double data)
+        {
+            double value = 0;
+            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, 8/* sizeof(double) */, &value, null, null);
+            data = value;
+            return err;
+        }
+        public unsafe ErrorCode Get(PropertyId id, out MathInterval data)
+        {
+            MathInterval value = new MathInterval();
+            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, System.Runtime.InteropServices.Marshal.SizeOf(typeof(MathInterval)), &value, null, null);
+            data = value;
+            return err;
+        }
+        // count is the number of int elements to read.
+        public unsafe ErrorCode Get(PropertyId id, int count, int[] data)
+        {
+            fixed (int* ptr = data)
+            {
+                return LordaViaApi.AdxPropertyRead(m_parent.Handle, id, count * 4/* sizeof(int32) */, ptr, null, null);
+            }
+        }
+        // For text, byteLength is the buffer size in bytes (UTF-16, 2 bytes per char), as given by GetLength.
+        public unsafe ErrorCode Get(PropertyId id, int byteLength, char[] data)
+        {
+            fixed (char* ptr = data)
+            {
+                return LordaViaApi.AdxPropertyRead(m_parent.Handle, id, byteLength, ptr, null, null);
+            }
         }
 
         public unsafe int GetLength(PropertyId id)
@@ -921,13 +959,13 @@ namespace Automation.LordaVia
             int length = 0;
             // Passing a null buffer with size 0 only queries the byte length. The error code is
             // ignored, so an unknown property reads as 0.
-            LordaViaApi.ObdelixPropertyRead(m_parent.Handle, id, 0, null, &length, null);
+            LordaViaApi.AdxPropertyRead(m_parent.Handle, id, 0, null, &length, null);
             return length;
         }
         public unsafe PropertyAttribute GetAttribute(PropertyId id)
         {
             int attr = 0;
-            LordaViaApi.ObdelixPropertyRead(m_parent.Handle, id, 0, null, null, &attr);
+            LordaViaApi.AdxPropertyRead(m_parent.Handle, id, 0, null, null, &attr);
             return (PropertyAttribute)attr;
         }
     }
@@ -946,7 +984,7 @@ namespace Automation.LordaVia
         {
             eventHandle = null;
             IntPtr waitHandle;
-            ErrorCode err = LordaViaApi.ObdelixEventGetHandle(m_parent.Handle, id, out waitHandle);
+            ErrorCode err = LordaViaApi.AdxEventGetHandle(m_parent.Handle, id, out waitHandle);
             if (err == ErrorCode.Success)
             {
                 // The AutoResetEvent is just a managed wrapper whose handle is replaced by the
@@ -960,7 +998,7 @@ namespace Automation.LordaVia
         public unsafe int GetStatus(EventId id)
         {
             int status = 0;
-            LordaViaApi.ObdelixEventGetLastStatus(m_parent.Handle, id, &status, null);
+            LordaViaApi.AdxEventGetLastStatus(m_parent.Handle, id, &status, null);
             return status;
         }
         public unsafe int GetStatus(EventId id, out int statusRParam)
@@ -970,13 +1008,13 @@ namespace Automation.LordaVia
             // The out parameter is pinned so the native call can write straight into it.
             fixed (int* rParam = &statusRParam)
             {
-                LordaViaApi.ObdelixEventGetLastStatus(m_parent.Handle, id, &status, rParam);
+                LordaViaApi.AdxEventGetLastStatus(m_parent.Handle, id, &status, rParam);
             }
             return status;
         }
         public void ClearFlag(EventId id, int flagLParam, int flagRParam)
         {
-            LordaViaApi.ObdelixEventClearFlag(m_parent.Handle, id, flagLParam, flagRParam);
+            LordaViaApi.AdxEventClearFlag(m_parent.Handle, id, flagLParam, flagRParam);
         }
     }
     #endregion
@@ -1000,7 +1038,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAiPrepare([In] int dataCount, [Out] out IntPtr dataRaw)
         {
-            return LordaViaApi.ObdelixBufferedAiPrepare(base.Handle, dataCount, out dataRaw);
+            return LordaViaApi.AdxBufferedAiPrepare(base.Handle, dataCount, out dataRaw);
         }
         /// <summary>
         /// Execute buffered AI operation one time, and will block until the operation is complete.
@@ -1010,7 +1048,7 @@ namespace Automation.LordaVia
         public ErrorCode BfdAiRunOnce([In] Boolean asynchronous)
         {
             // true is sent as 1 and false as 0.
-            return LordaViaApi.ObdelixBufferedAiRunOnce(base.Handle, Convert.ToInt32(asynchronous));
+            return LordaViaApi.AdxBufferedAiRunOnce(base.Handle, Convert.ToInt32(asynchronous));
         }
         /// <summary>
         /// Asynchronously execute buffered AI operation continuously, and will not block.
@@ -1018,7 +1056,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAiRun()
         {
-            return LordaViaApi.ObdelixBufferedAiRun(base.Handle);
+            return LordaViaApi.AdxBufferedAiRun(base.Handle);
         }
         /// <summary>
         /// Convert buffered samples from raw data to scaled data.
@@ -1036,7 +1074,7 @@ namespace Automation.LordaVia
                 // must not keep the pointer afterward.
                 fixed (Double* dtSc = dataScaled)
                 {
-                    return LordaViaApi.ObdelixBufferedAiScaleData(base.Handle, (void*)dataRaw, dtSc, dataCount, ref chOffset);
+                    return LordaViaApi.AdxBufferedAiScaleData(base.Handle, (void*)dataRaw, dtSc, dataCount, ref chOffset);
                 }
             }
         }
@@ -1050,7 +1088,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public unsafe ErrorCode BfdAiScaleData(void* dataRaw, Double* dataScaled, [In] Int32 dataCount, ref Int32 chOffset)
         {
-            return LordaViaApi.ObdelixBufferedAiScaleData(base.Handle, dataRaw, dataScaled, dataCount, ref chOffset);
+            return LordaViaApi.AdxBufferedAiScaleData(base.Handle, dataRaw, dataScaled, dataCount, ref chOffset);
         }
         /// <summary>
         /// Stop buffered AI operation as soon as possible.
@@ -1058,7 +1096,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAiStop()
         {
-            return LordaViaApi.ObdelixBufferedAiStop(base.Handle);
+            return LordaViaApi.AdxBufferedAiStop(base.Handle);
         }
         /// <summary>
         /// Release the allocated resources by calling BfdAiPrepare method.
@@ -1066,7 +1104,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAiRelease()
         {
-            return LordaViaApi.ObdelixBufferedAiRelease(base.Handle);
+            return LordaViaApi.AdxBufferedAiRelease(base.Handle);
         }
         #endregion
     }
@@ -1086,17 +1124,17 @@ namespace Automation.LordaVia
         {
             // Exactly one of the two data pointers is non-null. A null raw pointer selects the
             // scaled-value path.
-            return LordaViaApi.ObdelixAoWriteSamples(base.Handle, channel, 1, (void *)null, &dataScaled);
+            return LordaViaApi.AdxAoWriteSamples(base.Handle, channel, 1, (void *)null, &dataScaled);
         }
         public unsafe ErrorCode Write([In] Int32 channel, [In] Int16 dataRaw)
         {
             // A null scaled pointer selects the raw path. The 16-bit and 32-bit overloads differ
             // only in the width of the pointed-to sample.
-            return LordaViaApi.ObdelixAoWriteSamples(base.Handle, channel, 1, &dataRaw, (double *)null);
+            return LordaViaApi.AdxAoWriteSamples(base.Handle, channel, 1, &dataRaw, (double *)null);
         }
         public unsafe ErrorCode Write([In] Int32 channel, [In] Int32 dataRaw)
         {
-            return LordaViaApi.ObdelixAoWriteSamples(base.Handle, channel, 1, &dataRaw, (double *)null);
+            return LordaViaApi.AdxAoWriteSamples(base.Handle, channel, 1, &dataRaw, (double *)null);
         }
         #endregion
 
@@ -1109,7 +1147,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAoPrepare([In] int dataCount, [Out] out IntPtr dataRaw)
         {
-            return LordaViaApi.ObdelixBufferedAoPrepare(base.Handle, dataCount, out dataRaw);
+            return LordaViaApi.AdxBufferedAoPrepare(base.Handle, dataCount, out dataRaw);
         }
         /// <summary>
         /// Execute buffered AO operation one time, and will block until the operation is complete.
@@ -1118,7 +1156,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAoRunOnce([In] Boolean asynchronous)
         {
-            return LordaViaApi.ObdelixBufferedAoRunOnce(base.Handle, Convert.ToInt32(asynchronous));
+            return LordaViaApi.AdxBufferedAoRunOnce(base.Handle, Convert.ToInt32(asynchronous));
         }
         /// <summary>
         /// Asynchronously execute buffered AO operation continuously, and will not block.
@@ -1126,7 +1164,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAoRun()
         {
-            return LordaViaApi.ObdelixBufferedAoRun(base.Handle);
+            return LordaViaApi.AdxBufferedAoRun(base.Handle);
         }
         /// <summary>
         /// Convert buffered samples from scaled data to raw data.
@@ -1143,7 +1181,7 @@ namespace Automation.LordaVia
                 // The scaled array is pinned only while the native conversion runs.
                 fixed (Double* dtSc = dataScaled)
                 {
-                    return LordaViaApi.ObdelixBufferedAoScaleData(base.Handle, dtSc, (void*)dataRaw, dataCount, ref chOffset);
+                    return LordaViaApi.AdxBufferedAoScaleData(base.Handle, dtSc, (void*)dataRaw, dataCount, ref chOffset);
                 }
             }
         }
@@ -1157,7 +1195,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public unsafe ErrorCode BfdAoScaleData(Double* dataScaled, void* dataRaw, [In] Int32 dataCount, ref Int32 chOffset)
         {
-            return LordaViaApi.ObdelixBufferedAoScaleData(base.Handle, dataScaled, dataRaw, dataCount, ref chOffset);
+            return LordaViaApi.AdxBufferedAoScaleData(base.Handle, dataScaled, dataRaw, dataCount, ref chOffset);
         }
         /// <summary>
         /// Stop buffered AO operation.
@@ -1166,7 +1204,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAoStop([In] Int32 action)
         {
-            return LordaViaApi.ObdelixBufferedAoStop(base.Handle, action);
+            return LordaViaApi.AdxBufferedAoStop(base.Handle, action);
         }
         /// <summary>
         /// Release the allocated resources by calling BfdAoPrepare method.
@@ -1174,7 +1212,7 @@ namespace Automation.LordaVia
         /// <returns>An error code indicating the result of operation.</returns>
         public ErrorCode BfdAoRelease()
         {
-            return LordaViaApi.ObdelixBufferedAoRelease(base.Handle);
+            return LordaViaApi.AdxBufferedAoRelease(base.Handle);
         }
         #endregion
     }

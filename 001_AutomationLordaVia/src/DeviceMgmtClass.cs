@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.Security.Permissions;
 
-using PrgException = Automation.LordaVia.AdxException;
+using PrgException = Automation.LordaVia.DaqException;
 
 namespace Automation.LordaVia
 {

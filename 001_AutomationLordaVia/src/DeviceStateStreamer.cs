@@ -13,12 +13,18 @@ namespace Automation.LordaVia
     public class DeviceStateStreamer : ISerializable
     {
         DeviceCtrlBase m_owner;
+        DaqCtrlBase m_daqOwner;
         SerializationInfo m_info;
         StreamingContext m_context;
 
         public DeviceStateStreamer(DeviceCtrlBase owner)
         {
             this.m_owner = owner;
+        }
+
+        public DeviceStateStreamer(DaqCtrlBase owner)
+        {
+            this.m_daqOwner = owner;
         }
 
         /// <summary>
@@ -52,6 +58,10 @@ namespace Automation.LordaVia
             {
                 m_owner.SerializeControl(info, context);
 
+            }
+            else if (m_daqOwner != null)
+            {
+                m_daqOwner.SerializeControl(info, context);
             }
             else
             {

@@ -4,6 +4,7 @@ using System.Drawing.Design;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.ComponentModel.Design;
+using System.Runtime.Serialization;
 
 namespace Automation.LordaVia
 {
@@ -22,29 +23,44 @@ namespace Automation.LordaVia
         #region Attributes
         protected EventCounterFeatures m_features;
 
-        protected bool m_running = false;
         protected int m_value = 0;
+
+        /// <summary>
+        /// Channel wrappers are created on first access to Channels; the shared dataset holds the
+        /// settings that are saved and restored. Both are null outside the initialized state.
+        /// </summary>
+        private EcChannel[] m_channels = null;
+        private EcChannelDataSet m_chanDataset = null;
 
         #endregion
 
         #region Constructor
         public EventCounterCtrl()
         {
-            m_features = new EventCounterFeatures(this);
+            // Each instance owns its own native event-counter control.
+            NativeCtrl = TDaqCtrlBase.Create(Scenario.SceEventCounter);
         }
 
         public EventCounterCtrl(IContainer container)
             : base(container)
         {
-            m_features = new EventCounterFeatures(this);
+            NativeCtrl = TDaqCtrlBase.Create(Scenario.SceEventCounter);
         }
         #endregion
 
         #region Features
         [Browsable(false)]
-        public EventCounterFeatures Features
+        public new EventCounterFeatures Features
         {
-            get { return m_features; }
+            get
+            {
+                // Built once over the same native features object as the base class's Features.
+                if (m_features == null)
+                {
+                    m_features = new EventCounterFeatures(TCntrCtrlBase.getFeatures(NativeCtrl));
+                }
+                return m_features;
+            }
         }
         #endregion
 
@@ -79,20 +95,38 @@ namespace Automation.LordaVia
             // Returns the last successful read if the hardware read fails.
             get
             {
-                int count;
-                LordaViaCntr module = (LordaViaCntr)Module;
-                if (module.EventCountRead(Channel, out count) == ErrorCode.Success)
+                int[] count = new int[1];
+                if (TEventCounterCtrl.Read(NativeCtrl, 1, count) == ErrorCode.Success)
                 {
-                    m_value = count;
+                    m_value = count[0];
                 }
 
                 return m_value;
             }
         }
 
-        public override bool Running
+        [Description("Event counting channel settings.")]
+        public EcChannel[] Channels
         {
-            get { return this.m_running; }
+            get
+            {
+                // Returns null until initialized. The wrapper array is rebuilt lazily after every
+                // re-initialize.
+                if (!Initialized)
+                {
+                    return null;
+                }
+                if (m_channels == null)
+                {
+                    m_channels = new EcChannel[Features.ChannelCountMax];
+                    IntPtr pChannels = TEventCounterCtrl.getChannels(NativeCtrl);
+                    for (int i = 0; i < Features.ChannelCountMax; ++i)
+                    {
+                        m_channels[i] = new EcChannel(this, m_chanDataset, TArray.getItem(pChannels, i));
+                    }
+                }
+                return m_channels;
+            }
         }
         #endregion
 
@@ -119,13 +153,30 @@ namespace Automation.LordaVia
             return CounterCapability.InstantEventCount;
         }
 
-        protected override CntrFeatures GetFeatures()
+        protected override bool InitializeControl()
         {
-            return m_features;
+            if (!base.InitializeControl())
+            {
+                return false;
+            }
+
+            IntPtr pChannels = TEventCounterCtrl.getChannels(NativeCtrl);
+            m_chanDataset = new EcChannelDataSet(pChannels);
+            return true;
+        }
+
+        protected override void DeinitializeControl()
+        {
+            // The counter is disabled in native code before the cached channels and dataset are
+            // dropped.
+            TCntrCtrlBase.setEnabled(NativeCtrl, false);
+            m_channels = null;
+            m_chanDataset = null;
+            base.DeinitializeControl();
         }
 
         /// <summary>
-        /// This control stores no settings of its own beyond the base class.
+        /// Beyond the base class, this control stores the settings of its channels.
         /// </summary>
         internal override void SerializeControl(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
@@ -135,6 +186,12 @@ namespace Automation.LordaVia
             {
                 return;
             }
+
+            info.AddValue("chansNoiseFiltered", m_chanDataset.NoiseFiltered);
+            info.AddValue("chansClockSource", m_chanDataset.ClockSource);
+            info.AddValue("chansClockPolarity", m_chanDataset.ClockPolarity);
+            info.AddValue("chansGatePolarity", m_chanDataset.GatePolarity);
+            info.AddValue("chansGated", m_chanDataset.Gated);
         }
 
         internal override void DeserializeControl(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
@@ -146,49 +203,26 @@ namespace Automation.LordaVia
                 return;
             }
 
-            // Restarts counting after loading only if the control is Enabled.
+            // Missing keys, as in data saved without channel settings, are ignored and the
+            // current settings are kept; the dataset is still written to the device.
+            try
+            {
+                m_chanDataset.NoiseFiltered = (bool[])info.GetValue("chansNoiseFiltered", typeof(bool[]));
+                m_chanDataset.ClockSource = (int[])info.GetValue("chansClockSource", typeof(int[]));
+                m_chanDataset.ClockPolarity = (int[])info.GetValue("chansClockPolarity", typeof(int[]));
+                m_chanDataset.GatePolarity = (int[])info.GetValue("chansGatePolarity", typeof(int[]));
+                m_chanDataset.Gated = (bool[])info.GetValue("chansGated", typeof(bool[]));
+            }
+            catch (SerializationException)
+            { }
+            m_chanDataset.SaveTo(TEventCounterCtrl.getChannels(NativeCtrl));
+
+            // Restarts counting after loading only if the control is Enabled: assigning true again
+            // makes the Enabled setter start the counter with the loaded settings.
             if (Enabled)
             {
-                StartCounter(true);
+                Enabled = true;
             }
-        }
-
-        protected override ErrorCode InitializeCounter(bool init)
-        {
-            if (Channel < 0 || Channel >= Features.ChannelCountMax)
-            {
-                return ErrorCode.ErrorParamOutOfRange;
-            }
-            return ErrorCode.Success;
-        }
-
-        /// <summary>
-        /// A running count is reset first, so a restart always begins counting again from the
-        /// start.
-        /// </summary>
-        protected override ErrorCode StartCounter(bool start)
-        {
-            if (Channel < 0 || Channel >= Features.ChannelCountMax)
-            {
-                return ErrorCode.ErrorParamOutOfRange;
-            }
-
-            if (m_running)
-            {
-                ((LordaViaCntr)Module).Reset(Channel, 1);
-                m_running = false;
-            }
-
-            ErrorCode errorCode = ErrorCode.Success;
-            if (start && Enabled)
-            {
-                LordaViaCntr module = (LordaViaCntr)Module;
-
-                errorCode = module.EventCountStart(Channel, 1);
-                m_running = (errorCode == ErrorCode.Success);
-            }
-
-            return errorCode;
         }
         #endregion
     }
@@ -198,8 +232,8 @@ namespace Automation.LordaVia
 
     public sealed class EventCounterFeatures : CntrFeatures
     {
-        internal EventCounterFeatures(EventCounterCtrl owner)
-            : base(owner)
+        internal EventCounterFeatures(IntPtr nativeFeatures)
+            : base(nativeFeatures)
         {
         }
 

@@ -9,8 +9,11 @@ namespace Automation.LordaVia
     /// Static P/Invoke surface over BioDaq.dll. Every import uses StdCall, and most return an
     /// ErrorCode that callers must check, because no call here throws on a driver failure.
     /// </summary>
-    public static class LordaViaApi
+    public static partial class LordaViaApi
     {
+        // The members up to the matching #endif are held by the 002 part of this partial class, which is
+        // the copy that is built.
+#if LORDAVIA_001_COPY
         /// <summary>
         /// Character capacity to give a StringBuilder that receives a device description.
         /// </summary>
@@ -142,6 +145,7 @@ namespace Automation.LordaVia
         public static extern void AdxUnloadIdleDrivers();
 
         #endregion
+#endif
 
         #region Event handling API
 
@@ -276,8 +280,8 @@ namespace Automation.LordaVia
              IntPtr deviceHandle,
              IntPtr parentWindow,
              IntPtr wndRect,
-             Int32           dataSource,
-             Int32           modal,
+             Config_DataSource dataSource,
+             Config_ShowFashion modal,
              out IntPtr dialogWindow
         );
 

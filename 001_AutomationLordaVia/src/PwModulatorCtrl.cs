@@ -16,26 +16,24 @@ namespace Automation.LordaVia
     [ToolboxBitmap(typeof(PwModulatorCtrl), "Icon.PwModulatorCtrl.bmp")]
     public class PwModulatorCtrl : CntrCtrlBase
     {
-        protected PwModulatorFeatures m_features = null;
-
         protected PulseWidth m_pulseWidth;
-        protected bool m_running = false;
+
+        /// <summary>
+        /// Channel wrappers are created on first access to Channels; the shared dataset holds the
+        /// settings that are saved and restored. Both are null outside the initialized state.
+        /// </summary>
+        private PoChannel[] m_channels = null;
+        private PoChannelDataSet m_chanDataset = null;
 
         public PwModulatorCtrl()
         {
-            m_features = new PwModulatorFeatures(this);
+            NativeCtrl = TDaqCtrlBase.Create(Scenario.ScePwModulator);
         }
 
         public PwModulatorCtrl(System.ComponentModel.IContainer container)
             : base(container)
         {
-            m_features = new PwModulatorFeatures(this);
-        }
-
-        [Browsable(false)]
-        public PwModulatorFeatures Features
-        {
-            get { return m_features; }
+            NativeCtrl = TDaqCtrlBase.Create(Scenario.ScePwModulator);
         }
 
         /// <summary>
@@ -48,6 +46,11 @@ namespace Automation.LordaVia
         {
             get
             {
+                // Without a start channel the last periods known are reported.
+                if (Initialized && ChannelStart >= 0)
+                {
+                    m_pulseWidth = Channels[ChannelStart].PulseWidth;
+                }
                 return m_pulseWidth;
             }
             set
@@ -60,138 +63,120 @@ namespace Automation.LordaVia
                 }
                 // The output restarts only when a period actually changes, so setting the same
                 // value does not interrupt it.
-                if (m_pulseWidth.HiPeriod != value.HiPeriod
-                    || m_pulseWidth.LoPeriod != value.LoPeriod)
+                PulseWidth current = PulseWidth;
+                if (current.HiPeriod != value.HiPeriod
+                    || current.LoPeriod != value.LoPeriod)
                 {
-                    m_pulseWidth = value;
-                    // The restart writes the new periods and reads them back, so the getter may
-                    // then return values the device adjusted.
-                    StartCounter(true);
+                    // The channel clamps the periods to the device ranges, so the getter may then
+                    // return values the device adjusted.
+                    Channels[ChannelStart].PulseWidth = value;
+                    m_pulseWidth = Channels[ChannelStart].PulseWidth;
+                    // Assigning true again makes the Enabled setter restart a running output with
+                    // the new periods.
+                    if (Enabled)
+                    {
+                        Enabled = true;
+                    }
                 }
             }
         }
-        public override bool Running
+
+        [Description("Pulse width modulation channel settings.")]
+        public PoChannel[] Channels
         {
-            get { return m_running; }
+            get
+            {
+                // Returns null until initialized. The wrapper array is rebuilt lazily after every
+                // re-initialize.
+                if (!Initialized)
+                {
+                    return null;
+                }
+                if (m_channels == null)
+                {
+                    m_channels = new PoChannel[Features.ChannelCountMax];
+                    IntPtr pChannels = TPwModulatorCtrl.getChannels(NativeCtrl);
+                    for (int i = 0; i < Features.ChannelCountMax; ++i)
+                    {
+                        m_channels[i] = new PoChannel(this, m_chanDataset, TArray.getItem(pChannels, i));
+                    }
+                }
+                return m_channels;
+            }
         }
 
         protected override CounterCapability WantedCapability()
         {
             return CounterCapability.InstantPwmOut;
         }
-        protected override CntrFeatures GetFeatures()
+        protected override bool InitializeControl()
         {
-            return m_features;
+            if (!base.InitializeControl())
+            {
+                return false;
+            }
+
+            IntPtr pChannels = TPwModulatorCtrl.getChannels(NativeCtrl);
+            m_chanDataset = new PoChannelDataSet(pChannels);
+            return true;
+        }
+        protected override void DeinitializeControl()
+        {
+            // The output is disabled in native code before the cached channels and dataset are
+            // dropped.
+            TCntrCtrlBase.setEnabled(NativeCtrl, false);
+            m_channels = null;
+            m_chanDataset = null;
+            base.DeinitializeControl();
         }
         internal override void SerializeControl(SerializationInfo info, StreamingContext context)
         {
             base.SerializeControl(info, context);
             // Nothing is saved in demo mode or before initialization, so a restore leaves the
             // periods as read from the device.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demo)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
-            info.AddValue("HiPeriod", m_pulseWidth.HiPeriod);
-            info.AddValue("LoPeriod", m_pulseWidth.LoPeriod);
+            PulseWidth pulseWidth = PulseWidth;
+            info.AddValue("HiPeriod", pulseWidth.HiPeriod);
+            info.AddValue("LoPeriod", pulseWidth.LoPeriod);
+            info.AddValue("chansNoiseFiltered", m_chanDataset.NoiseFiltered);
+            info.AddValue("chansGatePolarity", m_chanDataset.GatePolarity);
+            info.AddValue("chansGated", m_chanDataset.Gated);
+            info.AddValue("chansOutSignal", m_chanDataset.OutSignal);
         }
         internal override void DeserializeControl(SerializationInfo info, StreamingContext context)
         {
             base.DeserializeControl(info, context);
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demo)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
             // Missing keys, as in data saved without periods, are ignored and the current periods
-            // are kept.
+            // are kept. The periods go into the start channel's slot.
             try
             {
                 m_pulseWidth.HiPeriod = info.GetDouble("HiPeriod");
                 m_pulseWidth.LoPeriod = info.GetDouble("LoPeriod");
+                if (ChannelStart >= 0)
+                {
+                    m_chanDataset.PulseWidth[ChannelStart] = m_pulseWidth;
+                }
             }
             catch(SerializationException){}
+            try
+            {
+                m_chanDataset.NoiseFiltered = (bool[])info.GetValue("chansNoiseFiltered", typeof(bool[]));
+                m_chanDataset.GatePolarity = (int[])info.GetValue("chansGatePolarity", typeof(int[]));
+                m_chanDataset.Gated = (bool[])info.GetValue("chansGated", typeof(bool[]));
+                m_chanDataset.OutSignal = (int[])info.GetValue("chansOutSignal", typeof(int[]));
+            }
+            catch(SerializationException){}
+            m_chanDataset.SaveTo(TPwModulatorCtrl.getChannels(NativeCtrl));
             if (Enabled)
             {
-                StartCounter(true);
-            }
-        }
-        protected override ErrorCode InitializeCounter(bool init)
-        {
-            if (this.Channel < 0 || Channel >= Features.ChannelCountMax)
-            {
-                return ErrorCode.ErrorParamOutOfRange;
-            }
-            if (init)
-            {
-                // Start from the periods currently configured on the device for this channel.
-                GetPropValueNth(PropertyId.CFG_PoHiPeriodOfCounters, Channel, ref m_pulseWidth.xHiPeriod);                
-                GetPropValueNth(PropertyId.CFG_PoLoPeriodOfCounters, Channel, ref m_pulseWidth.xLoPeriod);
-            }
-            return ErrorCode.Success;
-        }
-        protected override ErrorCode StartCounter(bool start)
-        {
-            if (this.Channel < 0 || Channel >= Features.ChannelCountMax)
-            {
-                return ErrorCode.ErrorParamOutOfRange;
-            }
-            // A running channel is reset first so the new periods apply on a fresh start.
-            if (m_running)
-            {
-                ((LordaViaCntr)Module).Reset(Channel, 1);
-                m_running = false;
-            }
-
-            ErrorCode err = SetPropValueNth(PropertyId.CFG_PoHiPeriodOfCounters, Channel, m_pulseWidth.xHiPeriod);
-            // The first Set's result is overwritten; only the low-period write decides the
-            // read-back.
-            err = SetPropValueNth(PropertyId.CFG_PoLoPeriodOfCounters, Channel, m_pulseWidth.xLoPeriod);
-            // Unless writing was refused for lack of privilege, the periods are read back so the
-            // fields hold the values the device accepted.
-            if (err != ErrorCode.ErrorPrivilegeNotHeld)
-            {
-                GetPropValueNth(PropertyId.CFG_PoHiPeriodOfCounters, Channel, ref m_pulseWidth.xHiPeriod);
-                GetPropValueNth(PropertyId.CFG_PoLoPeriodOfCounters, Channel, ref m_pulseWidth.xLoPeriod);
-            }
-            
-            // Errors from the property writes are not returned; only a failed start is reported.
-            err = ErrorCode.Success;
-            if (start && Enabled)
-            {
-                // The output starts only if the component is Enabled; m_running follows whether
-                // the start succeeded.
-                err = ((LordaViaCntr)Module).PwmOutStart(Channel, 1);
-                m_running = (err == ErrorCode.Success);
-            }
-            return err;
-        }
-    }
-    public sealed class PwModulatorFeatures : CntrFeatures
-    {
-        internal PwModulatorFeatures(PwModulatorCtrl owner)
-            : base(owner)
-        {
-        }
-        public MathInterval HiPeriodRange
-        {
-            get
-            {
-                MathInterval period;
-                ErrorCode err = m_owner.Module.Property.Get(PropertyId.CFG_FeaturePoHiPeriodRange, out period);
-                if (err != ErrorCode.Success)
-                    period.Type = MathIntervalType.None;
-                return period;
-            }
-        }
-        public MathInterval LoPeriodRange
-        {
-            get
-            {
-                MathInterval period;
-                ErrorCode err = m_owner.Module.Property.Get(PropertyId.CFG_FeaturePoLoPeriodRange, out period);
-                if (err != ErrorCode.Success)
-                    period.Type = MathIntervalType.None;
-                return period;
+                Enabled = true;
             }
         }
     }

@@ -10,9 +10,12 @@ namespace Automation.LordaVia
     public class ScanClock : IListableProperty
     {
         /// <summary>
-        /// Each property forwards to this owner, and the wrapper keeps no copy.
+        /// Each property goes to the native scan clock; the data set keeps the values set at
+        /// design time.
         /// </summary>
-        private IScanClock m_owner;
+        private DaqCtrlBase m_owner;
+        private ScanClockDataSet m_dataset;
+        private IntPtr m_nativeObj;
 
         /// <summary>
         /// Constructor method.
@@ -20,9 +23,11 @@ namespace Automation.LordaVia
         private ScanClock()
         { }
 
-        internal ScanClock(IScanClock owner)
+        internal ScanClock(DaqCtrlBase owner, ScanClockDataSet dataset, IntPtr nativeScanClock)
         {
             m_owner = owner;
+            m_dataset = dataset;
+            m_nativeObj = nativeScanClock;
         }
 
         /// <summary>
@@ -42,8 +47,27 @@ namespace Automation.LordaVia
         [System.ComponentModel.Editor("Automation.LordaVia.Design.ListablePropertyEditor, Automation.LordaVia.Design, Version=1.0.1.0, Culture=neutral, PublicKeyToken=463f5928d60183a0", typeof(System.Drawing.Design.UITypeEditor))]
         public SignalDrop Source
         {
-            get { return m_owner.getSource(); }
-            set { m_owner.setSource(value); }
+            // At runtime the value is read again from the driver and the cache is updated; at
+            // design time only the cached value is returned.
+            get
+            {
+                if (!m_owner.Designing)
+                {
+                    m_dataset.Source = TScanClock.getSource(m_nativeObj);
+                }
+                return m_dataset.Source;
+            }
+            set
+            {
+                if (m_owner.IsRunning())
+                {
+                    DaqException.xthrow(ErrorCode.ErrorFuncBusy);
+                }
+                DaqException.xthrow(Utils.CheckValue((SignalDrop[])m_owner.ReadFeature("ScanClockSources"), value));
+
+                m_dataset.Source = value;
+                TScanClock.setSource(m_nativeObj, value);
+            }
         }
         
         /// <summary>
@@ -52,8 +76,23 @@ namespace Automation.LordaVia
         [Description("The scan clock rate of each channel(AI/AO) or port(DI/DO)")]
         public double Rate
         {
-            get { return m_owner.getRate(); }
-            set { m_owner.setRate(value); }
+            get
+            {
+                if (!m_owner.Designing)
+                {
+                    m_dataset.Rate = TScanClock.getRate(m_nativeObj);
+                }
+                return m_dataset.Rate;
+            }
+            set
+            {
+                if (m_owner.IsRunning())
+                {
+                    DaqException.xthrow(ErrorCode.ErrorFuncBusy);
+                }
+                m_dataset.Rate = value;
+                TScanClock.setRate(m_nativeObj, value);
+            }
         }
 
         /// <summary>
@@ -62,8 +101,23 @@ namespace Automation.LordaVia
         [Description("The scan count of each channel(AI/AO) or port(DI/DO) when every scan clock arrived.")]
         public int ScanCount
         {
-            get { return m_owner.getScanCount(); }
-            set { m_owner.setScanCount(value); }
+            get
+            {
+                if (!m_owner.Designing)
+                {
+                    m_dataset.ScanCount = TScanClock.getScanCount(m_nativeObj);
+                }
+                return m_dataset.ScanCount;
+            }
+            set
+            {
+                if (m_owner.IsRunning())
+                {
+                    DaqException.xthrow(ErrorCode.ErrorFuncBusy);
+                }
+                m_dataset.ScanCount = value;
+                TScanClock.setScanCount(m_nativeObj, value);
+            }
         }
 
         /// <summary>
@@ -75,11 +129,10 @@ namespace Automation.LordaVia
         [Browsable(false)]       
         public int SamplingCount
         {
-            // This is an old alias of ScanCount on the same owner calls, so both always return the
-            // same value. The obsolete message points to SamplingCount, which is this property
-            // itself.
-            get { return m_owner.getScanCount(); }
-            set { m_owner.setScanCount(value); }
+            // This is an old alias of ScanCount, so both always return the same value. The
+            // obsolete message points to SamplingCount, which is this property itself.
+            get { return ScanCount; }
+            set { ScanCount = value; }
         }
 
         object[] IListableProperty.GetSupportedValues(ITypeDescriptorContext context)
@@ -87,7 +140,7 @@ namespace Automation.LordaVia
             // Only Source gets a list of choices, and the name must match it exactly.
             if (context.PropertyDescriptor.Name == "Source")
             {
-                return ListablePropertyItem.BuildItems(m_owner.getSptedSources());
+                return ListablePropertyItem.BuildItems(m_owner.ReadFeature("ScanClockSources"));
             }
             else
             {

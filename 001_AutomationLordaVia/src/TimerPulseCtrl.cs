@@ -19,30 +19,36 @@ namespace Automation.LordaVia
     [ToolboxBitmap(typeof(TimerPulseCtrl), "Icon.TimerPulseCtrl.bmp")]
     public class TimerPulseCtrl : CntrCtrlBase
     {
-        protected TimerPulseFeatures m_features = null;
-
         /// <summary>
-        /// The default of 10 is replaced by the device's value when the counter initializes.
+        /// The default of 10 is reported until a start channel is selected; after that the
+        /// frequency is read from the start channel.
         /// </summary>
         protected double m_frequency = 10;
-        protected bool m_running = false;
         protected event System.EventHandler<CntrEventArgs> m_timerTick;
+
+        /// <summary>
+        /// Channel wrappers are created on first access to Channels; the shared dataset holds the
+        /// settings that are saved and restored. Both are null outside the initialized state.
+        /// </summary>
+        private TmrChannel[] m_channels = null;
+        private TmrChannelDataSet m_chanDataset = null;
+        /// <summary>
+        /// Kept in a field so the delegate handed to native code stays alive while it is
+        /// registered.
+        /// </summary>
+        private CntrEventDelegate m_nativeDelegate;
 
         public TimerPulseCtrl()
         {
-            m_features = new TimerPulseFeatures(this);
+            NativeCtrl = TDaqCtrlBase.Create(Scenario.SceTimerPulse);
+            m_nativeDelegate = new CntrEventDelegate(OnNativeEvents);
         }
 
         public TimerPulseCtrl(System.ComponentModel.IContainer container)
             : base(container)
         {
-            m_features = new TimerPulseFeatures(this);
-        }
-
-        [Browsable(false)]
-        public TimerPulseFeatures Features
-        {
-            get { return m_features; }
+            NativeCtrl = TDaqCtrlBase.Create(Scenario.SceTimerPulse);
+            m_nativeDelegate = new CntrEventDelegate(OnNativeEvents);
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -51,6 +57,10 @@ namespace Automation.LordaVia
         {
             get
             {
+                if (Initialized && ChannelStart >= 0)
+                {
+                    m_frequency = Channels[ChannelStart].Frequency;
+                }
                 return m_frequency;
             }
             set
@@ -62,10 +72,16 @@ namespace Automation.LordaVia
                 }
                 // Exact double comparison; only a changed value restarts the counter, and the
                 // device may round what is kept.
-                if (m_frequency != value)
+                if (Frequency != value)
                 {
-                    m_frequency = value;
-                    StartCounter(true);
+                    Channels[ChannelStart].Frequency = value;
+                    m_frequency = Channels[ChannelStart].Frequency;
+                    // Assigning true again makes the Enabled setter restart a running counter
+                    // with the new frequency.
+                    if (Enabled)
+                    {
+                        Enabled = true;
+                    }
                 }
             }
         }
@@ -81,9 +97,28 @@ namespace Automation.LordaVia
             get { return Frequency; }
             set { Frequency = value; }
         }
-        public override bool Running
+        [Description("Timer/pulse channel settings.")]
+        public TmrChannel[] Channels
         {
-            get { return m_running; }
+            get
+            {
+                // Returns null until initialized. The wrapper array is rebuilt lazily after every
+                // re-initialize.
+                if (!Initialized)
+                {
+                    return null;
+                }
+                if (m_channels == null)
+                {
+                    m_channels = new TmrChannel[Features.ChannelCountMax];
+                    IntPtr pChannels = TTimerPulseCtrl.getChannels(NativeCtrl);
+                    for (int i = 0; i < Features.ChannelCountMax; ++i)
+                    {
+                        m_channels[i] = new TmrChannel(this, m_chanDataset, TArray.getItem(pChannels, i));
+                    }
+                }
+                return m_channels;
+            }
         }
         [Category("Counter Events")]
         public event System.EventHandler<CntrEventArgs> TimerTick
@@ -91,31 +126,27 @@ namespace Automation.LordaVia
             add
             {
                 // The native event is registered only on the first subscriber, so it is never
-                // registered twice.
+                // registered twice. The ticks of every channel of the control come through the
+                // counter-0 id; the event arguments name the channel.
                 bool abscent = (m_timerTick == null);
                 m_timerTick += value;
-                if (abscent && Channel >= 0)
+                if (abscent)
                 {
-                    // Each channel has its own overflow event id, offset from the counter-0 id by
-                    // the channel number.
-                    ErrorCode errorCode = RegisterNativeEvent((EventId)(EventId.EVT_TMR_CNT0_OVERFLOW + Channel),
-                        new NativeEventHandler(OnNativeEvents));
-                    if (errorCode == ErrorCode.Success)
-                    {
-                        // The counter is restarted only after a successful registration, so ticks
-                        // begin once a handler is attached.
-                        StartCounter(true);
-                    }
+                    TDaqCtrlBase.addEventHandler(NativeCtrl, EventId.EVT_TMR_CNT0_OVERFLOW, m_nativeDelegate, IntPtr.Zero);
                 }
             }
             remove
             {
+                // Removing a handler when none are subscribed does nothing.
+                if (m_timerTick == null)
+                {
+                    return;
+                }
                 m_timerTick -= value;
                 // The native event is unregistered once the last handler is removed.
-                if (Channel >= 0 && m_timerTick == null)
+                if (m_timerTick == null)
                 {
-                    UnregisterNativeEvent((EventId)(EventId.EVT_TMR_CNT0_OVERFLOW + Channel),
-                        new NativeEventHandler(OnNativeEvents));
+                    TDaqCtrlBase.removeEventHandler(NativeCtrl, EventId.EVT_TMR_CNT0_OVERFLOW, m_nativeDelegate, IntPtr.Zero);
                 }
             }
         }
@@ -123,149 +154,89 @@ namespace Automation.LordaVia
         {
             return CounterCapability.TimerPulse;
         }
-        protected override CntrFeatures GetFeatures()
+        protected override bool InitializeControl()
         {
-            return m_features;
+            if (!base.InitializeControl())
+            {
+                return false;
+            }
+
+            IntPtr pChannels = TTimerPulseCtrl.getChannels(NativeCtrl);
+            m_chanDataset = new TmrChannelDataSet(pChannels);
+            return true;
+        }
+        protected override void DeinitializeControl()
+        {
+            // The output is disabled in native code before the cached channels and dataset are
+            // dropped.
+            TCntrCtrlBase.setEnabled(NativeCtrl, false);
+            m_channels = null;
+            m_chanDataset = null;
+            base.DeinitializeControl();
         }
         internal override void SerializeControl(SerializationInfo info, StreamingContext context)
         {
             base.SerializeControl(info, context);
             // Nothing is saved in demo mode or before initialization.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demo)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
-            info.AddValue("frequency", m_frequency);
+            info.AddValue("frequency", Frequency);
+            info.AddValue("chansNoiseFiltered", m_chanDataset.NoiseFiltered);
+            info.AddValue("chansFrequency", m_chanDataset.Frequency);
+            info.AddValue("chansGatePolarity", m_chanDataset.GatePolarity);
+            info.AddValue("chansGated", m_chanDataset.Gated);
+            info.AddValue("chansOutSignal", m_chanDataset.OutSignal);
         }
         internal override void DeserializeControl(SerializationInfo info, StreamingContext context)
         {
             base.DeserializeControl(info, context);
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demo)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
-            // A missing key keeps the current frequency.
+            // A missing key keeps the current frequency. The single frequency goes into the
+            // start channel's slot; the per-channel arrays below replace it when present.
             try
             {
                 m_frequency = info.GetDouble("frequency");
+                if (ChannelStart >= 0)
+                {
+                    m_chanDataset.Frequency[ChannelStart] = m_frequency;
+                }
             }
             catch (SerializationException)
             {
 
             }
+            try
+            {
+                m_chanDataset.NoiseFiltered = (bool[])info.GetValue("chansNoiseFiltered", typeof(bool[]));
+                m_chanDataset.Frequency = (double[])info.GetValue("chansFrequency", typeof(double[]));
+                m_chanDataset.GatePolarity = (int[])info.GetValue("chansGatePolarity", typeof(int[]));
+                m_chanDataset.Gated = (bool[])info.GetValue("chansGated", typeof(bool[]));
+                m_chanDataset.OutSignal = (int[])info.GetValue("chansOutSignal", typeof(int[]));
+            }
+            catch (SerializationException)
+            {
+            }
+            m_chanDataset.SaveTo(TTimerPulseCtrl.getChannels(NativeCtrl));
             if (Enabled)
             {
-                StartCounter(true);
+                Enabled = true;
             }
         }
 
-        protected override ErrorCode InitializeCounter(bool init)
+        private void OnNativeEvents(IntPtr sender, ref TCntrEventArgs args, IntPtr userParam)
         {
-            if (this.Channel < 0 || Channel >= Features.ChannelCountMax)
+            // The delegate is copied to a local so an unsubscribe on another thread cannot make
+            // it null between the check and the call.
+            System.EventHandler<CntrEventArgs> handler = m_timerTick;
+            if (handler != null)
             {
-                return ErrorCode.ErrorParamOutOfRange;
-            }
-            if (init)
-            {
-                // Loads the device's frequency for this channel, replacing the default.
-                GetPropValueNth(PropertyId.CFG_TmrFrequencyOfCounters, Channel, ref m_frequency);
-
-                // Existing subscribers are re-registered when the device is initialized and
-                // dropped when it is released.
-                if (m_timerTick != null)
-                {
-                    RegisterNativeEvent((EventId)(EventId.EVT_TMR_CNT0_OVERFLOW + Channel),
-                        new NativeEventHandler(OnNativeEvents));
-                }
-            }
-            else if (m_timerTick != null)
-            {
-                UnregisterNativeEvent((EventId)(EventId.EVT_TMR_CNT0_OVERFLOW + Channel),
-                    new NativeEventHandler(OnNativeEvents));
-            }
-
-            return ErrorCode.Success;
-        }
-        protected override ErrorCode StartCounter(bool start)
-        {
-            if (this.Channel < 0 || Channel >= Features.ChannelCountMax)
-            {
-                return ErrorCode.ErrorParamOutOfRange;
-            }
-            // A running channel is reset before its frequency changes.
-            if (m_running)
-            {
-                ((LordaViaCntr)Module).Reset(Channel, 1);
-                m_running = false;
-            }
-
-            ErrorCode err = SetPropValueNth(PropertyId.CFG_TmrFrequencyOfCounters, Channel, m_frequency);
-            // Reads the frequency back unless the write was refused for lack of privilege, so the
-            // field holds the value the device accepted.
-            if (err != ErrorCode.ErrorPrivilegeNotHeld)
-            {
-                GetPropValueNth(PropertyId.CFG_TmrFrequencyOfCounters, Channel, ref m_frequency);
-            }
-
-            // Property errors are discarded; only the result of the start is returned.
-            err = ErrorCode.Success;
-            if (start && Enabled)
-            {
-                err = ((LordaViaCntr)Module).TimerPulseStart(Channel, 1);
-                m_running = (err == ErrorCode.Success);
-            }
-            return err;
-        }
-
-        private void OnNativeEvents(EventId id)
-        {
-            // Events for other channels are ignored.
-            if (id - EventId.EVT_TMR_CNT0_OVERFLOW == Channel)
-            {
-                // The delegate is copied to a local so an unsubscribe on another thread cannot
-                // make it null between the check and the call.
-                System.EventHandler<CntrEventArgs> handler = m_timerTick;
-                if (handler != null)
-                {
-                    handler(this, new CntrEventArgs(Channel));
-                    // The event flag is cleared only after the handlers return, and only when a
-                    // handler exists.
-                    Module.Event.ClearFlag(id);
-                }
+                handler(this, new CntrEventArgs(args.Id, args.Channel));
             }
         }
-    }
-
-    public sealed class TimerPulseFeatures : CntrFeatures
-    {
-        internal TimerPulseFeatures(TimerPulseCtrl owner)
-            : base(owner)
-        {
-        }
-
-        [Browsable(false)]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [Obsolete("The property is obsolete.")]
-        public bool TimerEventSupported
-        {
-            get
-            {
-                // Always false; it is kept only so older callers still compile.
-                return false;
-            }
-        }
-        public MathInterval TimerFrequencyRange
-        {
-            get
-            {
-                MathInterval range;
-                ErrorCode err = m_owner.Module.Property.Get(PropertyId.CFG_FeatureTmrFrequencyRange, out range);
-                if (err != ErrorCode.Success)
-                    range.Type = MathIntervalType.None;
-                return range;
-            }
-        }
-
-
     }
 }

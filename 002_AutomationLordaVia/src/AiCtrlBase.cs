@@ -87,7 +87,7 @@ namespace Automation.LordaVia
                     if ( Features.ChannelType==AiChannelType.AllSeDiffAdj ) {
                         // In this mode all channels share one signal type, so only channel 0 is
                         // checked, and differential halves the count.
-                        if ( m_chanDataset.SignalType[0]==(int)ChannelSignalType.Differential ) {
+                        if ( m_chanDataset.SignalType[0]==(int)AiSignalType.Differential ) {
                             ret /= 2;
                         }
                     }
@@ -96,7 +96,7 @@ namespace Automation.LordaVia
                         // consumes two single-ended channels, giving one fewer channel per
                         // differential pair.
                         for( Int32 i = 0; i < Features.ChannelCountMax; i += 2 ) {
-                            if ( m_chanDataset.SignalType[i]==(int)ChannelSignalType.Differential ) {
+                            if ( m_chanDataset.SignalType[i]==(int)AiSignalType.Differential ) {
                                 ret--;
                             }
                         }

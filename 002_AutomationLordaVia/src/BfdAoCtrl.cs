@@ -282,6 +282,63 @@ namespace Automation.LordaVia
             TBufferedAoCtrl.Release( NativeCtrl );
         }
 
+        /// <summary>
+        /// Write raw data of 16 bits to the buffer.
+        /// </summary>
+        /// <param name="count">
+        /// Specify the count value to be set.
+        /// </param>
+        /// <param name="rawData">
+        /// Value array to be set; it must hold at least count values.
+        /// </param>
+        public ErrorCode SetData(Int32 count, Int16[] rawData)
+        {
+            return NativeSetData( count, rawData );
+        }
+
+        /// <summary>
+        /// Write raw data of 32 bits to the buffer.
+        /// </summary>
+        /// <param name="count">
+        /// Specify the count value to be set.
+        /// </param>
+        /// <param name="rawData">
+        /// Value array to be set; it must hold at least count values.
+        /// </param>
+        public ErrorCode SetData(Int32 count, Int32[] rawData)
+        {
+            return NativeSetData( count, rawData );
+        }
+
+        /// <summary>
+        /// Write scaled data to the buffer.
+        /// </summary>
+        /// <param name="count">
+        /// Specify the count value to be set.
+        /// </param>
+        /// <param name="scaledData">
+        /// Value array to be set; it must hold at least count values.
+        /// </param>
+        public ErrorCode SetData(Int32 count, Double[] scaledData)
+        {
+            return NativeSetData( count, scaledData );
+        }
+
+        /// <summary>
+        /// Shared by the SetData forms. dt gives the native side the element type of data by its
+        /// size in bytes: 2 for raw Int16, 4 for raw Int32, 8 for scaled Double.
+        /// </summary>
+        private unsafe ErrorCode NativeSetData<T>(Int32 count, T[] data) where T : unmanaged
+        {
+            // The driver reads count items from the pinned array, so a shorter array is refused.
+            if ( data != null && data.Length < count ) {
+                return ErrorCode.ErrorBufferTooSmall;
+            }
+            fixed ( T* p = data ) {
+                return TBufferedAoCtrl.SetData( NativeCtrl, sizeof(T), count, p );
+            }
+        }
+
 //{ obselete methods
 
         /// <summary>

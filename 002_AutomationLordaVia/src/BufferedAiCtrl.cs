@@ -269,6 +269,54 @@ namespace Automation.LordaVia
             TBufferedAiCtrl.Release(NativeCtrl);
         }
 
+        /// <summary>
+        /// Reads raw data of 16 bits from the buffer.
+        /// </summary>
+        /// <param name="count">The count of samples to read.</param>
+        /// <param name="rawData">Storage for the raw data; it must hold at least count samples.</param>
+        /// <returns>Returns the execution status.</returns>
+        public ErrorCode GetData(int count, Int16[] rawData)
+        {
+            return NativeGetData(count, rawData);
+        }
+
+        /// <summary>
+        /// Reads raw data of 32 bits from the buffer.
+        /// </summary>
+        /// <param name="count">The count of samples to read.</param>
+        /// <param name="rawData">Storage for the raw data; it must hold at least count samples.</param>
+        /// <returns>Returns the execution status.</returns>
+        public ErrorCode GetData(int count, Int32[] rawData)
+        {
+            return NativeGetData(count, rawData);
+        }
+
+        /// <summary>
+        /// Reads scaled data from the buffer.
+        /// </summary>
+        /// <param name="count">The count of samples to read.</param>
+        /// <param name="scaledData">Storage for the scaled data; it must hold at least count samples.</param>
+        /// <returns>Returns the execution status.</returns>
+        public ErrorCode GetData(int count, Double[] scaledData)
+        {
+            return NativeGetData(count, scaledData);
+        }
+
+        /// <summary>
+        /// Shared by the GetData forms. dt gives the native side the element type of data by its
+        /// size in bytes: 2 for raw Int16, 4 for raw Int32, 8 for scaled Double.
+        /// </summary>
+        private unsafe ErrorCode NativeGetData<T>(int count, T[] data) where T : unmanaged
+        {
+            // The driver writes count items into the pinned array, so a shorter array is refused.
+            if (data != null && data.Length < count)
+                return ErrorCode.ErrorBufferTooSmall;
+            fixed (T* p = data)
+            {
+                return TBufferedAiCtrl.GetData(NativeCtrl, sizeof(T), count, p);
+            }
+        }
+
         [EditorBrowsable(EditorBrowsableState.Never)]
         [Browsable(false)]
         public bool GetBufferState(out int count, out int offset)
@@ -480,9 +528,9 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
 
-            // Nothing beyond the base state is written for an uninitialized control or a device in
-            // mode No, and DeserializeControl applies the same test, so the two stay symmetric.
-            if(!this.Initialized || this.SelectedDevice.DeviceMode == DeviceMode.No)
+            // Nothing beyond the base state is written for an uninitialized control or a device
+            // opened read-only, and DeserializeControl applies the same test, so the two stay symmetric.
+            if(!this.Initialized || this.SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // The key names here must match those read in DeserializeControl; renaming one loses
@@ -522,7 +570,7 @@ namespace Automation.LordaVia
         {
             base.DeserializeControl(info, context);
 
-            if (!this.Initialized || this.SelectedDevice.DeviceMode == DeviceMode.No)
+            if (!this.Initialized || this.SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // Scan channel keys have no fallback: a missing key throws SerializationException out

@@ -432,9 +432,9 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
 
-            // Nothing device-specific is saved when the control is uninitialized or in Demand
-            // mode; DeserializeControl skips the same cases, so the two stay in step.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demand)
+            // Nothing device-specific is saved when the control is uninitialized or its device is
+            // read-only; DeserializeControl skips the same cases, so the two stay in step.
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             info.AddValue("noiseFiltered", m_chanDataset.NoiseFiltered);
@@ -463,7 +463,7 @@ namespace Automation.LordaVia
         {
             base.DeserializeControl(info, context);
 
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demand)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // Each block is restored into the cached data set and then pushed to the native object

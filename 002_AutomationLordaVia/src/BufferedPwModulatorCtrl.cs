@@ -443,9 +443,9 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
 
-            // Settings are written only for an initialized control whose device is not in
-            // NormalMode. In any other state only the base settings are stored.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.NormalMode)
+            // Settings are written only for an initialized control whose device is not
+            // opened read-only. In any other state only the base settings are stored.
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
@@ -474,7 +474,7 @@ namespace Automation.LordaVia
 
             // This mirrors the guard in SerializeControl, so only settings that could have been
             // written are read back.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.NormalMode)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }

@@ -320,9 +320,9 @@ namespace Automation.LordaVia
         internal override void SerializeControl(SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
             base.SerializeControl(info, context);
-            // Nothing beyond the base state is written when no device is open. DeserializeControl
+            // Nothing beyond the base state is written when the device is read-only. DeserializeControl
             // uses the same guard, so the two stay symmetric.
-            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.None)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             info.AddValue("noiseFiltered", m_chanDataset.NoiseFiltered);
@@ -344,7 +344,7 @@ namespace Automation.LordaVia
         internal override void DeserializeControl(SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
             base.DeserializeControl(info, context);
-            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.None)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // Each group is loaded into its data set and then pushed to the native object, so the

@@ -23,6 +23,12 @@ namespace Automation.LordaVia
 			get { return Features; }
 		}
 
+		// The counter function that the control uses; a channel is offered only when it supports it.
+		protected virtual CounterCapability WantedCapability()
+		{
+			return CounterCapability.Primary;
+		}
+
 		protected override bool InitializeControl()
 		{
 			if (!base.InitializeControl())
@@ -118,7 +124,7 @@ namespace Automation.LordaVia
 
 		protected bool IsCntrFuncSpted(int ch, CounterCapability func)
 		{
-			CounterCapability[][] caps = Features.Capabilities;
+			CounterCapabilityIndexer caps = Features.Capabilities;
 			// A null capability entry means the channel supports nothing. ch must be a valid index
 			// into Capabilities.
 			if (caps[ch] == null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Design;
 using System.ComponentModel;
-using Automation.LordaVia.Design;
 
 namespace Automation.LordaVia
 {

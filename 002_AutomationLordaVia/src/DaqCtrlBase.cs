@@ -523,6 +523,13 @@ namespace Automation.LordaVia
       
 
         
+        // The features object of the control, read by name in ReadFeature; each kind of control
+        // overrides it with its own features.
+        internal virtual object xFeature
+        {
+            get { return null; }
+        }
+
         // Used for internal operation
         internal virtual object ReadFeature(string name)
         {

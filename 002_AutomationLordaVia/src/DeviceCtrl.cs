@@ -410,6 +410,24 @@ namespace Automation.LordaVia {
         }
         [Browsable(false)]
         [EditorBrowsable(EditorBrowsableState.Never)]
+        public unsafe ErrorCode getHwSpecific(string name, out int value) {
+            // Reads back what setHwSpecific(string, int) wrote: 4 bytes into the out parameter.
+            int size = sizeof(int);
+            fixed (int* p = &value) {
+                return TDeviceCtrl.getHwSpecific(NativeCtrl, name, ref size, p);
+            }
+        }
+        [Browsable(false)]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public unsafe ErrorCode getHwSpecific(string name, out double value) {
+            // Same as the int overload, with an 8-byte double.
+            int size = sizeof(double);
+            fixed (double* p = &value) {
+                return TDeviceCtrl.getHwSpecific(NativeCtrl, name, ref size, p);
+            }
+        }
+        [Browsable(false)]
+        [EditorBrowsable(EditorBrowsableState.Never)]
         public ProductId[] SupportedFusionTypes {
             get {
                 IntPtr p = TDeviceCtrl.getSupportedFusionTypes(NativeCtrl);

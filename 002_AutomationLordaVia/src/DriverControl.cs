@@ -118,9 +118,9 @@ namespace Automation.LordaVia {
 					DaqException.xthrow(ErrorCode.ErrorFuncBusy,
 								"Property value cannot be edited at present!");
 				}
-                // ActiveSignal.None is always accepted; any other edge must appear in the device's
+                // ActiveSignal.ActiveNone is always accepted; any other edge must appear in the device's
                 // supported trigger edges.
-                if (value != ActiveSignal.None)
+                if (value != ActiveSignal.ActiveNone)
                 {
                     ActiveSignal[] supportedValues = m_owner.Features.DiintTriggerEdges;
                     DaqException.xthrow(Utils.CheckValue(supportedValues, value));

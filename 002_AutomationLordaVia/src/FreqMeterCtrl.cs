@@ -186,9 +186,9 @@ namespace Automation.LordaVia
         internal override void SerializeControl(SerializationInfo info, StreamingContext context)
         {
             base.SerializeControl(info, context);
-            // Demonstration and uninitialized controls save no channel data, matching the skip in
+            // Read-only and uninitialized controls save no channel data, matching the skip in
             // DeserializeControl.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demonstration)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             info.AddValue("chansNoiseFiltered", m_chanDataset.NoiseFiltered);
@@ -200,7 +200,7 @@ namespace Automation.LordaVia
         internal override void DeserializeControl(SerializationInfo info, StreamingContext context)
         {
             base.DeserializeControl(info, context);
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demonstration)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // Older single-channel keys go into the ChannelStart slot. If they are absent, the

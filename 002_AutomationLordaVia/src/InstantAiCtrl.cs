@@ -220,7 +220,7 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
 
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demand)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // CJC values are written only for thermocouple-capable devices, matching the Cjc
@@ -238,7 +238,7 @@ namespace Automation.LordaVia
         {
             base.DeserializeControl(info, context);
 
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demand)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             nint pCjc = TInstantAiCtrl.getCjc(NativeCtrl);

@@ -386,8 +386,8 @@ namespace Automation.LordaVia
             base.SerializeControl(info, context);
 
             // Nothing beyond the base settings is saved when not initialized or when the device is
-            // in Normal mode; the same condition guards loading.
-            if (!Initialized || Initialized && SelectedDevice.DeviceMode == DeviceMode.Normal)
+            // opened read-only; the same condition guards loading.
+            if (!Initialized || Initialized && SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
@@ -421,7 +421,7 @@ namespace Automation.LordaVia
         {
             base.DeserializeControl(info, context);
 
-            if (!Initialized || Initialized && SelectedDevice.DeviceMode == DeviceMode.Normal)
+            if (!Initialized || Initialized && SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }

@@ -9,7 +9,7 @@ namespace Automation.LordaVia
     /// <summary>
     /// Provides static helper methods, mostly for cross-platform capability improving.
     /// </summary>
-    public static class LordaViaApi
+    public static partial class LordaViaApi
     {
         /// <summary>
         /// Description buffer sizes below are in characters; the byte size is four times that on
@@ -190,7 +190,7 @@ namespace Automation.LordaVia
 
         /// <summary>
         /// The type name is sent as raw UTF-32 or UTF-16 bytes matching the platform's native
-        /// character width, with no terminator appended here.
+        /// character width, ended with a NUL character.
         /// </summary>
         public static ErrorCode AdxEnumToString(
              string enumTypeName,
@@ -203,11 +203,11 @@ namespace Automation.LordaVia
             if (IsUnixPlatform())
             {
                 //utfxchar == uint32
-                tn = Encoding.UTF32.GetBytes(enumTypeName);
+                tn = Encoding.UTF32.GetBytes(enumTypeName + "\0");
             }
             else
             {
-                tn = Encoding.Unicode.GetBytes(enumTypeName);
+                tn = Encoding.Unicode.GetBytes(enumTypeName + "\0");
             }
             byte[] es = UTFArrayAlloc(enumStringLength);
             // enumStringLength goes to the driver as a character count, while the buffer holds
@@ -255,13 +255,13 @@ namespace Automation.LordaVia
             if (IsUnixPlatform())
             {
                 //utfxchar == uint32
-                tn = Encoding.UTF32.GetBytes(enumTypeName);
-                es = Encoding.UTF32.GetBytes(enumString);
+                tn = Encoding.UTF32.GetBytes(enumTypeName + "\0");
+                es = Encoding.UTF32.GetBytes(enumString + "\0");
             }
             else
             {
-                tn = Encoding.Unicode.GetBytes(enumTypeName);
-                es = Encoding.Unicode.GetBytes(enumString);
+                tn = Encoding.Unicode.GetBytes(enumTypeName + "\0");
+                es = Encoding.Unicode.GetBytes(enumString + "\0");
             }
             return AdxStringToEnum(tn, es, out enumValue);
         }
@@ -377,7 +377,8 @@ namespace Automation.LordaVia
         }
 
         /// <summary>
-        /// A null string gives a null array instead of an empty one.
+        /// A null string gives a null array instead of an empty one. The text ends with a NUL
+        /// character, as the native side reads it up to the terminator.
         /// </summary>
         internal static byte[]StringToUTFArray(string s)
         {
@@ -386,11 +387,11 @@ namespace Automation.LordaVia
             {
                 if (IsUnixPlatform())
                 {
-                    utfx = Encoding.UTF32.GetBytes(s);
+                    utfx = Encoding.UTF32.GetBytes(s + "\0");
                 }
                 else
                 {
-                    utfx = Encoding.Unicode.GetBytes(s);
+                    utfx = Encoding.Unicode.GetBytes(s + "\0");
                 }
             }
             return utfx;

@@ -164,7 +164,7 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
 
-            if (!Initialized || Initialized && SelectedDevice.DeviceMode == DeviceMode.Normal)
+            if (!Initialized || Initialized && SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
@@ -181,7 +181,7 @@ namespace Automation.LordaVia
         {
             base.DeserializeControl(info, context);
 
-            if (!Initialized || Initialized && SelectedDevice.DeviceMode == DeviceMode.Normal)
+            if (!Initialized || Initialized && SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }

@@ -229,8 +229,8 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
             // Nothing beyond the base settings is saved when the control is uninitialized or the
-            // device runs as an embedded client.
-            if (Initialized == false || SelectedDevice.DeviceMode == DeviceMode.EmbeddedClient)
+            // device is opened read-only.
+            if (Initialized == false || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
@@ -242,7 +242,7 @@ namespace Automation.LordaVia
         {
             base.DeserializeControl(info, context);
 
-            if (Initialized == false || SelectedDevice.DeviceMode == DeviceMode.EmbeddedClient)
+            if (Initialized == false || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }

@@ -1,6 +1,7 @@
 #pragma warning disable 1591 // Ignore "Missing XML Comment" warnings for the code
 
 using System;
+using System.Collections.Generic;
 using System.Security;
 using System.Runtime.InteropServices;
 
@@ -107,13 +108,13 @@ namespace Automation.LordaVia
                     // DeviceTreeNode is assigned field by field in place. This works only because
                     // it is a value type, so node[i] is written directly.
                     node[i].DeviceNumber = node32.DeviceNumber;
-                    node[i].ModulesIndex = node32.ModulesIndex;
+                    node[i].ModulesIndex = new List<int>(node32.ModulesIndex);
                     node[i].Description = LordaViaApi.UTFArrayToString(node32.Description);
                 }
                 else {
                     DeviceTreeNodeUTF16 node16 = (DeviceTreeNodeUTF16)Marshal.PtrToStructure(getItem(nptr, i), typeof(DeviceTreeNodeUTF16));
                     node[i].DeviceNumber = node16.DeviceNumber;
-                    node[i].ModulesIndex = node16.ModulesIndex;
+                    node[i].ModulesIndex = new List<int>(node16.ModulesIndex);
                     node[i].Description = LordaViaApi.UTFArrayToString(node16.Description);
                 }
             }

@@ -385,10 +385,10 @@ namespace Automation.LordaVia {
         internal override void SerializeControl(SerializationInfo info, StreamingContext context)
         {
             base.SerializeControl(info, context);
-            // Nothing per-channel is written when the control is uninitialized or in demonstration
-            // mode. DeserializeControl skips under the same condition, so the key sets stay
+            // Nothing per-channel is written when the control is uninitialized or its device is
+            // opened read-only. DeserializeControl skips under the same condition, so the key sets stay
             // paired.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demonstration)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // These key names must match the ones read in DeserializeControl. Renaming either side
@@ -407,7 +407,7 @@ namespace Automation.LordaVia {
         internal override void DeserializeControl(SerializationInfo info, StreamingContext context)
         {
             base.DeserializeControl(info, context);
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.Demonstration)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
                 return;
 
             // Older single-channel keys are read first and put into the ChannelStart slot. If they

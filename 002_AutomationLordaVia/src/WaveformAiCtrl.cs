@@ -453,9 +453,9 @@ namespace Automation.LordaVia
         {
             base.SerializeControl(info, context);
 
-            // Nothing beyond the base data is written for an uninitialized control or an unopened
+            // Nothing beyond the base data is written for an uninitialized control or a read-only
             // device, so the data sets are not touched in that state.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.NotOpened)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
@@ -495,7 +495,7 @@ namespace Automation.LordaVia
 
             // Must mirror the guard in SerializeControl; otherwise the reads below would look for
             // keys that were never written.
-            if (!Initialized || SelectedDevice.DeviceMode == DeviceMode.NotOpened)
+            if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;
             }
@@ -629,6 +629,26 @@ namespace Automation.LordaVia
         }
 
         #region Private Properties and Methods
+
+        /// <summary>
+        /// Shared by the GetData forms. dt gives the native side the element type of data by its
+        /// size in bytes: 2 for raw short, 4 for raw int, 8 for scaled double. returned,
+        /// startTime, markCount and markBuf may be null.
+        /// </summary>
+        unsafe private ErrorCode NativeGetData<T>(int count, T[] data, int timeout, int* returned,
+                                                 double* startTime, int* markCount, DataMark* markBuf) where T : unmanaged
+        {
+            // The driver writes count items into the pinned array, so a shorter array is refused.
+            if (data != null && data.Length < count)
+            {
+                return ErrorCode.ErrorBufferTooSmall;
+            }
+            fixed (T* p = data)
+            {
+                return TWaveformAiCtrl.GetData(NativeCtrl, sizeof(T), count, p,
+                                               timeout, returned, startTime, markCount, markBuf);
+            }
+        }
 
         /// <summary>
         /// Returns null for an index of four or more. Trigger objects are created lazily and cached

@@ -156,6 +156,23 @@ namespace Automation.LordaVia
 
         [DllImport("biodaq", EntryPoint = "TBufferedDiCtrl_getTrigger")]
         public static extern IntPtr getTrigger(IntPtr obj, Int32 trigger);
+
+        [DllImport("biodaq", EntryPoint = "TBufferedDiCtrl_RunOnce")]
+        public static extern ErrorCode RunOnce(IntPtr obj);
+
+        [DllImport("biodaq", EntryPoint = "TBufferedDiCtrl_getStreaming")]
+        public static extern BOOL getStreaming(IntPtr obj);
+
+        [DllImport("biodaq", EntryPoint = "TBufferedDiCtrl_setStreaming")]
+        public static extern ErrorCode setStreaming(IntPtr obj, BOOL value);
+
+        /// <summary>
+        /// The native entry takes a byte, so true is sent as 1 and false as 0.
+        /// </summary>
+        public static ErrorCode setStreaming(IntPtr obj, bool value)
+        {
+            return setStreaming(obj, (BOOL)(value ? 1 : 0));
+        }
     }
 
 
