@@ -89,6 +89,24 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
+        public void J2_DeviceControlErrors()
+        {
+            using (var ctrl = new FirmwareCtrls())
+            {
+                ctrl.SelectedDevice = new DeviceInformation(0);
+                DeviceCtrl dev = ctrl.Device;
+                string description = dev.Description;
+                Assert.Throws<DaqException>(() => dev.Description = "");
+                Assert.Equal(description, dev.Description);
+
+                Assert.Equal(ErrorCode.Success, dev.setHwSpecific("Scale", 1.5));
+                int small;
+                Assert.Equal(ErrorCode.ErrorBufferTooSmall, dev.getHwSpecific("Scale", out small));
+                Assert.Equal(ErrorCode.ErrorPropNotSpted, dev.getHwSpecific("NoSuchValue", out small));
+            }
+        }
+
+        [Fact]
         public void J3_LoadProfileSelectsTheDeviceItNames()
         {
             string path = Path.GetTempFileName();
