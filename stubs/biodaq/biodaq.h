@@ -171,57 +171,7 @@ typedef struct Ctrl {
     int scenario;             /* Scenario bit; 0 for a device control */
     int devnum;               /* selected device, -1 when none */
     int mode, modidx;
-    int state;                /* EventId values, as the managed EventId enum gives them */
-#define EvtDeviceRemoved                     0
-#define EvtDeviceReconnected                 1
-#define EvtPropertyChanged                   2
-#define EvtBufferedAiDataReady               3
-#define EvtBufferedAiOverrun                 4
-#define EvtBufferedAiCacheOverflow           5
-#define EvtBufferedAiStopped                 6
-#define EvtBufferedAiBurnOut                 7
-#define EvtBufferedAiTimeStampOverrun        8
-#define EvtBufferedAiTimeStampCacheOverflow  9
-#define EvtBufferedAiMarkOverrun             10
-#define EvtBufferedAoDataTransmitted         11
-#define EvtBufferedAoUnderrun                12
-#define EvtBufferedAoCacheEmptied            13
-#define EvtBufferedAoTransStopped            14
-#define EvtBufferedAoStopped                 15
-#define EvtBufferedDiDataReady               16
-#define EvtBufferedDiOverrun                 17
-#define EvtBufferedDiCacheOverflow           18
-#define EvtBufferedDiStopped                 19
-#define EvtBufferedDoDataTransmitted         20
-#define EvtBufferedDoUnderrun                21
-#define EvtBufferedDoCacheEmptied            22
-#define EvtBufferedDoTransStopped            23
-#define EvtBufferedDoStopped                 24
-#define EvtCntrStopped                       32
-#define EvtCiDataReady                       40
-#define EvtCiOverrun                         48
-#define EvtCiCacheOverflow                   56
-#define EvtCoDataTransmitted                 64
-#define EvtCoUnderrun                        72
-#define EvtCoCacheEmptied                    80
-#define EvtCoTransStopped                    88
-#define EvtCtrOneShot                        96
-#define EvtCtrPwmInOverflow                  104
-#define EvtUdCounter                         112
-#define Neo9852OneShot                       120
-#define EVT_TMR_CNT0_OVERFLOW                128
-#define PwmOverflowEvent0                    136
-#define CntrEventCh0                         144
-#define CntrTerminalCountEvent0              152
-#define CntrOverCompareValueEvent0           160
-#define EvtDiInterrupt                       256
-#define EvtDiStatusChange                    512
-#define EvtDiPatternMatch                    544
-#define DiintOfChannel0                      576
-#define CosintOfPort0                        832
-#define PmintOfPort0                         864
-
-/* ControlState */
+    int state;                /* ControlState */
     Handler h[MAXHANDLER]; int nh;
     Sub subs[MAXSUB]; int nsubs;
     struct Ctrl *devctrl;     /* device control handed out by getDevice */
