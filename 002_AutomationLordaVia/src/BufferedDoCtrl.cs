@@ -203,6 +203,26 @@ namespace Automation.LordaVia
         {
             TBufferedDoCtrl.Release(NativeCtrl);
         }
+
+        /// <summary>
+        /// Write port data to the buffer, one byte per port sample.
+        /// </summary>
+        /// <param name="count">
+        /// Specify the count value to be set.
+        /// </param>
+        /// <param name="portData">
+        /// Value array to be set; it must hold at least count values.
+        /// </param>
+        public unsafe ErrorCode SetData(Int32 count, Byte[] portData)
+        {
+            // The driver reads count items from the pinned array, so a shorter array is refused.
+            if ( portData != null && portData.Length < count ) {
+                return ErrorCode.ErrorBufferTooSmall;
+            }
+            fixed ( Byte* p = portData ) {
+                return TBufferedDoCtrl.SetData( NativeCtrl, count, p );
+            }
+        }
         #endregion
 
 

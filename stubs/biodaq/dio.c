@@ -280,3 +280,301 @@ static void dio_on_do_write(Dev *d, int port, uint8_t before, uint8_t after)
 }
 
 __attribute__((constructor)) static void dio_init(void) { g_on_do_write = dio_on_do_write; }
+
+/* ---- buffered DI and DO: scan port, convert clock, the buffer and its worker ---- */
+#define CLOCK_SOURCE  1          /* the stand-in's one convert clock source: its internal clock */
+#define CLOCK_MIN     1.0        /* convert clock range (Hz) */
+#define CLOCK_MAX     100000.0
+
+API uint8_t TDioFeatures_getBufferedDiSupported(Obj *f) { return f->ctrl->scenario == SceBufferedDi; }
+API uint8_t TDioFeatures_getBufferedDoSupported(Obj *f) { return f->ctrl->scenario == SceBufferedDo; }
+static TArray *clock_sources(void) { int s = CLOCK_SOURCE; return arr_ints(1, &s); }
+API TArray *TDioFeatures_getDiConvertClockSources(Obj *f) { (void)f; return clock_sources(); }
+API TArray *TDioFeatures_getDoConvertClockSources(Obj *f) { (void)f; return clock_sources(); }
+static void clock_range(DioInterval *x) { x->type = 0; x->min = CLOCK_MIN; x->max = CLOCK_MAX; }
+API void TDioFeatures_getDiConvertClockRange(Obj *f, DioInterval *x) { (void)f; clock_range(x); }
+API void TDioFeatures_getDoConvertClockRange(Obj *f, DioInterval *x) { (void)f; clock_range(x); }
+API int TDioFeatures_getDiTriggerCount(Obj *f) { (void)f; return 0; }   /* the model has no triggers */
+API int TDioFeatures_getDoTriggerCount(Obj *f) { (void)f; return 0; }
+API uint8_t TDioFeatures_getDiRetriggerable(Obj *f) { (void)f; return 0; }
+API uint8_t TDioFeatures_getDoRetriggerable(Obj *f) { (void)f; return 0; }
+
+/* TScanPort: the ports a buffered DIO control scans and how its buffer is cut into sections */
+API int TScanPort_getPortStart(Obj *o) { return (int)pget(o, "PortStart", 0); }
+API ErrorCode TScanPort_setPortStart(Obj *o, int v)
+{
+    if (v < 0 || v >= DIO_PORTS) return ErrorParamOutOfRange;
+    pset(o, "PortStart", v);
+    return Success;
+}
+API int TScanPort_getPortCount(Obj *o) { return (int)pget(o, "PortCount", 1); }
+API ErrorCode TScanPort_setPortCount(Obj *o, int v)
+{
+    if (v < 1 || v > DIO_PORTS) return ErrorParamOutOfRange;
+    pset(o, "PortCount", v);
+    return Success;
+}
+API int TScanPort_getSectionLength(Obj *o) { return (int)pget(o, "SectionLength", 64); }
+API ErrorCode TScanPort_setSectionLength(Obj *o, int v)
+{
+    if (v < 1) return ErrorParamOutOfRange;
+    pset(o, "SectionLength", v);
+    return Success;
+}
+API int TScanPort_getSectionCount(Obj *o) { return (int)pget(o, "SectionCount", 1); }
+API ErrorCode TScanPort_setSectionCount(Obj *o, int v)
+{
+    if (v < 0) return ErrorParamOutOfRange;
+    pset(o, "SectionCount", v);
+    return Success;
+}
+API int TScanPort_getCycles(Obj *o) { return (int)pget(o, "Cycles", 1); }
+API ErrorCode TScanPort_setCycles(Obj *o, int v) { if (v < 0) return ErrorParamOutOfRange; pset(o, "Cycles", v); return Success; }
+static const char *MAPNAMES[DIO_PORTS] = { "PortMap0", "PortMap1" };
+API void TScanPort_getPortMap(Obj *o, int count, uint8_t *map)
+{
+    for (int i = 0; map && i < count && i < DIO_PORTS; i++) map[i] = (uint8_t)pget(o, MAPNAMES[i], i);
+}
+API ErrorCode TScanPort_setPortMap(Obj *o, int count, const uint8_t *map)
+{
+    if (!map) return ErrorBufferIsNull;
+    for (int i = 0; i < count; i++) if (map[i] >= DIO_PORTS) return ErrorParamOutOfRange;
+    for (int i = 0; i < count && i < DIO_PORTS; i++) pset(o, MAPNAMES[i], map[i]);
+    return Success;
+}
+
+/* TConvertClock: weak, so that a shared definition of the analog controls, if linked in, wins;
+ * the buffered DIO code reads the clock only through these entry points. */
+__attribute__((weak)) API int TConvertClock_getSource(Obj *o) { return (int)pget(o, "Source", CLOCK_SOURCE); }
+__attribute__((weak)) API ErrorCode TConvertClock_setSource(Obj *o, int v)
+{
+    if (v != CLOCK_SOURCE) return ErrorParamOutOfRange;
+    pset(o, "Source", v);
+    return Success;
+}
+__attribute__((weak)) API double TConvertClock_getRate(Obj *o) { return pget(o, "Rate", 1000); }
+__attribute__((weak)) API ErrorCode TConvertClock_setRate(Obj *o, double v)
+{
+    if (v < CLOCK_MIN || v > CLOCK_MAX) return ErrorParamOutOfRange;
+    pset(o, "Rate", v);
+    return Success;
+}
+
+typedef struct Bfd {
+    uint8_t *buf; int cap;         /* one byte a port sample */
+    int start, ports, sect, sects; /* scan port, at Prepare; sect: bytes a section */
+    double rate;
+    int streaming;
+    int wr, rd, avail;             /* DI: ring positions and unread bytes */
+    int count;                     /* DO: bytes SetData gave */
+} Bfd;
+
+/* TBfdDiEventArgs / TBfdDoEventArgs as the managed side lays them out */
+typedef struct BfdArgs { int32_t id, offset, count, markCount; } BfdArgs;
+
+static Obj *scan_port(Ctrl *c) { return ctrl_sub(c, "scanPort", 1); }
+static Obj *cnvt_clock(Ctrl *c) { return ctrl_sub(c, "convertClock", 1); }
+
+static void bfd_fire(Ctrl *c, int id, int offset, int count)
+{
+    BfdArgs a = { id, offset, count, 0 };
+    ctrl_fire(c, id, &a);
+}
+
+static void bfd_free(Ctrl *c)
+{
+    Bfd *b = c->ext;
+    if (b) { free(b->buf); free(b); }
+    c->ext = NULL;
+}
+
+static void bfd_stop(Ctrl *c) { ctrl_join(c); }
+
+static ErrorCode bfd_prepare(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    Obj *sp = scan_port(c);
+    int start = TScanPort_getPortStart(sp), ports = TScanPort_getPortCount(sp);
+    int len = TScanPort_getSectionLength(sp), sects = TScanPort_getSectionCount(sp);
+    if (start + ports > DIO_PORTS) return ErrorParamOutOfRange;
+    ctrl_join(c);
+    if (!c->ext) { c->ext = calloc(1, sizeof(Bfd)); c->freeExt = bfd_free; c->stop = bfd_stop; }
+    Bfd *b = c->ext;
+    lock();
+    b->start = start; b->ports = ports; b->sect = len * ports; b->sects = sects > 0 ? sects : 1;
+    b->rate = TConvertClock_getRate(cnvt_clock(c));
+    b->streaming = c->scenario == SceBufferedDi && pget(&c->o, "Streaming", 0) != 0;
+    free(b->buf);
+    b->cap = b->sect * b->sects;
+    b->buf = calloc(b->cap, 1);
+    b->wr = b->rd = b->avail = b->count = 0;
+    c->state = StateReady;
+    unlock();
+    return Success;
+}
+
+static void bfd_release(Ctrl *c)
+{
+    ctrl_join(c);
+    lock();
+    Bfd *b = c->ext;
+    if (b) { free(b->buf); b->buf = NULL; b->cap = 0; }
+    if (ctrl_dev(c)) c->state = StateIdle;
+    unlock();
+}
+
+static void wait_samples(Ctrl *c, Bfd *b, int samples)
+{
+    int ms = (int)(samples * 1000.0 / b->rate);
+    for (int i = 0; i < (ms > 0 ? ms : 1) && c->run; i++) sleep_ms(1);
+}
+
+/* DI: each section samples the scanned input ports from the wiring */
+static void *bdi_worker(void *arg)
+{
+    Ctrl *c = arg;
+    Bfd *b = c->ext;
+    Dev *d = ctrl_dev(c);
+    for (int n = 0; c->run && (b->streaming || n < b->sects); n++) {
+        wait_samples(c, b, b->sect / b->ports);
+        if (!c->run) break;
+        lock();
+        int off = b->wr;
+        for (int i = 0; i < b->sect; i++) {
+            int p = b->start + i % b->ports;
+            b->buf[b->wr] = di_value(c, d, p, d->doPort[p]);
+            b->wr = (b->wr + 1) % b->cap;
+        }
+        b->avail += b->sect;
+        if (b->avail > b->cap) { b->avail = b->cap; b->rd = b->wr; }   /* overrun: oldest lost */
+        int avail = b->avail;
+        unlock();
+        bfd_fire(c, EvtBufferedDiDataReady, off, avail);
+    }
+    c->state = StateStopped;
+    bfd_fire(c, EvtBufferedDiStopped, b->rd, b->avail);
+    return NULL;
+}
+
+/* DO: each section of the data SetData gave is written to the scanned output ports */
+static void *bdo_worker(void *arg)
+{
+    Ctrl *c = arg;
+    Bfd *b = c->ext;
+    Dev *d = ctrl_dev(c);
+    int pos = 0;
+    while (c->run && pos < b->count) {
+        int n = b->count - pos < b->sect ? b->count - pos : b->sect;
+        wait_samples(c, b, n / b->ports);
+        if (!c->run) break;
+        for (int i = 0; i < n; i++) dev_write_do(d, b->start + (pos + i) % b->ports, b->buf[pos + i]);
+        bfd_fire(c, EvtBufferedDoDataTransmitted, pos, n);
+        pos += n;
+    }
+    if (pos >= b->count) bfd_fire(c, EvtBufferedDoTransStopped, 0, pos);
+    c->state = StateStopped;
+    bfd_fire(c, EvtBufferedDoStopped, 0, pos);
+    return NULL;
+}
+
+static ErrorCode bfd_start(Ctrl *c, void *(*worker)(void *))
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    Bfd *b = c->ext;
+    if (!b || !b->buf) {
+        ErrorCode e = bfd_prepare(c);
+        if (e != Success) return e;
+        b = c->ext;
+    }
+    ctrl_join(c);
+    lock();
+    b->wr = b->rd = b->avail = 0;
+    c->state = StateRunning;
+    unlock();
+    ctrl_start(c, worker);
+    return Success;
+}
+
+static ErrorCode bfd_stop_run(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    ctrl_join(c);   /* the worker ends and raises Stopped */
+    return Success;
+}
+
+static int bfd_status(Ctrl *c, int *count, int *offset)
+{
+    Bfd *b = c->ext;
+    *count = b ? b->avail : 0;
+    *offset = b ? b->rd : 0;
+    return b && b->buf;
+}
+
+/* ---- TBufferedDiCtrl ---- */
+API ErrorCode TBufferedDiCtrl_Prepare(Ctrl *c) { return bfd_prepare(c); }
+API ErrorCode TBufferedDiCtrl_Start(Ctrl *c) { return bfd_start(c, bdi_worker); }
+API ErrorCode TBufferedDiCtrl_Stop(Ctrl *c) { return bfd_stop_run(c); }
+API void TBufferedDiCtrl_Release(Ctrl *c) { if (c) bfd_release(c); }
+API uint8_t TBufferedDiCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return bfd_status(c, count, offset); }
+API void *TBufferedDiCtrl_getBuffer(Ctrl *c) { Bfd *b = c->ext; return b ? b->buf : NULL; }
+API int TBufferedDiCtrl_getBufferCapacity(Ctrl *c) { Bfd *b = c->ext; return b ? b->cap : 0; }
+API Obj *TBufferedDiCtrl_getScanPort(Ctrl *c) { return scan_port(c); }
+API Obj *TBufferedDiCtrl_getConvertClock(Ctrl *c) { return cnvt_clock(c); }
+API uint8_t TBufferedDiCtrl_getStreaming(Ctrl *c) { return pget(&c->o, "Streaming", 0) != 0; }
+API ErrorCode TBufferedDiCtrl_setStreaming(Ctrl *c, uint8_t v)
+{
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    pset(&c->o, "Streaming", v != 0);
+    return Success;
+}
+
+/* reads count bytes in the order they were sampled, waiting up to timeout ms (-1: while running) */
+API ErrorCode TBufferedDiCtrl_GetData(Ctrl *c, int count, uint8_t *buf, int timeout,
+                                      int *returned, double *startTime, int *markCount, void *marks)
+{
+    (void)marks;
+    Bfd *b = c->ext;
+    if (returned) *returned = 0;
+    if (markCount) *markCount = 0;
+    if (startTime) *startTime = 0;
+    if (!b || !b->buf) return ErrorFuncNotInited;
+    if (count < 0 || count > b->cap) return ErrorParamOutOfRange;
+    if (!buf && count) return ErrorBufferIsNull;
+    double end = now_sec() + timeout / 1000.0;
+    while (b->avail < count && c->state == StateRunning && (timeout < 0 || now_sec() < end)) sleep_ms(1);
+    lock();
+    int n = b->avail < count ? b->avail : count;
+    for (int i = 0; i < n; i++) { buf[i] = b->buf[b->rd]; b->rd = (b->rd + 1) % b->cap; }
+    b->avail -= n;
+    unlock();
+    if (returned) *returned = n;
+    if (n == count) return Success;
+    return c->state == StateRunning ? WarningFuncTimeout : WarningFuncStopped;
+}
+
+/* ---- TBufferedDoCtrl ---- */
+API ErrorCode TBufferedDoCtrl_Prepare(Ctrl *c) { return bfd_prepare(c); }
+API ErrorCode TBufferedDoCtrl_Start(Ctrl *c) { return bfd_start(c, bdo_worker); }
+API ErrorCode TBufferedDoCtrl_Stop(Ctrl *c, int action) { (void)action; return bfd_stop_run(c); }
+API void TBufferedDoCtrl_Release(Ctrl *c) { if (c) bfd_release(c); }
+API uint8_t TBufferedDoCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return bfd_status(c, count, offset); }
+API void *TBufferedDoCtrl_getBuffer(Ctrl *c) { Bfd *b = c->ext; return b ? b->buf : NULL; }
+API int TBufferedDoCtrl_getBufferCapacity(Ctrl *c) { Bfd *b = c->ext; return b ? b->cap : 0; }
+API Obj *TBufferedDoCtrl_getScanPort(Ctrl *c) { return scan_port(c); }
+API Obj *TBufferedDoCtrl_getConvertClock(Ctrl *c) { return cnvt_clock(c); }
+
+API ErrorCode TBufferedDoCtrl_SetData(Ctrl *c, int count, const uint8_t *buf)
+{
+    Bfd *b = c->ext;
+    if (!b || !b->buf) return ErrorFuncNotInited;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    if (count < 0 || count > b->cap) return ErrorParamOutOfRange;
+    if (!buf && count) return ErrorBufferIsNull;
+    lock();
+    memcpy(b->buf, buf, count);
+    b->count = count;
+    unlock();
+    return Success;
+}

@@ -78,6 +78,110 @@ namespace Automation.LordaVia.Tests
             }
         }
 
+        static void WaitFor(Func<bool> done)
+        {
+            for (int i = 0; i < 200 && !done(); i++) Thread.Sleep(10);
+        }
+
+        [Fact]
+        public void J13_BufferedDiSamplesTheWiredOutput()
+        {
+            using (var dout = new InstantDoCtrl())
+            using (var bdi = new BufferedDiCtrl())
+            {
+                dout.SelectedDevice = new DeviceInformation(1);
+                bdi.SelectedDevice = new DeviceInformation(1);
+                dout.Write(0, 2, new byte[] { 0x5A, 0xC3 });
+                bdi.ScanPort.PortCount = 2;
+                bdi.ScanPort.SectionLength = 4;
+                bdi.ScanPort.SectionCount = 2;
+                bdi.ConvertClock.Rate = 1000;
+                bdi.Streaming = true;
+
+                var got = new List<byte>();
+                var errors = new List<ErrorCode>();
+                int sections = 0, stopped = 0;
+                bdi.DataReady += (s, e) =>
+                {
+                    var data = new byte[e.Count];
+                    errors.Add(bdi.GetData(e.Count, data));
+                    got.AddRange(data);
+                    sections++;
+                };
+                bdi.Stopped += (s, e) => stopped++;
+                Assert.Equal(ErrorCode.Success, bdi.Prepare());
+                Assert.Equal(16, bdi.BufferCapacity);
+                Assert.Equal(ErrorCode.Success, bdi.Start());
+                WaitFor(() => sections >= 3);              // streaming: more sections than the buffer holds
+                Assert.Equal(ErrorCode.Success, bdi.Stop());
+                WaitFor(() => stopped == 1);
+
+                Assert.Equal(1, stopped);
+                Assert.True(got.Count >= 24);
+                Assert.All(errors, e => Assert.Equal(ErrorCode.Success, e));
+                for (int i = 0; i < got.Count; i++) Assert.Equal(i % 2 == 0 ? 0x5A : 0xC3, got[i]);
+            }
+        }
+
+        [Fact]
+        public void J14_BufferedDoWritesItsDataOnTheWiredInput()
+        {
+            using (var dout = new InstantDoCtrl())
+            using (var bdo = new BufferedDoCtrl())
+            using (var din = new InstantDiCtrl())
+            {
+                dout.SelectedDevice = new DeviceInformation(1);
+                bdo.SelectedDevice = new DeviceInformation(1);
+                din.SelectedDevice = new DeviceInformation(1);
+                dout.Write(1, (byte)0);
+                bdo.ScanPort.PortStart = 1;
+                bdo.ScanPort.PortCount = 1;
+                bdo.ScanPort.SectionLength = 3;
+                bdo.ScanPort.SectionCount = 2;
+                bdo.ConvertClock.Rate = 1000;
+                din.DiCosintPorts[1].Mask = 0xFF;
+                var seen = new List<byte>();
+                din.ChangeOfState += (s, e) => seen.Add(e.PortData[1]);
+                din.SnapStart();
+
+                var sent = new List<int>();
+                int stopped = 0;
+                bdo.DataTransmitted += (s, e) => sent.Add(e.Count);
+                bdo.Stopped += (s, e) => stopped++;
+                var data = new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 };
+                Assert.Equal(ErrorCode.Success, bdo.Prepare());
+                Assert.Equal(ErrorCode.Success, bdo.SetData(6, data));
+                Assert.Equal(ErrorCode.Success, bdo.Start());
+                WaitFor(() => stopped == 1);
+                Assert.Equal(new[] { 3, 3 }, sent);
+                Assert.Equal(data, seen);
+
+                bdo.ConvertClock.Rate = 10;                       // a section now takes 300 ms
+                Assert.Equal(ErrorCode.Success, bdo.Start());
+                Assert.Equal(ErrorCode.Success, bdo.Stop(0));
+                WaitFor(() => stopped == 2);
+                Assert.Equal(2, stopped);
+                Assert.Equal(2, sent.Count);                      // stopped before its first section
+            }
+        }
+
+        [Fact]
+        public void J13_J14_BufferErrors()
+        {
+            using (var bdi = new BufferedDiCtrl())
+            using (var bdo = new BufferedDoCtrl())
+            {
+                bdi.SelectedDevice = new DeviceInformation(1);
+                bdo.SelectedDevice = new DeviceInformation(1);
+                Assert.Equal(ErrorCode.ErrorFuncNotInited, bdi.GetData(4, new byte[4]));
+                Assert.Equal(ErrorCode.ErrorFuncNotInited, bdo.SetData(4, new byte[4]));
+                Assert.Equal(ErrorCode.Success, bdi.Prepare());
+                Assert.Equal(ErrorCode.Success, bdo.Prepare());
+                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bdi.GetData(4, new byte[3]));
+                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bdo.SetData(4, new byte[3]));
+            }
+        }
+
         [Fact]
         public void J11_J12_PortOrBitOutOfRange()
         {
