@@ -19,5 +19,26 @@ class Program
                 Console.WriteLine("firmware {0}, version {1}", fw.Description, fw.VersionOnDevice);
             device.BoardId = 0;
         }
+
+        // Digital output port 0 of the stand-in drives digital input port 0, and each rising edge
+        // on its bit 0 counts on counter 0.
+        using (var output = new InstantDoCtrl())
+        using (var input = new InstantDiCtrl())
+        using (var counter = new EventCounterCtrl())
+        {
+            output.SelectedDevice = new DeviceInformation(0);
+            input.SelectedDevice = new DeviceInformation(0);
+            counter.SelectedDevice = new DeviceInformation(0);
+            counter.Channel = 0;
+            counter.Enabled = true;
+            for (int i = 0; i < 3; i++)
+            {
+                output.Write(0, (byte)0x5B);
+                output.Write(0, (byte)0x5A);
+            }
+            byte value;
+            input.Read(0, out value);
+            Console.WriteLine("input port 0 reads 0x{0:X2}, counter 0 counted {1} edges", value, counter.Value);
+        }
     }
 }
