@@ -4,7 +4,7 @@
  * output (TInstantAoCtrl_*) and buffered output (TBufferedAoCtrl_*). Whatever AO channel k is
  * given lands in Dev.ao[k], the volts that AI channel k then reads.
  */
-#include "biodaq.h"
+#include "common.h"
 
 /* the stand-in's AO value ranges: its own voltage ranges 3..6 (see core.c) */
 static const int AO_VRGS[] = { 3, 4, 5, 6 };
@@ -17,9 +17,6 @@ static const int AO_VRGS[] = { 3, 4, 5, 6 };
 #define TRIG_ACT_DELAY_TO_START 1
 #define AO_RATE_MIN 1.0
 #define AO_RATE_MAX 100000.0
-#ifndef ErrorPropValueNotSpted
-#define ErrorPropValueNotSpted ((ErrorCode)0xE000000e)
-#endif
 
 typedef struct MathInterval { int32_t type; double min, max; } MathInterval;
 
@@ -138,5 +135,227 @@ API ErrorCode TInstantAoCtrl_WriteAny(Ctrl *c, int chStart, int chCount, const v
         ErrorCode err = ao_drive(c, ch, volts);
         if (err != Success) return err;
     }
+    return Success;
+}
+
+/* ---- TBufferedAoCtrl ---- */
+
+/* A buffered AO control's own data: the buffer of volts, one sample per channel in scan order. */
+typedef struct AoBuf {
+    double *data;
+    int capacity;             /* samples the buffer holds: Samples x ChannelCount at Prepare */
+    int count;                /* samples SetData put in */
+    int pos;                  /* next sample the worker puts out */
+    int fresh;                /* SetData since the worker last wrapped (streaming) */
+    int streaming;
+} AoBuf;
+
+typedef struct TBfdAoEventArgs { int32_t id, offset, count; } TBfdAoEventArgs;
+
+static AoBuf *aobuf(Ctrl *c) { return c->ext; }
+
+static void ao_fire(Ctrl *c, int id, int offset, int count)
+{
+    TBfdAoEventArgs a = { id, offset, count };
+    ctrl_fire(c, id, &a);
+}
+
+static void ao_free_ext(Ctrl *c)
+{
+    AoBuf *b = aobuf(c);
+    if (b) free(b->data);
+    free(b);
+    c->ext = NULL;
+}
+
+static void ao_halt(Ctrl *c) { ctrl_join(c); }
+
+static AoBuf *ao_ext(Ctrl *c)
+{
+    if (!c->ext) {
+        c->ext = calloc(1, sizeof(AoBuf));
+        c->freeExt = ao_free_ext;
+        c->stop = ao_halt;
+    }
+    return c->ext;
+}
+
+/* makes the buffer of Samples x ChannelCount samples; what SetData put in stays */
+static ErrorCode ao_prepare(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    AoBuf *b = ao_ext(c);
+    int cap = scan_samples(c) * scan_count(c);
+    lock();
+    if (cap != b->capacity) {
+        b->data = realloc(b->data, cap * sizeof(double));
+        if (b->count > cap) b->count = cap;
+        b->capacity = cap;
+    }
+    b->pos = 0;
+    c->state = StateReady;
+    unlock();
+    return Success;
+}
+
+API ErrorCode TBufferedAoCtrl_Prepare(Ctrl *c) { return c ? ao_prepare(c) : ErrorHandleNotValid; }
+
+/* dt: the element size the managed side passes: 2 raw Int16, 4 raw Int32, 8 scaled double */
+API ErrorCode TBufferedAoCtrl_SetData(Ctrl *c, int dt, int count, const void *buffer)
+{
+    if (!c) return ErrorHandleNotValid;
+    if (!buffer) return ErrorBufferIsNull;
+    if (dt != 2 && dt != 4 && dt != 8) return ErrorParamNotSpted;
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (c->state == StateIdle) { ErrorCode err = ao_prepare(c); if (err) return err; }
+    AoBuf *b = ao_ext(c);
+    if (count <= 0 || count > b->capacity) return ErrorParamOutOfRange;
+    int start = scan_start(c), n = scan_count(c);
+    double *v = malloc(count * sizeof(double));
+    for (int i = 0; i < count; i++) {
+        const VrgInfo *r = ao_vrg(c, (start + i % n) % AO_CH);
+        if (dt == 8) {
+            v[i] = ((const double *)buffer)[i];
+        } else {
+            int raw = dt == 2 ? ((const int16_t *)buffer)[i] : ((const int32_t *)buffer)[i];
+            if (raw < 0 || raw > AO_RAW_MAX) { free(v); return ErrorParamOutOfRange; }
+            v[i] = ao_raw_to_volts(r, raw);
+        }
+        if (v[i] < r->lo || v[i] > r->hi) { free(v); return ErrorParamOutOfRange; }
+    }
+    lock();
+    memcpy(b->data, v, count * sizeof(double));
+    if (c->state != StateRunning || count > b->count) b->count = count;
+    b->fresh = 1;
+    unlock();
+    free(v);
+    return Success;
+}
+
+/* The output worker: sample i goes to channel ChannelStart + i % ChannelCount (Dev.ao) when the
+ * convert clock (Rate samples per second per channel) reaches it; each IntervalCount samples per
+ * channel raise DataTransmitted. At the end of the data a streaming run starts over (Underrun when
+ * no SetData came since the last pass); any other run ends with TransitStopped. */
+static void *ao_worker(void *arg)
+{
+    Ctrl *c = arg;
+    AoBuf *b = c->ext;
+    Dev *d = ctrl_dev(c);
+    int start = scan_start(c), n = scan_count(c), section = scan_interval(c) * n;
+    double rate = clock_rate(c), t0 = now_sec();
+    long done = 0;                      /* samples put out since Start */
+    int sectionStart = b->pos;
+    while (c->run) {
+        long due = (long)((now_sec() - t0) * rate) * n + n;   /* whole scans the clock has reached */
+        while (c->run && done < due) {
+            lock();
+            int count = b->count, i = b->pos;
+            d->ao[(start + i % n) % AO_CH] = b->data[i];
+            b->pos = ++i;
+            unlock();
+            done++;
+            if (i - sectionStart >= section || i >= count) {
+                ao_fire(c, EvtBufferedAoDataTransmitted, sectionStart, i - sectionStart);
+                sectionStart = i;
+            }
+            if (i >= count) {
+                if (!b->streaming) {
+                    c->state = StateStopped;
+                    ao_fire(c, EvtBufferedAoTransStopped, 0, count);
+                    c->run = 0;
+                    break;
+                }
+                lock();
+                int underrun = !b->fresh;
+                b->fresh = 0;
+                b->pos = sectionStart = 0;
+                unlock();
+                if (underrun) ao_fire(c, EvtBufferedAoUnderrun, 0, count);
+            }
+        }
+        sleep_ms(1);
+    }
+    return NULL;
+}
+
+API ErrorCode TBufferedAoCtrl_Start(Ctrl *c)
+{
+    if (!c) return ErrorHandleNotValid;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    if (c->state == StateIdle || c->state == StateUninited) { ErrorCode err = ao_prepare(c); if (err) return err; }
+    AoBuf *b = ao_ext(c);
+    if (b->count == 0) return ErrorFuncNotInited;     /* nothing to put out: SetData first */
+    ctrl_join(c);
+    b->pos = 0;
+    b->fresh = 0;
+    c->state = StateRunning;
+    ctrl_start(c, ao_worker);
+    return c->hasWorker ? Success : ErrorFuncBusy;
+}
+
+API ErrorCode TBufferedAoCtrl_RunOnce(Ctrl *c)
+{
+    if (!c) return ErrorHandleNotValid;
+    int streaming = c->ext ? aobuf(c)->streaming : 0;
+    if (streaming) aobuf(c)->streaming = 0;
+    ErrorCode err = TBufferedAoCtrl_Start(c);
+    if (err == Success) ctrl_join(c);
+    if (streaming) aobuf(c)->streaming = 1;
+    return err;
+}
+
+/* action 0 stops the output and keeps the buffer (the control can start again); any other action
+ * also releases the buffer and returns the control to idle. */
+API ErrorCode TBufferedAoCtrl_Stop(Ctrl *c, int action)
+{
+    if (!c) return ErrorHandleNotValid;
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    int wasRunning = c->state == StateRunning;
+    ctrl_join(c);
+    if (wasRunning) {
+        c->state = StateStopped;
+        AoBuf *b = aobuf(c);
+        ao_fire(c, EvtBufferedAoStopped, 0, b ? b->pos : 0);
+    }
+    if (action != 0) {
+        if (c->ext) { aobuf(c)->count = 0; aobuf(c)->pos = 0; }
+        c->state = StateIdle;
+    }
+    return Success;
+}
+
+API void TBufferedAoCtrl_Release(Ctrl *c)
+{
+    if (!c || !ctrl_dev(c)) return;
+    ctrl_join(c);
+    if (c->ext) { AoBuf *b = aobuf(c); free(b->data); b->data = NULL; b->capacity = b->count = b->pos = 0; }
+    c->state = StateIdle;
+}
+
+/* status: 1 while samples are left to put out; count and offset: samples left and the next one */
+API uint8_t TBufferedAoCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset)
+{
+    AoBuf *b = c ? aobuf(c) : NULL;
+    lock();
+    int left = b ? b->count - b->pos : 0;
+    if (count) *count = left;
+    if (offset) *offset = b ? b->pos : 0;
+    unlock();
+    return left > 0;
+}
+
+API void *TBufferedAoCtrl_getBuffer(Ctrl *c) { return c && c->ext ? aobuf(c)->data : NULL; }
+API int TBufferedAoCtrl_getBufferCapacity(Ctrl *c) { return c && c->ext ? aobuf(c)->capacity : 0; }
+API Obj *TBufferedAoCtrl_getScanChannel(Ctrl *c) { return c ? scan_channel(c) : NULL; }
+API Obj *TBufferedAoCtrl_getConvertClock(Ctrl *c) { return c ? convert_clock(c) : NULL; }
+API Obj *TBufferedAoCtrl_getTrigger(Ctrl *c, int trigger) { return c ? trigger_obj(c, trigger) : NULL; }
+API uint8_t TBufferedAoCtrl_getStreaming(Ctrl *c) { return c && c->ext ? aobuf(c)->streaming : 0; }
+
+API ErrorCode TBufferedAoCtrl_setStreaming(Ctrl *c, uint8_t v)
+{
+    if (!c) return ErrorHandleNotValid;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    ao_ext(c)->streaming = v != 0;
     return Success;
 }

@@ -58,5 +58,104 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(ErrorCode.ErrorPropValueNotSpted, e.Error);
             }
         }
+            // collects the buffered AO events the control raises, on whatever thread raises them
+        class Events
+        {
+            public readonly List<string> Log = new List<string>();
+            public readonly ManualResetEvent Ended = new ManualResetEvent(false);
+            public Events(BufferedAoCtrl ao, EventId end)
+            {
+                EventHandler<BfdAoEventArgs> h = (s, e) =>
+                {
+                    lock (Log) Log.Add(e.Id + " " + e.Offset + " " + e.Count);
+                    if (e.Id == end) Ended.Set();
+                };
+                ao.DataTransmitted += h;
+                ao.Underrun += h;
+                ao.TransitStopped += h;
+                ao.Stopped += h;
+            }
+            public string[] Wait()
+            {
+                Assert.True(Ended.WaitOne(3000));
+                lock (Log) return Log.ToArray();
+            }
+        }
+
+        [Fact]
+        public void J10_BufferedAoPutsTheBufferOutWithEvents()
+        {
+            using (var ao = new BufferedAoCtrl())
+            {
+                ao.SelectedDevice = new DeviceInformation(0);
+                ao.ScanChannel.ChannelStart = 0;
+                ao.ScanChannel.ChannelCount = 2;
+                ao.ScanChannel.Samples = 4;
+                ao.ScanChannel.IntervalCount = 2;
+                ao.ConvertClock.Rate = 1000;
+                ao.Trigger.Source = (SignalDrop)2;
+                ao.Trigger.DelayCount = 10;
+                Assert.Equal(new object[] { 2, 4, 2, 1000.0, (SignalDrop)2, 10 }, new object[] { ao.ScanChannel.ChannelCount,
+                    ao.ScanChannel.Samples, ao.ScanChannel.IntervalCount, ao.ConvertClock.Rate, ao.Trigger.Source, ao.Trigger.DelayCount });
+                var events = new Events(ao, EventId.EvtBufferedAoTransStopped);
+
+                Assert.Equal(ErrorCode.Success, ao.SetData(8, new[] { 0.5, -0.5, 1, -1, 1.5, -1.5, 2, -2 }));
+                Assert.Equal(ErrorCode.Success, ao.Prepare());
+                Assert.Equal(8, ao.BufferCapacity);
+                Assert.Equal(ErrorCode.Success, ao.Start());
+                Assert.Equal(new[] { "EvtBufferedAoDataTransmitted 0 4", "EvtBufferedAoDataTransmitted 4 4", "EvtBufferedAoTransStopped 0 8" }, events.Wait());
+                Assert.Equal(ControlState.Stopped, ao.State);
+                Assert.Equal(new[] { 2.0, -2.0 }, ReadAi(0));
+            }
+        }
+
+        [Fact]
+        public void J10_BufferedAoStreamsRawDataUntilStopped()
+        {
+            using (var ao = new BufferedAoCtrl())
+            {
+                ao.SelectedDevice = new DeviceInformation(1);
+                ao.ScanChannel.ChannelCount = 2;
+                ao.ScanChannel.Samples = 2;
+                ao.Streaming = true;
+                var events = new Events(ao, EventId.EvtBufferedAoUnderrun);
+                Assert.Equal(ErrorCode.Success, ao.SetData(4, new short[] { 4095, 0, 4095, 0 }));   // +/-10 V: 10 V, -10 V
+                Assert.Equal(ErrorCode.Success, ao.Start());
+                Assert.Contains("EvtBufferedAoUnderrun 0 4", events.Wait());
+                Assert.Equal(ControlState.Running, ao.State);
+                Assert.Equal(ErrorCode.ErrorFuncBusy, Assert.Throws<DaqException>(() => ao.ScanChannel.Samples = 8).Error);
+
+                events.Ended.Reset();
+                ao.Stopped += (s, e) => events.Ended.Set();
+                Assert.Equal(ErrorCode.Success, ao.Stop(0));
+                Assert.Contains(events.Wait(), e => e.StartsWith("EvtBufferedAoStopped"));
+                Assert.Equal(ControlState.Stopped, ao.State);
+                Assert.Equal(new[] { 10.0, -10.0 }, ReadAi(1));
+            }
+        }
+
+        [Fact]
+        public void J10_BufferedAoRefusesBadDataAndClampsSettings()
+        {
+            using (var ao = new BufferedAoCtrl())
+            {
+                ao.SelectedDevice = new DeviceInformation(0);
+                ao.ScanChannel.ChannelStart = 5;                       // past the last channel: the last one
+                ao.ScanChannel.ChannelCount = 3;                       // more than there are: all
+                Assert.Equal(1, ao.ScanChannel.ChannelStart);
+                Assert.Equal(2, ao.ScanChannel.ChannelCount);
+                ao.ConvertClock.Rate = 1e9;
+                Assert.Equal(ao.Features.ConvertClockRange.Max, ao.ConvertClock.Rate);
+                Assert.Throws<DaqException>(() => ao.Trigger.Source = (SignalDrop)9);
+                ao.ScanChannel.Samples = 2;                            // 4 samples in all
+
+                Assert.Equal(ErrorCode.ErrorFuncNotInited, ao.Start());                     // no data yet
+                Assert.Equal(ErrorCode.ErrorBufferTooSmall, ao.SetData(4, new double[2]));
+                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ao.SetData(6, new double[6]));
+                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ao.SetData(2, new[] { 0, 10.5 }));
+                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ao.SetData(2, new[] { 4096, 0 }));
+                Assert.Equal(ErrorCode.Success, ao.SetData(2, new[] { 4095, 0 }));
+            }
+        }
     }
 }
