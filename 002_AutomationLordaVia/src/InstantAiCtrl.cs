@@ -184,6 +184,24 @@ namespace Automation.LordaVia
                 return TInstantAiCtrl.ReadAny(NativeCtrl, chStart, chCount, null, pDataScaled);
             }
         }
+
+        /// <summary>
+        /// Read a sample from specific analog input channels, raw and scaled.
+        /// </summary>
+        /// <param name="chStart">The channel number from which to start.</param>
+        /// <param name="chCount">The count of channel to operate.</param>
+        /// <param name="dataRaw">Received raw data, or null</param>
+        /// <param name="dataScaled">Received scaled data, or null</param>
+        /// <returns>Error code for this method.</returns>
+        public
+        unsafe ErrorCode Read(int chStart, int chCount, short[] dataRaw, double[] dataScaled)
+        {
+            fixed (short* pDataRaw = dataRaw)
+            fixed (double* pDataScaled = dataScaled)
+            {
+                return TInstantAiCtrl.ReadAny(NativeCtrl, chStart, chCount, pDataRaw, pDataScaled);
+            }
+        }
         #endregion
 
         //Override from super class 
