@@ -10,7 +10,18 @@
  * own conversion is: degrees = CJC value + 100 * volts.
  */
 #include "biodaq.h"
-#include <math.h>
+
+/* the shared setting objects (common.c) */
+int TScanChannel_getChannelStart(Obj *o);
+int TScanChannel_getChannelCount(Obj *o);
+int TScanChannel_getIntervalCount(Obj *o);
+int TScanChannel_getSamples(Obj *o);
+double TConvertClock_getRate(Obj *o);
+int TTrigger_getSource(Obj *o);
+int TTrigger_getEdge(Obj *o);
+int TTrigger_getAction(Obj *o);
+int TTrigger_getDelayCount(Obj *o);
+double TTrigger_getLevel(Obj *o);
 
 #define AI_RAW_MAX ((1 << AI_RAW_BITS) - 1)
 
@@ -47,12 +58,13 @@ typedef struct AiExt {
     Obj cjc;                   /* the CJC object */
     Obj feat;                  /* the features object */
     wchar_t desc[AI_CH][128];  /* sensor description of each channel */
+    struct Acq *acq;           /* buffered / waveform acquisition */
 } AiExt;
 
 static void ai_free(Ctrl *c)
 {
     AiExt *x = c->ext;
-    if (x) { free(x->channels); free(x); }
+    if (x) { free(x->channels); free(x->acq); free(x); }
     c->ext = NULL;
 }
 
@@ -167,7 +179,7 @@ static double ai_sample(Ctrl *c, Dev *d, int ch, uint16_t *raw)
     double x = r->unit == UNIT_CELSIUS ? TCjcSetting_getValue(&ai_ext(c)->cjc) + 100 * v : v;
     if (x < r->lo) x = r->lo;
     if (x > r->hi) x = r->hi;
-    if (raw) *raw = (uint16_t)lround((x - r->lo) / (r->hi - r->lo) * AI_RAW_MAX);
+    if (raw) *raw = (uint16_t)((x - r->lo) / (r->hi - r->lo) * AI_RAW_MAX + 0.5);
     return x;
 }
 
@@ -213,3 +225,350 @@ API ErrorCode TAiCtrlBase_runSensorCalibration(Ctrl *c, int ch, void *data)
     unlock();
     return Success;
 }
+
+/* ---- features of buffered acquisition ---- */
+typedef struct MathInterval { int32_t type; double min, max; } MathInterval;
+static const int AI_CLOCK_SOURCES[] = { 1 };                      /* internal clock */
+static const int AI_TRIG_SOURCES[] = { 0, 16, 17, 18, 19, 20, 21, 22, 23 };   /* none, AI channel k */
+static const int AI_TRIG_ACTIONS[] = { 0, 1 };                    /* none, start */
+
+static void interval(MathInterval *x, double lo, double hi) { if (x) { x->type = 0; x->min = lo; x->max = hi; } }
+
+API TArray *TAiFeatures_getConvertClockSources(Obj *f) { (void)f; return arr_ints(1, AI_CLOCK_SOURCES); }
+API void TAiFeatures_getConvertClockRange(Obj *f, MathInterval *x) { (void)f; interval(x, 1, 100000); }
+API uint8_t TAiFeatures_getBurstScanSupported(Obj *f) { (void)f; return 1; }
+API TArray *TAiFeatures_getScanClockSources(Obj *f) { (void)f; return arr_ints(1, AI_CLOCK_SOURCES); }
+API void TAiFeatures_getScanClockRange(Obj *f, MathInterval *x) { (void)f; interval(x, 1, 100000); }
+API int TAiFeatures_getScanCountMax(Obj *f) { (void)f; return 1000000; }
+API int TAiFeatures_getTriggerCount(Obj *f) { (void)f; return 1; }
+API uint8_t TAiFeatures_getRetriggerable(Obj *f) { (void)f; return 0; }
+API TArray *TAiFeatures_getTriggerFilterTypes(Obj *f, int reserved) { (void)f; (void)reserved; return NULL; }
+API void TAiFeatures_getTriggerFilterCutoffFreqRange(Obj *f, int reserved, MathInterval *x) { (void)f; (void)reserved; interval(x, 0, 0); }
+API TArray *TAiFeatures_getTriggerActions(Obj *f, int trig) { (void)f; return trig == 0 ? arr_ints(2, AI_TRIG_ACTIONS) : NULL; }
+API void TAiFeatures_getTriggerDelayRange(Obj *f, int trig, MathInterval *x) { (void)f; (void)trig; interval(x, 0, 1000000); }
+API TArray *TAiFeatures_getTriggerSources(Obj *f, int trig) { (void)f; return trig == 0 ? arr_ints(9, AI_TRIG_SOURCES) : NULL; }
+API int TAiFeatures_getTriggerSourceVrg(Obj *f, int trig) { (void)f; (void)trig; return 3; }
+API double TAiFeatures_getTriggerHysteresisIndexMax(Obj *f, int trig) { (void)f; (void)trig; return 10; }
+API int TAiFeatures_getTriggerHysteresisIndexStep(Obj *f, int trig) { (void)f; (void)trig; return 1; }
+
+/* ---- scan clock (burst scan): a scan every 1 / Rate s; ScanCount scans, when not 0, end a
+ * one-buffer (not streaming) run before the buffer is full ---- */
+API int TScanClock_getSource(Obj *o) { return (int)pget(o, "src", 1); }
+API ErrorCode TScanClock_setSource(Obj *o, int v) { if (v != 1) return ErrorPropValueOutOfRange; pset(o, "src", v); return Success; }
+API double TScanClock_getRate(Obj *o) { return pget(o, "rate", 1000); }
+API ErrorCode TScanClock_setRate(Obj *o, double v) { if (v < 1 || v > 100000) return ErrorPropValueOutOfRange; pset(o, "rate", v); return Success; }
+API int TScanClock_getScanCount(Obj *o) { return (int)pget(o, "count", 0); }
+API ErrorCode TScanClock_setScanCount(Obj *o, int v) { if (v < 0 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "count", v); return Success; }
+
+/* ---- record (waveform): DataReady after every SectionLength scans; SectionCount sections make
+ * a cycle (0: streaming, without end); Cycles cycles make the run ---- */
+API int TRecord_getSectionLength(Obj *o) { return (int)pget(o, "secLen", 64); }
+API ErrorCode TRecord_setSectionLength(Obj *o, int v) { if (v < 1 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "secLen", v); return Success; }
+API int TRecord_getSectionCount(Obj *o) { return (int)pget(o, "secCount", 1); }
+API ErrorCode TRecord_setSectionCount(Obj *o, int v) { if (v < 0 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "secCount", v); return Success; }
+API int TRecord_getCycles(Obj *o) { return (int)pget(o, "cycles", 1); }
+API ErrorCode TRecord_setCycles(Obj *o, int v) { if (v < 1 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "cycles", v); return Success; }
+
+/* ---- the acquisition engine shared by buffered and waveform AI ---- */
+typedef struct BfdAiArgs { int32_t id, offset, count, markCount; } BfdAiArgs;   /* TBfdAiEventArgs */
+
+typedef struct Acq {
+    int prepared;
+    int chStart, chCount;            /* channels of a scan */
+    int capacity;                    /* samples the buffer holds (a whole number of scans) */
+    uint16_t *raw; double *scaled;
+    long long written, readPos;      /* samples acquired / taken by GetData since Start */
+    long long scansTarget;           /* scans before the run ends; 0: streaming, until Stop */
+    int section;                     /* scans between DataReady events */
+    double period;                   /* seconds between scans */
+    int trigSrc, trigEdge, trigAction, trigDelay; double trigLevel;
+    long long marks;                 /* trigger marks not yet reported */
+    int stopFired;
+} Acq;
+
+static Acq *acq_of(Ctrl *c)
+{
+    AiExt *x = ai_ext(c);
+    lock();
+    if (!x->acq) x->acq = calloc(1, sizeof(Acq));
+    unlock();
+    return x->acq;
+}
+
+static void acq_free_buffer(Acq *a)
+{
+    free(a->raw); free(a->scaled);
+    a->raw = NULL; a->scaled = NULL;
+    a->prepared = 0;
+}
+
+/* Prepare: takes the settings of the control's objects (waveform: conversion and record;
+ * buffered: scan channel, convert clock, scan clock) and allocates the buffer. */
+static ErrorCode acq_prepare(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    Acq *a = acq_of(c);
+    int waveform = c->scenario == 4;   /* SceWaveformAi */
+    Obj *trig;
+    int scans;
+    lock();
+    acq_free_buffer(a);
+    if (waveform) {
+        Obj *conv = ctrl_sub(c, "conversion", 1), *rec = ctrl_sub(c, "record", 1);
+        a->chStart = TScanChannel_getChannelStart(conv);
+        a->chCount = TScanChannel_getChannelCount(conv);
+        a->period = 1.0 / TConvertClock_getRate(conv);
+        a->section = TRecord_getSectionLength(rec);
+        int secCount = TRecord_getSectionCount(rec);
+        scans = a->section * (secCount > 0 ? secCount : 8);
+        a->scansTarget = secCount > 0 ? (long long)a->section * secCount * TRecord_getCycles(rec) : 0;
+        trig = ctrl_sub(c, "wtrigger", 1);
+    } else {
+        Obj *sc = ctrl_sub(c, "scanchannel", 1), *scanClk = ctrl_sub(c, "scanclock", 1);
+        a->chStart = TScanChannel_getChannelStart(sc);
+        a->chCount = TScanChannel_getChannelCount(sc);
+        /* a scan converts its channels at the convert clock rate and starts at the scan clock */
+        double cnv = a->chCount / TConvertClock_getRate(ctrl_sub(c, "convertclock", 1));
+        double scan = 1.0 / TScanClock_getRate(scanClk);
+        a->period = cnv > scan ? cnv : scan;
+        a->section = TScanChannel_getIntervalCount(sc);
+        scans = TScanChannel_getSamples(sc);
+        int scanCount = TScanClock_getScanCount(scanClk);
+        a->scansTarget = pget(&c->o, "streaming", 0) ? 0 : (scanCount > 0 && scanCount < scans ? scanCount : scans);
+        trig = ctrl_sub(c, "trigger", 1);
+    }
+    a->trigSrc = TTrigger_getSource(trig);
+    a->trigEdge = TTrigger_getEdge(trig);
+    a->trigAction = TTrigger_getAction(trig);
+    a->trigDelay = TTrigger_getDelayCount(trig);
+    a->trigLevel = TTrigger_getLevel(trig);
+    if (a->section > scans) a->section = scans;
+    a->capacity = scans * a->chCount;
+    a->raw = calloc(a->capacity, sizeof *a->raw);
+    a->scaled = calloc(a->capacity, sizeof *a->scaled);
+    a->prepared = 1;
+    c->state = StateReady;
+    unlock();
+    return Success;
+}
+
+static void acq_fire(Ctrl *c, int id, long long from, long long to, int marks)
+{
+    Acq *a = acq_of(c);
+    BfdAiArgs args = { id, (int)(from % a->capacity), (int)(to - from), marks };
+    ctrl_fire(c, id, &args);
+}
+
+static void acq_stopped(Ctrl *c)
+{
+    Acq *a = acq_of(c);
+    lock();
+    int fire = !a->stopFired && c->state == StateRunning;
+    if (fire) { a->stopFired = 1; c->state = StateStopped; }
+    long long w = a->written;
+    unlock();
+    if (fire) acq_fire(c, EvtBufferedAiStopped, w, w, 0);
+}
+
+static void *acq_worker(void *arg)
+{
+    Ctrl *c = arg;
+    Acq *a = acq_of(c);
+    Dev *d = ctrl_dev(c);
+    if (a->trigAction == 1 && a->trigSrc >= 16) {   /* wait for the edge across the level */
+        int ch = a->trigSrc - 16;
+        double prev = wire_volts(d, ch);
+        for (;;) {
+            if (!c->run) return NULL;
+            double v = wire_volts(d, ch);
+            if (a->trigEdge == 1 ? (prev < a->trigLevel && v >= a->trigLevel)
+                                 : (prev > a->trigLevel && v <= a->trigLevel)) break;
+            prev = v;
+            sleep_ms(1);
+        }
+        a->marks++;
+        double delay = a->trigDelay * a->period;
+        for (double t0 = now_sec(); c->run && now_sec() - t0 < delay; ) sleep_ms(1);
+    }
+    double t0 = now_sec();
+    long long scans = 0, reported = 0;
+    while (c->run && (a->scansTarget == 0 || scans < a->scansTarget)) {
+        long long due = (long long)((now_sec() - t0) / a->period) + 1;
+        if (a->scansTarget && due > a->scansTarget) due = a->scansTarget;
+        lock();
+        for (; scans < due; scans++)
+            for (int i = 0; i < a->chCount; i++) {
+                long long k = a->written++ % a->capacity;
+                a->scaled[k] = ai_sample(c, d, (a->chStart + i) % AI_CH, &a->raw[k]);
+            }
+        unlock();
+        while (scans - reported >= a->section || (a->scansTarget && scans == a->scansTarget && scans > reported)) {
+            long long n = scans - reported < a->section ? scans - reported : a->section;
+            int marks = (int)a->marks;
+            a->marks = 0;
+            acq_fire(c, EvtBufferedAiDataReady, reported * a->chCount, (reported + n) * a->chCount, marks);
+            reported += n;
+        }
+        sleep_ms(1);
+    }
+    if (c->run) acq_stopped(c);
+    return NULL;
+}
+
+static void acq_stop_worker(Ctrl *c)
+{
+    ctrl_join(c);
+    acq_stopped(c);
+}
+
+static ErrorCode acq_start(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    Acq *a = acq_of(c);
+    if (!a->prepared || c->state != StateReady) {   /* settings are taken anew after a run */
+        ErrorCode e = acq_prepare(c);
+        if (e != Success) return e;
+    }
+    ctrl_join(c);
+    lock();
+    a->written = a->readPos = 0;
+    a->marks = 0;
+    a->stopFired = 0;
+    c->state = StateRunning;
+    c->stop = acq_stop_worker;
+    unlock();
+    ctrl_start(c, acq_worker);
+    return Success;
+}
+
+static ErrorCode acq_stop(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    acq_stop_worker(c);
+    return Success;
+}
+
+static void acq_release(Ctrl *c)
+{
+    if (!c) return;
+    acq_stop_worker(c);
+    lock();
+    acq_free_buffer(acq_of(c));
+    if (ctrl_dev(c)) c->state = StateIdle;
+    unlock();
+}
+
+/* takes count samples from the buffer in acquisition order; dt: 2 raw Int16, 4 raw Int32,
+ * 8 scaled double. Waits up to timeout ms (-1: without end) while the run goes on. */
+static ErrorCode acq_get(Ctrl *c, int dt, int count, void *buffer, int timeout, int *returned)
+{
+    if (returned) *returned = 0;
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    Acq *a = acq_of(c);
+    if (!a->prepared) return ErrorFuncNotInited;
+    if (dt != 2 && dt != 4 && dt != 8) return ErrorParamNotSpted;
+    if (count < 0 || count > a->capacity) return ErrorParamOutOfRange;
+    if (!buffer) return ErrorBufferIsNull;
+    double t0 = now_sec();
+    for (;;) {
+        lock();
+        long long avail = a->written - a->readPos;
+        int running = c->state == StateRunning;
+        unlock();
+        if (avail >= count || !running || (timeout >= 0 && (now_sec() - t0) * 1000 >= timeout)) break;
+        sleep_ms(1);
+    }
+    lock();
+    long long avail = a->written - a->readPos;
+    int n = avail < count ? (int)avail : count;
+    for (int i = 0; i < n; i++) {
+        long long k = a->readPos++ % a->capacity;
+        if (dt == 2) ((int16_t *)buffer)[i] = (int16_t)a->raw[k];
+        else if (dt == 4) ((int32_t *)buffer)[i] = a->raw[k];
+        else ((double *)buffer)[i] = a->scaled[k];
+    }
+    int running = c->state == StateRunning;
+    unlock();
+    if (returned) *returned = n;
+    if (n == count) return Success;
+    return running ? WarningFuncTimeout : WarningFuncStopped;
+}
+
+static uint8_t acq_status(Ctrl *c, int *count, int *offset)
+{
+    Acq *a = acq_of(c);
+    lock();
+    long long avail = a->written - a->readPos;
+    if (count) *count = (int)(avail < a->capacity ? avail : a->capacity);
+    if (offset) *offset = a->capacity ? (int)(a->readPos % a->capacity) : 0;
+    unlock();
+    return avail > a->capacity;   /* samples were overwritten before they were taken */
+}
+
+/* ---- TBufferedAiCtrl ---- */
+API ErrorCode TBufferedAiCtrl_Prepare(Ctrl *c) { return c ? acq_prepare(c) : ErrorHandleNotValid; }
+API ErrorCode TBufferedAiCtrl_Start(Ctrl *c) { return c ? acq_start(c) : ErrorHandleNotValid; }
+API ErrorCode TBufferedAiCtrl_Stop(Ctrl *c) { return c ? acq_stop(c) : ErrorHandleNotValid; }
+API void TBufferedAiCtrl_Release(Ctrl *c) { acq_release(c); }
+API ErrorCode TBufferedAiCtrl_RunOnce(Ctrl *c)
+{
+    if (!c) return ErrorHandleNotValid;
+    pset(&c->o, "streaming", 0);
+    ErrorCode e = acq_prepare(c);
+    if (e == Success) e = acq_start(c);
+    if (e == Success) ctrl_join(c);
+    return e;
+}
+API uint8_t TBufferedAiCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return acq_status(c, count, offset); }
+API ErrorCode TBufferedAiCtrl_GetData(Ctrl *c, int dt, int count, void *buffer)
+{
+    return c ? acq_get(c, dt, count, buffer, -1, NULL) : ErrorHandleNotValid;
+}
+API void *TBufferedAiCtrl_getBuffer(Ctrl *c) { return c ? acq_of(c)->raw : NULL; }
+API int TBufferedAiCtrl_getBufferCapacity(Ctrl *c) { return c ? acq_of(c)->capacity : 0; }
+API Obj *TBufferedAiCtrl_getScanChannel(Ctrl *c) { return ctrl_sub(c, "scanchannel", 1); }
+API Obj *TBufferedAiCtrl_getConvertClock(Ctrl *c) { return ctrl_sub(c, "convertclock", 1); }
+API Obj *TBufferedAiCtrl_getScanClock(Ctrl *c) { return ctrl_sub(c, "scanclock", 1); }
+API Obj *TBufferedAiCtrl_getTrigger(Ctrl *c, int trig) { return trig == 0 ? ctrl_sub(c, "trigger", 1) : NULL; }
+API uint8_t TBufferedAiCtrl_getStreaming(Ctrl *c) { return (uint8_t)pget(&c->o, "streaming", 0); }
+API ErrorCode TBufferedAiCtrl_setStreaming(Ctrl *c, uint8_t v)
+{
+    if (c->state == StateRunning) return ErrorFuncBusy;
+    pset(&c->o, "streaming", v != 0);
+    return Success;
+}
+
+/* ---- TWaveformAiCtrl ---- */
+API ErrorCode TWaveformAiCtrl_Prepare(Ctrl *c) { return c ? acq_prepare(c) : ErrorHandleNotValid; }
+API ErrorCode TWaveformAiCtrl_Start(Ctrl *c) { return c ? acq_start(c) : ErrorHandleNotValid; }
+API ErrorCode TWaveformAiCtrl_Stop(Ctrl *c) { return c ? acq_stop(c) : ErrorHandleNotValid; }
+API void TWaveformAiCtrl_Release(Ctrl *c) { acq_release(c); }
+API uint8_t TWaveformAiCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return acq_status(c, count, offset); }
+/* startTime: seconds since Start of the first sample returned; marks: the trigger marks not yet
+ * reported (DataIndex: sample index 0 of the run, SrcId: the trigger source) */
+typedef struct DataMark { int64_t dataIndex; int32_t srcId, reserved; } DataMark;
+API ErrorCode TWaveformAiCtrl_GetData(Ctrl *c, int dt, int count, void *buffer, int timeout,
+                                      int *returned, double *startTime, int *markCount, DataMark *markBuf)
+{
+    if (!c) return ErrorHandleNotValid;
+    Acq *a = acq_of(c);
+    long long first = a->readPos;
+    ErrorCode e = acq_get(c, dt, count, buffer, timeout, returned);
+    if (startTime) *startTime = a->chCount ? (first / a->chCount) * a->period : 0;
+    if (markCount) {
+        int n = *markCount;
+        *markCount = 0;
+        if (n > 0 && markBuf && a->trigAction == 1 && a->trigSrc >= 16 && first == 0 && e >= 0) {
+            markBuf[0] = (DataMark){ 0, a->trigSrc, 0 };
+            *markCount = 1;
+        }
+    }
+    return e;
+}
+API void *TWaveformAiCtrl_getBuffer(Ctrl *c) { return c ? acq_of(c)->raw : NULL; }
+API int TWaveformAiCtrl_getBufferCapacity(Ctrl *c) { return c ? acq_of(c)->capacity : 0; }
+API Obj *TWaveformAiCtrl_getConversion(Ctrl *c) { return ctrl_sub(c, "conversion", 1); }
+API Obj *TWaveformAiCtrl_getRecord(Ctrl *c) { return ctrl_sub(c, "record", 1); }
+API Obj *TWaveformAiCtrl_getTrigger(Ctrl *c, int trig) { return trig == 0 ? ctrl_sub(c, "wtrigger", 1) : NULL; }

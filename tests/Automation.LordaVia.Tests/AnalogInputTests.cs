@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using Automation.LordaVia;
 using Xunit;
@@ -10,6 +13,8 @@ namespace Automation.LordaVia.Tests
     public class AnalogInputTests
     {
         const ValueRange PlusMinus10V = (ValueRange)3, ZeroTo5V = (ValueRange)6;
+
+        static int Code(double volts) => (int)Math.Round((volts + 10) / 20 * 0xFFFF);   // raw code on +/-10 V
 
         static InstantAoCtrl Output(int device, params double[] volts)
         {
@@ -76,6 +81,63 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(ErrorCode.ErrorParamOutOfRange, ai.runSensorCalibration(9));
                 var e = Assert.Throws<DaqException>(() => ai.Channels[0].ValueRange = (ValueRange)42);
                 Assert.Equal(ErrorCode.ErrorPropValueNotSpted, e.Error);
+            }
+        }
+
+        [Fact]
+        public void J7_BufferedAiTriggeredRunThenStreamingStop()
+        {
+            using (var ao = Output(0, 1.25, -0.5))
+            using (var ai = new BufferedAiCtrl())
+            {
+                ai.SelectedDevice = new DeviceInformation(0);
+                ai.ScanChannel.ChannelStart = 0;
+                ai.ScanChannel.ChannelCount = 3;
+                ai.ScanChannel.Samples = 100;
+                ai.ScanChannel.IntervalCount = 20;
+                ai.ConvertClock.Rate = 3000;            // 3 channels converted in 1 ms
+                ai.ScanClock.Rate = 1000;               // a scan every 1 ms
+                ai.ScanClock.ScanCount = 60;            // the one-buffer run ends after 60 scans
+                ai.Trigger.Source = (SignalDrop)17;     // stand-in drop: AI channel 1
+                ai.Trigger.Edge = ActiveSignal.RisingEdge;
+                ai.Trigger.Level = 0.0;
+                ai.Trigger.Action = (TriggerAction)1;   // start on the trigger
+                var ready = new List<BfdAiEventArgs>();
+                var stopped = new SemaphoreSlim(0);
+                ai.DataReady += (s, e) => { lock (ready) ready.Add(e); };
+                ai.Stopped += (s, e) => stopped.Release();
+
+                Assert.Equal(ErrorCode.Success, ai.Prepare());
+                Assert.Equal(300, ai.BufferCapacity);
+                Assert.Equal(ErrorCode.Success, ai.Start());
+                Thread.Sleep(100);
+                lock (ready) Assert.Empty(ready);       // AI channel 1 is still below the level
+                var clock = Stopwatch.StartNew();
+                ao.Write(1, 0.5);                       // rising edge across 0 V on AI channel 1
+                Assert.True(stopped.Wait(3000));
+                Assert.True(clock.Elapsed.TotalSeconds >= 0.055);
+                lock (ready)
+                {
+                    Assert.Equal(new[] { 60, 60, 60 }, ready.Select(e => e.Count));
+                    Assert.Equal(1, ready[0].MarkCount);
+                }
+
+                short[] raw = new short[3];
+                Assert.Equal(ErrorCode.Success, ai.GetData(3, raw));
+                Assert.Equal(new[] { Code(1.25), Code(0.5), Code(0) }, raw.Select(r => (int)(ushort)r));
+                double[] scaled = new double[177];
+                Assert.Equal(ErrorCode.Success, ai.GetData(177, scaled));
+                Assert.Equal(Enumerable.Repeat(new[] { 1.25, 0.5, 0.0 }, 59).SelectMany(x => x), scaled);
+
+                ai.Trigger.Action = (TriggerAction)0;
+                ai.Streaming = true;
+                lock (ready) ready.Clear();
+                Assert.Equal(ErrorCode.Success, ai.Start());
+                for (int i = 0; i < 300; i++) { lock (ready) if (ready.Count > 0) break; Thread.Sleep(5); }
+                Assert.Equal(ErrorCode.Success, ai.Stop());
+                Assert.True(stopped.Wait(1000));
+                Assert.Equal(ControlState.Stopped, ai.State);
+                lock (ready) Assert.NotEmpty(ready);
             }
         }
     }
