@@ -261,13 +261,13 @@ API int TScanClock_getScanCount(Obj *o) { return (int)pget(o, "count", 0); }
 API ErrorCode TScanClock_setScanCount(Obj *o, int v) { if (v < 0 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "count", v); return Success; }
 
 /* ---- record (waveform): DataReady after every SectionLength scans; SectionCount sections make
- * a cycle (0: streaming, without end); Cycles cycles make the run ---- */
+ * a cycle (0: streaming, without end); Cycles cycles make the run (0: without end) ---- */
 API int TRecord_getSectionLength(Obj *o) { return (int)pget(o, "secLen", 64); }
 API ErrorCode TRecord_setSectionLength(Obj *o, int v) { if (v < 1 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "secLen", v); return Success; }
 API int TRecord_getSectionCount(Obj *o) { return (int)pget(o, "secCount", 1); }
 API ErrorCode TRecord_setSectionCount(Obj *o, int v) { if (v < 0 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "secCount", v); return Success; }
 API int TRecord_getCycles(Obj *o) { return (int)pget(o, "cycles", 1); }
-API ErrorCode TRecord_setCycles(Obj *o, int v) { if (v < 1 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "cycles", v); return Success; }
+API ErrorCode TRecord_setCycles(Obj *o, int v) { if (v < 0 || v > 1000000) return ErrorPropValueOutOfRange; pset(o, "cycles", v); return Success; }
 
 /* ---- the acquisition engine shared by buffered and waveform AI ---- */
 typedef struct BfdAiArgs { int32_t id, offset, count, markCount; } BfdAiArgs;   /* TBfdAiEventArgs */
@@ -321,8 +321,9 @@ static ErrorCode acq_prepare(Ctrl *c)
         a->period = 1.0 / TConvertClock_getRate(conv);
         a->section = TRecord_getSectionLength(rec);
         int secCount = TRecord_getSectionCount(rec);
+        int cycles = TRecord_getCycles(rec);
         scans = a->section * (secCount > 0 ? secCount : 8);
-        a->scansTarget = secCount > 0 ? (long long)a->section * secCount * TRecord_getCycles(rec) : 0;
+        a->scansTarget = secCount > 0 && cycles > 0 ? (long long)a->section * secCount * cycles : 0;
         trig = ctrl_sub(c, "wtrigger", 1);
     } else {
         Obj *sc = ctrl_sub(c, "scanchannel", 1), *scanClk = ctrl_sub(c, "scanclock", 1);

@@ -140,5 +140,70 @@ namespace Automation.LordaVia.Tests
                 lock (ready) Assert.NotEmpty(ready);
             }
         }
+
+        [Fact]
+        public void J8_WaveformAiRecordAndMarks()
+        {
+            using (var ao = Output(1, 0.0, 3.0))
+            using (var ai = new WaveformAiCtrl())
+            {
+                ai.SelectedDevice = new DeviceInformation(1);
+                ai.Conversion.ChannelStart = 0;
+                ai.Conversion.ChannelCount = 2;
+                ai.Conversion.ClockRate = 1000;
+                ai.Record.SectionLength = 25;
+                ai.Record.SectionCount = 2;
+                ai.Record.Cycles = 1;                   // 50 scans, then the run ends
+                ai.Trigger.Source = (SignalDrop)16;     // stand-in drop: AI channel 0
+                ai.Trigger.Level = 1.0;
+                ai.Trigger.Action = (TriggerAction)1;
+                var ready = new List<BfdAiEventArgs>();
+                ai.DataReady += (s, e) => { lock (ready) ready.Add(e); };
+
+                Assert.Equal(ErrorCode.Success, ai.Prepare());
+                Assert.Equal(100, ai.BufferCapacity);
+                Assert.Equal(ErrorCode.Success, ai.Start());
+                Assert.Equal(ErrorCode.WarningFuncTimeout, ai.GetData(2, new double[2], 50, out int returned));
+                Assert.Equal(0, returned);
+                ao.Write(0, 2.0);                       // the trigger: AI channel 0 rises across 1 V
+
+                short[] raw16 = new short[10];
+                Assert.Equal(ErrorCode.Success, ai.GetData(10, raw16, 1000, out returned));
+                Assert.Equal(10, returned);
+                Assert.Equal(new[] { Code(2.0), Code(3.0) }, raw16.Take(2).Select(r => (int)(ushort)r));
+                int[] raw32 = new int[10];
+                Assert.Equal(ErrorCode.Success, ai.GetData(10, raw32, 1000, out returned));
+                Assert.Equal(new[] { Code(2.0), Code(3.0) }, raw32.Take(2));
+                double[] scaled = new double[90];
+                Assert.Equal(ErrorCode.WarningFuncStopped, ai.GetData(90, scaled, 2000, out returned));
+                Assert.Equal(80, returned);
+                Assert.Equal(Enumerable.Repeat(new[] { 2.0, 3.0 }, 40).SelectMany(x => x), scaled.Take(80));
+                lock (ready)
+                {
+                    Assert.Equal(new[] { 50, 50 }, ready.Select(e => e.Count));
+                    Assert.Equal(new[] { 1, 0 }, ready.Select(e => e.MarkCount));
+                }
+            }
+        }
+
+        [Fact]
+        public void J7_J8_ErrorPaths()
+        {
+            using (var bfd = new BufferedAiCtrl())
+            using (var wf = new WaveformAiCtrl())
+            {
+                Assert.Equal(ErrorCode.ErrorFuncNotInited, bfd.Start());
+                Assert.Equal(ErrorCode.ErrorFuncNotInited, wf.GetData(1, new double[1]));
+                bfd.SelectedDevice = new DeviceInformation(0);
+                wf.SelectedDevice = new DeviceInformation(0);
+                bfd.ScanChannel.Samples = 10;
+                Assert.Equal(ErrorCode.Success, bfd.Prepare());
+                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bfd.GetData(11, new double[11]));
+                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bfd.GetData(5, new short[4]));
+                wf.Record.SectionLength = 4;
+                Assert.Equal(ErrorCode.Success, wf.Prepare());
+                Assert.Equal(ErrorCode.ErrorParamOutOfRange, wf.GetData(5, new int[5], 0, out int returned));
+            }
+        }
     }
 }
