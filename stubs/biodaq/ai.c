@@ -8,6 +8,9 @@
  * taken by runSensorCalibration is subtracted; the value is clamped to the channel's value range.
  * Raw codes span 0 .. 0xFFFF linearly over the value range. On a thermocouple range the stand-in's
  * own conversion is: degrees = CJC value + 100 * volts.
+ * Buffered and waveform AI run on the control's worker thread: a scan of the scan channels every
+ * scan period, DataReady after every interval / section of scans (MarkCount: the trigger marks
+ * since the last event), Stopped at the end of the run or on Stop.
  */
 #include "biodaq.h"
 
