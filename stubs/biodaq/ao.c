@@ -6,10 +6,6 @@
  */
 #include "biodaq.h"
 
-#ifndef ErrorPropValueNotSpted
-#define ErrorPropValueNotSpted ((ErrorCode)0xE000000e)
-#endif
-
 /* the shared setting objects (common.c), kept with the control */
 int TScanChannel_getChannelStart(Obj *o);
 int TScanChannel_getChannelCount(Obj *o);

@@ -40,6 +40,7 @@ typedef int32_t ErrorCode;
 #define ErrorPropNotSpted         ((ErrorCode)0xE000000a)
 #define ErrorPropReadOnly         ((ErrorCode)0xE000000b)
 #define ErrorPropValueOutOfRange  ((ErrorCode)0xE000000d)
+#define ErrorPropValueNotSpted    ((ErrorCode)0xE000000e)
 #define ErrorDeviceNotOpened      ((ErrorCode)0xE0000014)
 #define ErrorDeviceNotExist       ((ErrorCode)0xE0000015)
 #define ErrorDeviceUnrecognized   ((ErrorCode)0xE0000016)

@@ -21,7 +21,6 @@ enum { DownCount = 1, UpCount = 2 };
 /* CodingType */
 enum { BinaryCode = 0, GrayCode = 1 };
 
-#define ErrorPropValueNotSpted ((ErrorCode)0xE000000e)
 typedef struct MathIntv { int32_t type; double min, max; } MathIntv;
 typedef struct PulseWidth { double hi, lo; } PulseWidth;
 typedef struct CntrEventArgs { int32_t id; int32_t channel; } CntrEventArgs;

@@ -343,22 +343,8 @@ API ErrorCode TScanPort_setPortMap(Obj *o, int count, const uint8_t *map)
     return Success;
 }
 
-/* TConvertClock: weak, so that a shared definition of the analog controls, if linked in, wins;
- * the buffered DIO code reads the clock only through these entry points. */
-__attribute__((weak)) API int TConvertClock_getSource(Obj *o) { return (int)pget(o, "Source", CLOCK_SOURCE); }
-__attribute__((weak)) API ErrorCode TConvertClock_setSource(Obj *o, int v)
-{
-    if (v != CLOCK_SOURCE) return ErrorParamOutOfRange;
-    pset(o, "Source", v);
-    return Success;
-}
-__attribute__((weak)) API double TConvertClock_getRate(Obj *o) { return pget(o, "Rate", 1000); }
-__attribute__((weak)) API ErrorCode TConvertClock_setRate(Obj *o, double v)
-{
-    if (v < CLOCK_MIN || v > CLOCK_MAX) return ErrorParamOutOfRange;
-    pset(o, "Rate", v);
-    return Success;
-}
+/* the convert clock of the buffered DIO controls is the shared one (common.c) */
+double TConvertClock_getRate(Obj *o);
 
 typedef struct Bfd {
     uint8_t *buf; int cap;         /* one byte a port sample */
