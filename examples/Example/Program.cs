@@ -20,6 +20,18 @@ class Program
             device.BoardId = 0;
         }
 
+        // Analog output channel k of the stand-in drives analog input channel k.
+        using (var output = new InstantAoCtrl())
+        using (var input = new InstantAiCtrl())
+        {
+            output.SelectedDevice = new DeviceInformation(0);
+            input.SelectedDevice = new DeviceInformation(0);
+            output.Write(0, 2, new[] { 2.5, -1.25 });
+            double[] volts = new double[2];
+            input.Read(0, 2, volts);
+            Console.WriteLine("analog inputs 0 and 1 read {0} V and {1} V", volts[0], volts[1]);
+        }
+
         // Digital output port 0 of the stand-in drives digital input port 0, and each rising edge
         // on its bit 0 counts on counter 0.
         using (var output = new InstantDoCtrl())
