@@ -4,7 +4,25 @@
  * output (TInstantAoCtrl_*) and buffered output (TBufferedAoCtrl_*). Whatever AO channel k is
  * given lands in Dev.ao[k], the volts that AI channel k then reads.
  */
-#include "common.h"
+#include "biodaq.h"
+
+#ifndef ErrorPropValueNotSpted
+#define ErrorPropValueNotSpted ((ErrorCode)0xE000000e)
+#endif
+
+/* the shared setting objects (common.c), kept with the control */
+int TScanChannel_getChannelStart(Obj *o);
+int TScanChannel_getChannelCount(Obj *o);
+int TScanChannel_getSamples(Obj *o);
+int TScanChannel_getIntervalCount(Obj *o);
+double TConvertClock_getRate(Obj *o);
+static Obj *scan_channel(Ctrl *c) { return ctrl_sub(c, "ScanChannel", 1); }
+static Obj *convert_clock(Ctrl *c) { return ctrl_sub(c, "ConvertClock", 1); }
+static int scan_start(Ctrl *c) { return TScanChannel_getChannelStart(scan_channel(c)); }
+static int scan_count(Ctrl *c) { return TScanChannel_getChannelCount(scan_channel(c)); }
+static int scan_samples(Ctrl *c) { return TScanChannel_getSamples(scan_channel(c)); }
+static int scan_interval(Ctrl *c) { return TScanChannel_getIntervalCount(scan_channel(c)); }
+static double clock_rate(Ctrl *c) { return TConvertClock_getRate(convert_clock(c)); }
 
 /* the stand-in's AO value ranges: its own voltage ranges 3..6 (see core.c) */
 static const int AO_VRGS[] = { 3, 4, 5, 6 };
@@ -12,7 +30,7 @@ static const int AO_VRGS[] = { 3, 4, 5, 6 };
 #define AO_RAW_MAX ((1 << AO_RAW_BITS) - 1)
 /* the stand-in's own numbers for the signal drops and trigger actions it offers */
 #define SIG_INTERNAL_CLOCK 1
-#define SIG_EXT_DIGITAL    2
+#define SIG_AI_CH0         16     /* 16 + k: AI channel k (common.c) */
 #define TRIG_ACT_NONE      0
 #define TRIG_ACT_DELAY_TO_START 1
 #define AO_RATE_MIN 1.0
@@ -79,8 +97,9 @@ API uint8_t TAoFeatures_getRetriggerable(Obj *f) { (void)f; return 0; }
 API TArray *TAoFeatures_getTriggerSources(Obj *f, int trigger)
 {
     (void)f;
-    int s[] = { 0 /* SigInvalid */, SIG_EXT_DIGITAL };
-    return trigger == 0 ? arr_ints(2, s) : arr_new(0, sizeof(int));
+    int s[1 + AI_CH] = { 0 /* SigInvalid */ };
+    for (int k = 0; k < AI_CH; k++) s[1 + k] = SIG_AI_CH0 + k;
+    return trigger == 0 ? arr_ints(1 + AI_CH, s) : arr_new(0, sizeof(int));
 }
 
 API TArray *TAoFeatures_getTriggerActions(Obj *f, int trigger)
@@ -349,7 +368,10 @@ API void *TBufferedAoCtrl_getBuffer(Ctrl *c) { return c && c->ext ? aobuf(c)->da
 API int TBufferedAoCtrl_getBufferCapacity(Ctrl *c) { return c && c->ext ? aobuf(c)->capacity : 0; }
 API Obj *TBufferedAoCtrl_getScanChannel(Ctrl *c) { return c ? scan_channel(c) : NULL; }
 API Obj *TBufferedAoCtrl_getConvertClock(Ctrl *c) { return c ? convert_clock(c) : NULL; }
-API Obj *TBufferedAoCtrl_getTrigger(Ctrl *c, int trigger) { return c ? trigger_obj(c, trigger) : NULL; }
+API Obj *TBufferedAoCtrl_getTrigger(Ctrl *c, int trigger)
+{
+    return c && trigger >= 0 && trigger < 2 ? ctrl_sub(c, "Trigger", 2) + trigger : NULL;
+}
 API uint8_t TBufferedAoCtrl_getStreaming(Ctrl *c) { return c && c->ext ? aobuf(c)->streaming : 0; }
 
 API ErrorCode TBufferedAoCtrl_setStreaming(Ctrl *c, uint8_t v)

@@ -1,111 +1,91 @@
 /*
- * common.c - STAND-IN for the native driver (see biodaq.h): the sub-objects that buffered controls
- * share: TScanChannel_*, TConvertClock_*, TTrigger_*. Each is a property store kept with its
- * control (ctrl_sub); limits come from the control's category (the channel count of the model).
+ * common.c - STAND-IN for the native driver (see biodaq.h): the setting objects that buffered
+ * controls of several kinds share: scan channel (TScanChannel_*), convert clock (TConvertClock_*),
+ * trigger (TTrigger_*) and conversion (TConversion_*). Each is an Obj of its control (ctrl_sub);
+ * its settings are stored and read back as written, and a value outside what the model offers is
+ * refused with ErrorPropValueOutOfRange. The control's worker reads them when it runs.
+ * Signal drops of the stand-in: 0 none (SigInvalid), 1 internal clock, 16 + k AI channel k.
  */
-#include "common.h"
+#include "biodaq.h"
+#include <stdio.h>
 
-/* the channels the control's category has (Scenario bits: 1, 2, 4 AI; 8, 16 AO) */
-static int category_channels(Ctrl *c)
+/* channels (AI, AO) or ports (DI, DO) that the owning control's kind has */
+static int obj_channels(Obj *o)
 {
-    if (c->scenario & (1 | 2 | 4)) return AI_CH;
-    if (c->scenario & (8 | 16)) return AO_CH;
-    return 0;
+    int sce = o->ctrl ? o->ctrl->scenario : 0;
+    if (sce & (1 | 2 | 4)) return AI_CH;           /* SceInstantAi, SceBufferedAi, SceWaveformAi */
+    if (sce & (8 | 16)) return AO_CH;              /* SceInstantAo, SceBufferedAo */
+    if (sce & 524288) return DI_PORTS;             /* SceBufferedDi */
+    if (sce & 1048576) return DO_PORTS;            /* SceBufferedDo */
+    return AI_CH;
 }
 
-Obj *scan_channel(Ctrl *c) { return ctrl_sub(c, "ScanChannel", 1); }
-Obj *convert_clock(Ctrl *c) { return ctrl_sub(c, "ConvertClock", 1); }
-Obj *trigger_obj(Ctrl *c, int i) { return (i >= 0 && i < TRIGGER_MAX) ? &ctrl_sub(c, "Trigger", TRIGGER_MAX)[i] : NULL; }
+#define SET_IF(o, name, v, ok) do { if (!(ok)) return ErrorPropValueOutOfRange; pset(o, name, v); return Success; } while (0)
 
-/* defaults of a fresh control */
-#define SCAN_SAMPLES_DEFAULT  1024
-#define SCAN_INTERVAL_DEFAULT 256
-#define CLOCK_RATE_DEFAULT    1000.0
-#define CLOCK_SOURCE_DEFAULT  1          /* the stand-in's internal clock drop */
+/* ---- scan channel ---- */
+API int TScanChannel_getChannelStart(Obj *o) { return (int)pget(o, "chStart", 0); }
+API ErrorCode TScanChannel_setChannelStart(Obj *o, int v) { SET_IF(o, "chStart", v, v >= 0 && v < obj_channels(o)); }
+API int TScanChannel_getChannelCount(Obj *o) { return (int)pget(o, "chCount", 1); }
+API ErrorCode TScanChannel_setChannelCount(Obj *o, int v) { SET_IF(o, "chCount", v, v >= 1 && v <= obj_channels(o)); }
+API int TScanChannel_getIntervalCount(Obj *o) { return (int)pget(o, "interval", 64); }
+API ErrorCode TScanChannel_setIntervalCount(Obj *o, int v) { SET_IF(o, "interval", v, v >= 1 && v <= 1000000); }
+API int TScanChannel_getSamples(Obj *o) { return (int)pget(o, "samples", 1024); }
+API ErrorCode TScanChannel_setSamples(Obj *o, int v) { SET_IF(o, "samples", v, v >= 1 && v <= 1000000); }
 
-int scan_start(Ctrl *c) { return (int)pget(scan_channel(c), "ChannelStart", 0); }
-int scan_count(Ctrl *c) { return (int)pget(scan_channel(c), "ChannelCount", 1); }
-int scan_samples(Ctrl *c) { return (int)pget(scan_channel(c), "Samples", SCAN_SAMPLES_DEFAULT); }
-int scan_interval(Ctrl *c) { return (int)pget(scan_channel(c), "IntervalCount", SCAN_INTERVAL_DEFAULT); }
-double clock_rate(Ctrl *c) { return pget(convert_clock(c), "Rate", CLOCK_RATE_DEFAULT); }
+/* ---- convert clock: rate of each channel (AI/AO) or port (DI/DO), per second ---- */
+API int TConvertClock_getSource(Obj *o) { return (int)pget(o, "src", 1); }
+API ErrorCode TConvertClock_setSource(Obj *o, int v) { SET_IF(o, "src", v, v == 1); }
+API double TConvertClock_getRate(Obj *o) { return pget(o, "rate", 1000); }
+API ErrorCode TConvertClock_setRate(Obj *o, double v) { SET_IF(o, "rate", v, v >= 1 && v <= 100000); }
 
-static ErrorCode busy(Obj *o) { return o->ctrl && o->ctrl->state == StateRunning ? ErrorFuncBusy : Success; }
+/* ---- trigger: source 0 is none; a trigger on AI channel k (16 + k) fires on its edge across the
+ * level; action 0 none, 1 start (acquisition starts DelayCount scans after the trigger) ---- */
+API int TTrigger_getSource(Obj *o) { return (int)pget(o, "src", 0); }
+API ErrorCode TTrigger_setSource(Obj *o, int v) { SET_IF(o, "src", v, v == 0 || (v >= 16 && v < 16 + AI_CH)); }
+API int TTrigger_getEdge(Obj *o) { return (int)pget(o, "edge", 1); }
+API ErrorCode TTrigger_setEdge(Obj *o, int v) { SET_IF(o, "edge", v, v == 1 || v == 2); }   /* rising, falling */
+API double TTrigger_getLevel(Obj *o) { return pget(o, "level", 0); }
+API ErrorCode TTrigger_setLevel(Obj *o, double v) { SET_IF(o, "level", v, v >= -10 && v <= 10); }
+API int TTrigger_getAction(Obj *o) { return (int)pget(o, "action", 0); }
+API ErrorCode TTrigger_setAction(Obj *o, int v) { SET_IF(o, "action", v, v == 0 || v == 1); }
+API int TTrigger_getDelayCount(Obj *o) { return (int)pget(o, "delay", 0); }
+API ErrorCode TTrigger_setDelayCount(Obj *o, int v) { SET_IF(o, "delay", v, v >= 0 && v <= 1000000); }
+API double TTrigger_getHysteresisIndex(Obj *o) { return pget(o, "hyst", 0); }
+API ErrorCode TTrigger_setHysteresisIndex(Obj *o, double v) { SET_IF(o, "hyst", v, v >= 0 && v <= 10); }
+API int TTrigger_getFilterType(Obj *o) { return (int)pget(o, "filter", 0); }
+API ErrorCode TTrigger_setFilterType(Obj *o, int v) { SET_IF(o, "filter", v, v == 0); }   /* FilterNone only */
+API double TTrigger_getFilterCutoffFreq(Obj *o) { return pget(o, "cutoff", 0); }
+API ErrorCode TTrigger_setFilterCutoffFreq(Obj *o, double v) { SET_IF(o, "cutoff", v, v >= 0); }
 
-/* ---- TScanChannel ---- */
-API int TScanChannel_getChannelStart(Obj *o) { return scan_start(o->ctrl); }
-API int TScanChannel_getChannelCount(Obj *o) { return scan_count(o->ctrl); }
-API int TScanChannel_getSamples(Obj *o) { return scan_samples(o->ctrl); }
-API int TScanChannel_getIntervalCount(Obj *o) { return scan_interval(o->ctrl); }
+/* ---- conversion (waveform controls): clock, channels and channel map ---- */
+API int TConversion_getClockSource(Obj *o) { return TConvertClock_getSource(o); }
+API ErrorCode TConversion_setClockSource(Obj *o, int v) { return TConvertClock_setSource(o, v); }
+API double TConversion_getClockRate(Obj *o) { return TConvertClock_getRate(o); }
+API ErrorCode TConversion_setClockRate(Obj *o, double v) { return TConvertClock_setRate(o, v); }
+API int TConversion_getChannelStart(Obj *o) { return TScanChannel_getChannelStart(o); }
+API ErrorCode TConversion_setChannelStart(Obj *o, int v) { return TScanChannel_setChannelStart(o, v); }
+API int TConversion_getChannelCount(Obj *o) { return TScanChannel_getChannelCount(o); }
+API ErrorCode TConversion_setChannelCount(Obj *o, int v) { return TScanChannel_setChannelCount(o, v); }
 
-API ErrorCode TScanChannel_setChannelStart(Obj *o, int v)
+/* the channel map: entry i is the channel converted i-th (default: i) */
+API void TConversion_getChannelMap(Obj *o, int count, uint8_t *map)
 {
-    if (busy(o)) return ErrorFuncBusy;
-    if (v < 0 || v >= category_channels(o->ctrl)) return ErrorPropValueOutOfRange;
-    pset(o, "ChannelStart", v);
-    return Success;
+    char name[16];
+    for (int i = 0; map && i < count; i++) {
+        snprintf(name, sizeof name, "map%d", i);
+        map[i] = (uint8_t)pget(o, name, i);
+    }
 }
 
-API ErrorCode TScanChannel_setChannelCount(Obj *o, int v)
+API ErrorCode TConversion_setChannelMap(Obj *o, int count, const uint8_t *map)
 {
-    if (busy(o)) return ErrorFuncBusy;
-    if (v < 1 || v > category_channels(o->ctrl)) return ErrorPropValueOutOfRange;
-    pset(o, "ChannelCount", v);
-    return Success;
-}
-
-API ErrorCode TScanChannel_setSamples(Obj *o, int v)
-{
-    if (busy(o)) return ErrorFuncBusy;
-    if (v < 1) return ErrorPropValueOutOfRange;
-    pset(o, "Samples", v);
-    return Success;
-}
-
-API ErrorCode TScanChannel_setIntervalCount(Obj *o, int v)
-{
-    if (busy(o)) return ErrorFuncBusy;
-    if (v < 1) return ErrorPropValueOutOfRange;
-    pset(o, "IntervalCount", v);
-    return Success;
-}
-
-/* ---- TConvertClock ---- */
-API int TConvertClock_getSource(Obj *o) { return (int)pget(o, "Source", CLOCK_SOURCE_DEFAULT); }
-API double TConvertClock_getRate(Obj *o) { return clock_rate(o->ctrl); }
-
-API ErrorCode TConvertClock_setSource(Obj *o, int v)
-{
-    if (busy(o)) return ErrorFuncBusy;
-    if (v <= 0) return ErrorPropValueNotSpted;    /* SigInvalid drives no clock */
-    pset(o, "Source", v);
-    return Success;
-}
-
-API ErrorCode TConvertClock_setRate(Obj *o, double v)
-{
-    if (busy(o)) return ErrorFuncBusy;
-    if (!(v > 0)) return ErrorPropValueOutOfRange;
-    pset(o, "Rate", v);
-    return Success;
-}
-
-/* ---- TTrigger: settings stored and read back (SigInvalid, the default source, is no trigger) ---- */
-#define TRIG_GET(T, name, key) API T TTrigger_get##name(Obj *o) { return (T)pget(o, key, 0); }
-#define TRIG_SET(T, name, key) API ErrorCode TTrigger_set##name(Obj *o, T v) \
-    { if (busy(o)) return ErrorFuncBusy; pset(o, key, v); return Success; }
-TRIG_GET(int, Source, "Source")           TRIG_SET(int, Source, "Source")
-TRIG_GET(int, Edge, "Edge")               TRIG_SET(int, Edge, "Edge")
-TRIG_GET(double, Level, "Level")          TRIG_SET(double, Level, "Level")
-TRIG_GET(int, Action, "Action")           TRIG_SET(int, Action, "Action")
-TRIG_GET(double, HysteresisIndex, "Hyst") TRIG_SET(double, HysteresisIndex, "Hyst")
-TRIG_GET(int, FilterType, "FilterType")   TRIG_SET(int, FilterType, "FilterType")
-TRIG_GET(double, FilterCutoffFreq, "Cutoff") TRIG_SET(double, FilterCutoffFreq, "Cutoff")
-TRIG_GET(int, DelayCount, "DelayCount")
-
-API ErrorCode TTrigger_setDelayCount(Obj *o, int v)
-{
-    if (busy(o)) return ErrorFuncBusy;
-    if (v < 0) return ErrorPropValueOutOfRange;
-    pset(o, "DelayCount", v);
+    char name[16];
+    if (!map) return ErrorBufferIsNull;
+    if (count < 0 || count > 32) return ErrorParamOutOfRange;
+    for (int i = 0; i < count; i++) if (map[i] >= obj_channels(o)) return ErrorPropValueOutOfRange;
+    for (int i = 0; i < count; i++) {
+        snprintf(name, sizeof name, "map%d", i);
+        pset(o, name, map[i]);
+    }
     return Success;
 }

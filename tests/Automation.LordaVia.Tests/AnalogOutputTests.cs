@@ -93,9 +93,9 @@ namespace Automation.LordaVia.Tests
                 ao.ScanChannel.Samples = 4;
                 ao.ScanChannel.IntervalCount = 2;
                 ao.ConvertClock.Rate = 1000;
-                ao.Trigger.Source = (SignalDrop)2;
+                ao.Trigger.Source = (SignalDrop)16;                  // AI channel 0
                 ao.Trigger.DelayCount = 10;
-                Assert.Equal(new object[] { 2, 4, 2, 1000.0, (SignalDrop)2, 10 }, new object[] { ao.ScanChannel.ChannelCount,
+                Assert.Equal(new object[] { 2, 4, 2, 1000.0, (SignalDrop)16, 10 }, new object[] { ao.ScanChannel.ChannelCount,
                     ao.ScanChannel.Samples, ao.ScanChannel.IntervalCount, ao.ConvertClock.Rate, ao.Trigger.Source, ao.Trigger.DelayCount });
                 var events = new Events(ao, EventId.EvtBufferedAoTransStopped);
 
