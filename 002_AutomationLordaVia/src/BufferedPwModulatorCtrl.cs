@@ -312,6 +312,31 @@ namespace Automation.LordaVia
             TBfdPwModulatorCtrl.Release(NativeCtrl);
         }
 
+        /// <summary>
+        /// Write the pulse widths of a channel to the buffer.
+        /// </summary>
+        /// <param name="channel">
+        /// The channel whose data is written.
+        /// </param>
+        /// <param name="count">
+        /// Specify the count value to be set.
+        /// </param>
+        /// <param name="dataBuffer">
+        /// Value array to be set; it must hold at least count values.
+        /// </param>
+        public unsafe ErrorCode SetData(int channel, int count, PulseWidth[] dataBuffer)
+        {
+            // The driver reads count items from the pinned array, so a shorter array is refused.
+            if (dataBuffer != null && dataBuffer.Length < count)
+            {
+                return ErrorCode.ErrorBufferTooSmall;
+            }
+            fixed (PulseWidth* p = dataBuffer)
+            {
+                return TBfdPwModulatorCtrl.SetData(NativeCtrl, channel, count, p);
+            }
+        }
+
         #endregion
 
         #region Events
