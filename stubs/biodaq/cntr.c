@@ -217,7 +217,7 @@ API ErrorCode TCntrCtrlBase_setMeasurementTimeout(Ctrl *c, double v)
 }
 
 /* ---- TCntrFeatures: answered from the model ---- */
-static const int CAPS[] = { 2, 3, 4, 5, 6, 7, 8, 14 };   /* the instant CounterCapability values */
+static const int CAPS[] = { 2, 3, 4, 5, 6, 7, 8, 10, 11, 12, 14 };   /* the instant and buffered CounterCapability values */
 static const int OUTSIGS[] = { 0, 1, 2, 3, 4, 5, 6 };   /* OutSignalType */
 static const int NOGATE[CNTR_CH] = { 0 };
 static const int ONES[CNTR_CH] = { 1, 1, 1, 1 };
