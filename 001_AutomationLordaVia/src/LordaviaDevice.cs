@@ -86,7 +86,9 @@ namespace Automation.LordaVia
             while (true)
             {
                 // The loop walks the device list by index. A device number of -1 marks the end of
-                // the list, and the call's error code is not checked for that.
+                // the list, and the call's error code is not checked for that. The wrapper appends
+                // the description, so the buffer is emptied first.
+                descBuffer.Length = 0;
                 ret = LordaViaApi.AdxDeviceGetLinkageInfo(-1, index, out deviceNumber, descBuffer, out packageSize);
                 if(deviceNumber == -1)
                 {

@@ -43,7 +43,9 @@ namespace Automation.LordaVia
             while (continued)
             {
                 // A device number of -1 marks the end of the list. An entry that fails with any
-                // other number is skipped and the next index is tried.
+                // other number is skipped and the next index is tried. The wrapper appends the
+                // description, so the buffer is emptied first.
+                descBuffer.Length = 0;
                 ret = LordaViaApi.AdxDeviceGetLinkageInfo(-1, deviceIndex++, out deviceNum, descBuffer, out deviceSize);
 
                 if (deviceNum == -1)
