@@ -30,7 +30,7 @@ typedef struct AdxDev AdxDev;
 typedef struct Ivl { int32_t type; double min, max; } Ivl;   /* MathInterval */
 
 /* a wait handle the managed side can wait on; see ev_new */
-typedef struct Ev { int id; void *handle; } Ev;
+typedef struct Ev { int id; void *handle; void *domain; } Ev;
 
 typedef struct AdxMod {
     int type;
@@ -79,7 +79,7 @@ static AdxMod *mod_of(void *h, int type)
 
 /* ---- events: a Mono wait handle (an AutoResetEvent the stand-in makes through the embedding API) */
 typedef void *(*mono_fn)();
-static mono_fn m_thread_attach, m_corlib, m_class_from_name, m_object_new, m_method,
+static mono_fn m_domain_get, m_thread_attach, m_corlib, m_class_from_name, m_object_new, m_method,
     m_invoke, m_gchandle_new, m_unbox, m_get_root_domain;
 
 static int mono_ok(void)
@@ -87,20 +87,26 @@ static int mono_ok(void)
     static int ok = -1;
     if (ok >= 0) return ok;
 #define M(v, n) v = (mono_fn)dlsym(RTLD_DEFAULT, n)
-    M(m_get_root_domain, "mono_get_root_domain"); M(m_thread_attach, "mono_thread_attach");
+    M(m_get_root_domain, "mono_get_root_domain"); M(m_domain_get, "mono_domain_get"); M(m_thread_attach, "mono_thread_attach");
     M(m_corlib, "mono_get_corlib"); M(m_class_from_name, "mono_class_from_name");
     M(m_object_new, "mono_object_new"); M(m_method, "mono_class_get_method_from_name");
     M(m_invoke, "mono_runtime_invoke"); M(m_gchandle_new, "mono_gchandle_new"); M(m_unbox, "mono_object_unbox");
 #undef M
-    ok = m_get_root_domain && m_thread_attach && m_corlib && m_class_from_name && m_object_new &&
+    ok = m_get_root_domain && m_domain_get && m_thread_attach && m_corlib && m_class_from_name && m_object_new &&
          m_method && m_invoke && m_gchandle_new && m_unbox;
     return ok;
 }
 
+/* the calling thread's application domain; a thread the runtime does not know joins dom */
+static void *ev_domain(void *dom)
+{
+    void *cur = m_domain_get();
+    if (cur) return cur;
+    return m_thread_attach(dom ? dom : m_get_root_domain()) ? m_domain_get() : NULL;
+}
+
 static void *ev_call(void *obj, const char *name, int nargs, void **args)
 {
-    void *dom = m_get_root_domain();
-    m_thread_attach(dom);
     void *cls = m_class_from_name(m_corlib(), "System.Threading", "EventWaitHandle");
     void *mth = m_method(cls, name, nargs);
     return mth ? m_invoke(mth, obj, args, NULL) : NULL;
@@ -110,8 +116,8 @@ static void ev_new(Ev *e, int id)
 {
     e->id = id;
     if (e->handle || !mono_ok()) return;
-    void *dom = m_get_root_domain();
-    m_thread_attach(dom);
+    void *dom = ev_domain(NULL);
+    e->domain = dom;
     void *cls = m_class_from_name(m_corlib(), "System.Threading", "AutoResetEvent");
     void *obj = m_object_new(dom, cls);
     int initial = 0;
@@ -124,14 +130,12 @@ static void ev_new(Ev *e, int id)
 
 static void ev_set(Ev *e)
 {
-    if (e->handle) ev_call(e->handle, "Set", 0, NULL);
+    if (e->handle && ev_domain(e->domain)) ev_call(e->handle, "Set", 0, NULL);
 }
 
 /* the native handle (WaitHandle.Handle) of an event */
 static void *ev_native(Ev *e)
 {
-    void *dom = m_get_root_domain();
-    m_thread_attach(dom);
     void *cls = m_class_from_name(m_corlib(), "System.Threading", "WaitHandle");
     void *get = m_method(cls, "get_Handle", 0);
     void *boxed = m_invoke(get, e->handle, NULL, NULL);
@@ -413,8 +417,8 @@ API ErrorCode AdxEventGetHandle(void *h, int id, void **handle)
     if (id < EvtDeviceRemoved || id > EvtPropertyChanged) return ErrorEventNotSpted;
     if (!mono_ok()) return ErrorFuncNotSpted;
     ev_new(&a->ev[id], id);
-    *handle = ev_native(&a->ev[id]);
-    return Success;
+    *handle = a->ev[id].handle ? ev_native(&a->ev[id]) : NULL;
+    return *handle ? Success : ErrorFuncNotSpted;
 }
 
 API ErrorCode AdxEventGetLastStatus(void *h, int id, int32_t *l, int32_t *r)
