@@ -527,7 +527,7 @@ static void bfd_step(AdxMod *m, int i)
         lock();
         d->ao[ch] = x;
         unlock();
-    } else if (m->count > 0 && m->once >= 0) {
+    } else {
         /* DIO: once >= 2 marks buffered DO, else buffered DI */
         if (m->once & 2) {
             int p = (iprop(m, CFG_DoScanPortStart) + i % iprop(m, CFG_DoScanPortCount)) % DO_PORTS;
