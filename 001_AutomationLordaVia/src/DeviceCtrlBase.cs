@@ -923,20 +923,6 @@ namespace Automation.LordaVia
             data = value;
             return err;
         }
-        public unsafe ErrorCode Get(PropertyId id, out double data)
-        {
-            double value = 0;
-            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, 8/* sizeof(double) */, &value, null, null);
-            data = value;
-            return err;
-        }
-        public unsafe ErrorCode Get(PropertyId id, out MathInterval data)
-        {
-            MathInterval value = new MathInterval();
-            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, System.Runtime.InteropServices.Marshal.SizeOf(typeof(MathInterval)), &value, null, null);
-            data = value;
-            return err;
-        }
         // count is the number of int elements to read.
         public unsafe ErrorCode Get(PropertyId id, int count, int[] data)
         {
