@@ -12,6 +12,11 @@ int TScanChannel_getChannelCount(Obj *o);
 int TScanChannel_getSamples(Obj *o);
 int TScanChannel_getIntervalCount(Obj *o);
 double TConvertClock_getRate(Obj *o);
+int TTrigger_getSource(Obj *o);
+int TTrigger_getEdge(Obj *o);
+int TTrigger_getAction(Obj *o);
+int TTrigger_getDelayCount(Obj *o);
+double TTrigger_getLevel(Obj *o);
 static Obj *scan_channel(Ctrl *c) { return ctrl_sub(c, "ScanChannel", 1); }
 static Obj *convert_clock(Ctrl *c) { return ctrl_sub(c, "ConvertClock", 1); }
 static int scan_start(Ctrl *c) { return TScanChannel_getChannelStart(scan_channel(c)); }
@@ -248,17 +253,38 @@ API ErrorCode TBufferedAoCtrl_SetData(Ctrl *c, int dt, int count, const void *bu
     return Success;
 }
 
-/* The output worker: sample i goes to channel ChannelStart + i % ChannelCount (Dev.ao) when the
- * convert clock (Rate samples per second per channel) reaches it; each IntervalCount samples per
- * channel raise DataTransmitted. At the end of the data a streaming run starts over (Underrun when
- * no SetData came since the last pass); any other run ends with TransitStopped. */
+/* The start trigger (trigger 0, action "delay to start" on AI channel k): waits until the volts
+ * on AI channel k cross the level on the trigger's edge (1 rising, 2 falling); the output then
+ * starts DelayCount convert clock ticks later. Returns the time the output starts. */
+static double ao_wait_trigger(Ctrl *c, Dev *d, double rate)
+{
+    Obj *t = ctrl_sub(c, "Trigger", 2);
+    int ch = TTrigger_getSource(t) - SIG_AI_CH0;
+    if (TTrigger_getAction(t) != TRIG_ACT_DELAY_TO_START || ch < 0 || ch >= AI_CH) return now_sec();
+    double level = TTrigger_getLevel(t);
+    int falling = TTrigger_getEdge(t) == 2;
+    double prev = ch < AO_CH ? d->ao[ch] : 0;
+    while (c->run) {
+        double v = ch < AO_CH ? d->ao[ch] : 0;
+        if (falling ? (prev > level && v <= level) : (prev < level && v >= level)) break;
+        prev = v;
+        sleep_ms(1);
+    }
+    return now_sec() + TTrigger_getDelayCount(t) / rate;
+}
+
+/* The output worker: after the start trigger, if one is set, sample i goes to channel
+ * ChannelStart + i % ChannelCount (Dev.ao) when the convert clock (Rate samples per second per
+ * channel) reaches it; each IntervalCount samples per channel raise DataTransmitted. At the end of
+ * the data a streaming run starts over (Underrun when no SetData came since the last pass); any
+ * other run ends with TransitStopped. */
 static void *ao_worker(void *arg)
 {
     Ctrl *c = arg;
     AoBuf *b = c->ext;
     Dev *d = ctrl_dev(c);
     int start = scan_start(c), n = scan_count(c), section = scan_interval(c) * n;
-    double rate = clock_rate(c), t0 = now_sec();
+    double rate = clock_rate(c), t0 = ao_wait_trigger(c, d, rate);
     long done = 0;                      /* samples put out since Start */
     int sectionStart = b->pos;
     while (c->run) {

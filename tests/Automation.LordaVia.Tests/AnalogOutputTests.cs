@@ -93,16 +93,26 @@ namespace Automation.LordaVia.Tests
                 ao.ScanChannel.Samples = 4;
                 ao.ScanChannel.IntervalCount = 2;
                 ao.ConvertClock.Rate = 1000;
-                ao.Trigger.Source = (SignalDrop)16;                  // AI channel 0
+                ao.Trigger.Source = (SignalDrop)17;                  // AI channel 1
+                ao.Trigger.Action = (TriggerAction)1;                // start
+                ao.Trigger.Level = 1.0;
                 ao.Trigger.DelayCount = 10;
-                Assert.Equal(new object[] { 2, 4, 2, 1000.0, (SignalDrop)16, 10 }, new object[] { ao.ScanChannel.ChannelCount,
+                Assert.Equal(new object[] { 2, 4, 2, 1000.0, (SignalDrop)17, 10 }, new object[] { ao.ScanChannel.ChannelCount,
                     ao.ScanChannel.Samples, ao.ScanChannel.IntervalCount, ao.ConvertClock.Rate, ao.Trigger.Source, ao.Trigger.DelayCount });
                 var events = new Events(ao, EventId.EvtBufferedAoTransStopped);
 
                 Assert.Equal(ErrorCode.Success, ao.SetData(8, new[] { 0.5, -0.5, 1, -1, 1.5, -1.5, 2, -2 }));
                 Assert.Equal(ErrorCode.Success, ao.Prepare());
                 Assert.Equal(8, ao.BufferCapacity);
-                Assert.Equal(ErrorCode.Success, ao.Start());
+                using (var trigger = new InstantAoCtrl())
+                {
+                    trigger.SelectedDevice = new DeviceInformation(0);
+                    trigger.Write(1, 0.0);
+                    Assert.Equal(ErrorCode.Success, ao.Start());
+                    Thread.Sleep(100);
+                    lock (events.Log) Assert.Empty(events.Log);      // nothing put out before the trigger
+                    trigger.Write(1, 2.0);                            // AI channel 1 rises past the level
+                }
                 Assert.Equal(new[] { "EvtBufferedAoDataTransmitted 0 4", "EvtBufferedAoDataTransmitted 4 4", "EvtBufferedAoTransStopped 0 8" }, events.Wait());
                 Assert.Equal(ControlState.Stopped, ao.State);
                 Assert.Equal(new[] { 2.0, -2.0 }, ReadAi(0));
