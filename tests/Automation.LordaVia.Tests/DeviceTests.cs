@@ -124,20 +124,23 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J3_StateStreamRestoresTheDevice()
+        public void J3_StateStreamRestoresDeviceAndSettings()
         {
             var stream = new MemoryStream();
-            using (var ctrl = new FirmwareCtrls())
+            using (var ctrl = new InstantAiCtrl())
             {
                 ctrl.SelectedDevice = new DeviceInformation(1);
+                ctrl.Channels[2].ValueRange = (ValueRange)4;
+                Assert.Equal((ValueRange)4, ctrl.Channels[2].ValueRange);   // reading it back also refreshes the cached settings
                 new BinaryFormatter().Serialize(stream, ctrl._StateStream);
             }
             stream.Position = 0;
-            using (var restored = new FirmwareCtrls())
+            using (var restored = new InstantAiCtrl())
             {
                 restored._StateStream = (DeviceStateStreamer)new BinaryFormatter().Deserialize(stream);
                 Assert.Equal(1, restored.SelectedDevice.DeviceNumber);
-                Assert.True(restored.Initialized);
+                Assert.Equal((ValueRange)4, restored.Channels[2].ValueRange);
+                Assert.Equal((ValueRange)3, restored.Channels[1].ValueRange);
             }
         }
 
