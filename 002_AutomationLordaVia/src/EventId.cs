@@ -87,18 +87,8 @@ namespace Automation.LordaVia
         /// <summary>Up-down counter event of counter 0; counter n is + n (112..119).</summary>
         EvtUdCounter = 112,
 
-        /// <summary>One-shot event of counter 0 (low-level layer); counter n is + n (120..127).</summary>
-        Neo9852OneShot = 120,
         /// <summary>Timer pulse overflow of counter 0 (low-level layer); counter n is + n (128..135).</summary>
         EVT_TMR_CNT0_OVERFLOW = 128,
-        /// <summary>Pulse width meter overflow of counter 0 (low-level layer); counter n is + n (136..143).</summary>
-        PwmOverflowEvent0 = 136,
-        /// <summary>Counter event of channel 0 (low-level layer); channel n is + n (144..151).</summary>
-        CntrEventCh0 = 144,
-        /// <summary>Terminal count of counter 0 (low-level layer); counter n is + n (152..159).</summary>
-        CntrTerminalCountEvent0 = 152,
-        /// <summary>Over-compare-value event of counter 0 (low-level layer); counter n is + n (160..167).</summary>
-        CntrOverCompareValueEvent0 = 160,
 
         /// <summary>DI interrupt of channel 0; channel n (source number) is + n, 32 ports x 8 bits (256..511).</summary>
         EvtDiInterrupt = 256,
@@ -108,9 +98,5 @@ namespace Automation.LordaVia
         EvtDiPatternMatch = 544,
         /// <summary>DI interrupt of channel 0 (low-level layer); channel n is + n (576..831).</summary>
         DiintOfChannel0 = 576,
-        /// <summary>DI change-of-state interrupt of port 0 (low-level layer); port n is + n (832..863).</summary>
-        CosintOfPort0 = 832,
-        /// <summary>DI pattern-match interrupt of port 0 (low-level layer); port n is + n (864..895).</summary>
-        PmintOfPort0 = 864,
     }
 }

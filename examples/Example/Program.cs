@@ -41,7 +41,7 @@ class Program
             output.SelectedDevice = new DeviceInformation(0);
             input.SelectedDevice = new DeviceInformation(0);
             counter.SelectedDevice = new DeviceInformation(0);
-            counter.Channel = 0;
+            counter.ChannelStart = 0;
             counter.Enabled = true;
             for (int i = 0; i < 3; i++)
             {

@@ -86,18 +86,11 @@ typedef int32_t ErrorCode;
 #define EvtCtrOneShot                        96
 #define EvtCtrPwmInOverflow                  104
 #define EvtUdCounter                         112
-#define Neo9852OneShot                       120
 #define EVT_TMR_CNT0_OVERFLOW                128
-#define PwmOverflowEvent0                    136
-#define CntrEventCh0                         144
-#define CntrTerminalCountEvent0              152
-#define CntrOverCompareValueEvent0           160
 #define EvtDiInterrupt                       256
 #define EvtDiStatusChange                    512
 #define EvtDiPatternMatch                    544
 #define DiintOfChannel0                      576
-#define CosintOfPort0                        832
-#define PmintOfPort0                         864
 
 /* ControlState */
 #define StateUninited  (-1)
