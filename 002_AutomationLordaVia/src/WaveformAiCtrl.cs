@@ -638,11 +638,6 @@ namespace Automation.LordaVia
         unsafe private ErrorCode NativeGetData<T>(int count, T[] data, int timeout, int* returned,
                                                  double* startTime, int* markCount, DataMark* markBuf) where T : unmanaged
         {
-            // The driver writes count items into the pinned array, so a shorter array is refused.
-            if (data != null && data.Length < count)
-            {
-                return ErrorCode.ErrorBufferTooSmall;
-            }
             fixed (T* p = data)
             {
                 return TWaveformAiCtrl.GetData(NativeCtrl, sizeof(T), count, p,

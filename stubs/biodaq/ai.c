@@ -536,7 +536,6 @@ API Obj *TBufferedAiCtrl_getScanChannel(Ctrl *c) { return ctrl_sub(c, "scanchann
 API Obj *TBufferedAiCtrl_getConvertClock(Ctrl *c) { return ctrl_sub(c, "convertclock", 1); }
 API Obj *TBufferedAiCtrl_getScanClock(Ctrl *c) { return ctrl_sub(c, "scanclock", 1); }
 API Obj *TBufferedAiCtrl_getTrigger(Ctrl *c, int trig) { return trig == 0 ? ctrl_sub(c, "trigger", 1) : NULL; }
-API uint8_t TBufferedAiCtrl_getStreaming(Ctrl *c) { return (uint8_t)pget(&c->o, "streaming", 0); }
 API ErrorCode TBufferedAiCtrl_setStreaming(Ctrl *c, uint8_t v)
 {
     if (c->state == StateRunning) return ErrorFuncBusy;

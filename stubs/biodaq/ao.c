@@ -72,7 +72,6 @@ static ErrorCode ao_drive(Ctrl *c, int ch, double volts)
 /* ---- TAoCtrlBase ---- */
 API Obj *TAoCtrlBase_getFeatures(Ctrl *c) { return c ? ao_features(c) : NULL; }
 API TArray *TAoCtrlBase_getChannels(Ctrl *c) { return c ? arr_objs(ao_channels(c), AO_CH) : NULL; }
-API int TAoCtrlBase_getChannelCount(Ctrl *c) { return ctrl_dev(c) ? AO_CH : 0; }
 API double TAoCtrlBase_getExtRefValueForUnipolar(Ctrl *c) { return pget(&c->o, "ExtRefUnipolar", 0); }
 API ErrorCode TAoCtrlBase_setExtRefValueForUnipolar(Ctrl *c, double v) { pset(&c->o, "ExtRefUnipolar", v); return Success; }
 API double TAoCtrlBase_getExtRefValueForBipolar(Ctrl *c) { return pget(&c->o, "ExtRefBipolar", 0); }
@@ -374,18 +373,6 @@ API void TBufferedAoCtrl_Release(Ctrl *c)
     c->state = StateIdle;
 }
 
-/* status: 1 while samples are left to put out; count and offset: samples left and the next one */
-API uint8_t TBufferedAoCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset)
-{
-    AoBuf *b = c ? aobuf(c) : NULL;
-    lock();
-    int left = b ? b->count - b->pos : 0;
-    if (count) *count = left;
-    if (offset) *offset = b ? b->pos : 0;
-    unlock();
-    return left > 0;
-}
-
 API void *TBufferedAoCtrl_getBuffer(Ctrl *c) { return c && c->ext ? aobuf(c)->data : NULL; }
 API int TBufferedAoCtrl_getBufferCapacity(Ctrl *c) { return c && c->ext ? aobuf(c)->capacity : 0; }
 API Obj *TBufferedAoCtrl_getScanChannel(Ctrl *c) { return c ? scan_channel(c) : NULL; }
@@ -394,7 +381,6 @@ API Obj *TBufferedAoCtrl_getTrigger(Ctrl *c, int trigger)
 {
     return c && trigger >= 0 && trigger < 2 ? ctrl_sub(c, "Trigger", 2) + trigger : NULL;
 }
-API uint8_t TBufferedAoCtrl_getStreaming(Ctrl *c) { return c && c->ext ? aobuf(c)->streaming : 0; }
 
 API ErrorCode TBufferedAoCtrl_setStreaming(Ctrl *c, uint8_t v)
 {

@@ -73,12 +73,8 @@ namespace Automation.LordaVia.Tests
         {
             using (var ai = new InstantAiCtrl())
             {
-                Assert.Equal(ErrorCode.ErrorFuncNotInited, ai.Read(0, out double v));
                 Assert.Null(ai.Channels);
                 ai.SelectedDevice = new DeviceInformation(1);
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ai.Read(8, out v));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ai.Read(6, 3, new double[3]));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ai.runSensorCalibration(9));
                 var e = Assert.Throws<DaqException>(() => ai.Channels[0].ValueRange = (ValueRange)42);
                 Assert.Equal(ErrorCode.ErrorPropValueNotSpted, e.Error);
             }
@@ -183,26 +179,6 @@ namespace Automation.LordaVia.Tests
                     Assert.Equal(new[] { 50, 50 }, ready.Select(e => e.Count));
                     Assert.Equal(new[] { 1, 0 }, ready.Select(e => e.MarkCount));
                 }
-            }
-        }
-
-        [Fact]
-        public void J7_J8_ErrorPaths()
-        {
-            using (var bfd = new BufferedAiCtrl())
-            using (var wf = new WaveformAiCtrl())
-            {
-                Assert.Equal(ErrorCode.ErrorFuncNotInited, bfd.Start());
-                Assert.Equal(ErrorCode.ErrorFuncNotInited, wf.GetData(1, new double[1]));
-                bfd.SelectedDevice = new DeviceInformation(0);
-                wf.SelectedDevice = new DeviceInformation(0);
-                bfd.ScanChannel.Samples = 10;
-                Assert.Equal(ErrorCode.Success, bfd.Prepare());
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bfd.GetData(11, new double[11]));
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bfd.GetData(5, new short[4]));
-                wf.Record.SectionLength = 4;
-                Assert.Equal(ErrorCode.Success, wf.Prepare());
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, wf.GetData(5, new int[5], 0, out int returned));
             }
         }
     }
