@@ -92,7 +92,15 @@ static Obj *ai_chan(Ctrl *c, int ch) { return ctrl_sub(c, "aich", AI_CH) + ch; }
 
 API Obj *TAiCtrlBase_getFeatures(Ctrl *c) { return c ? &ai_ext(c)->feat : NULL; }
 API TArray *TAiCtrlBase_getChannels(Ctrl *c) { return c ? ai_ext(c)->channels : NULL; }
-API int TAiCtrlBase_getChannelCount(Ctrl *c) { return ctrl_dev(c) ? AI_CH : 0; }
+/* the library's rule for mixed channels (AiCtrlBase.ChannelCount): each differential even channel
+ * takes its odd partner */
+API int TAiCtrlBase_getChannelCount(Ctrl *c)
+{
+    if (!ctrl_dev(c)) return 0;
+    int n = AI_CH;
+    for (int i = 0; i < AI_CH; i += 2) n -= pget(ai_chan(c, i), "sig", 0) == 1;
+    return n;
+}
 API Obj *TInstantAiCtrl_getCjc(Ctrl *c) { return c ? &ai_ext(c)->cjc : NULL; }
 
 /* ---- channels: settings read back as written, refused outside the features ---- */

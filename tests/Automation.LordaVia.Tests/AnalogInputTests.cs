@@ -48,6 +48,7 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(0.0, scaled[0]);
                 Assert.Equal(0, raw[0]);
                 ai.Channels[0].SignalType = AiSignalType.Differential;
+                Assert.Equal(7, ai.ChannelCount);       // the pair of channels 0 and 1 counts once
                 Assert.Equal(ErrorCode.Success, ai.Read(0, out one));
                 Assert.Equal(4.0, one, 6);
                 ai.Channels[0].SignalType = AiSignalType.SingleEnded;
