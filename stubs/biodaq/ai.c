@@ -55,19 +55,51 @@ API int TAiFeatures_getChannelStartBase(Obj *f) { (void)f; return 1; }
 API int TAiFeatures_getChannelCountBase(Obj *f) { (void)f; return 1; }
 API double TAiFeatures_getTimestampResolution(Obj *f) { (void)f; return 1e6; }
 
+/* ---- scale tables (AI and AO channels): the bytes the managed side packs, read back as written;
+ * size is in bytes ---- */
+typedef struct Table { int len; unsigned char *data; } Table;
+
+ErrorCode table_get(Table *t, int *size, void *buf)
+{
+    if (!size) return ErrorBufferIsNull;
+    if (*size < t->len) { *size = t->len; return ErrorBufferTooSmall; }
+    if (t->len && !buf) return ErrorBufferIsNull;
+    lock();
+    memcpy(buf, t->data, t->len);
+    *size = t->len;
+    unlock();
+    return Success;
+}
+
+ErrorCode table_set(Table *t, int size, const void *buf)
+{
+    if (size < 0) return ErrorParamOutOfRange;
+    if (size && !buf) return ErrorBufferIsNull;
+    lock();
+    t->data = realloc(t->data, size);
+    memcpy(t->data, buf, size);
+    t->len = size;
+    unlock();
+    return Success;
+}
+
 /* ---- per-control AI state (Ctrl.ext) ---- */
 typedef struct AiExt {
     TArray *channels;          /* the channel objects, handed out by getChannels */
     Obj cjc;                   /* the CJC object */
     Obj feat;                  /* the features object */
     wchar_t desc[AI_CH][128];  /* sensor description of each channel */
+    Table scale[AI_CH];        /* scale table of each channel */
     struct Acq *acq;           /* buffered / waveform acquisition */
 } AiExt;
 
 static void ai_free(Ctrl *c)
 {
     AiExt *x = c->ext;
-    if (x) { free(x->channels); free(x->acq); free(x); }
+    if (x) {
+        for (int i = 0; i < AI_CH; i++) free(x->scale[i].data);
+        free(x->channels); free(x->acq); free(x);
+    }
     c->ext = NULL;
 }
 
@@ -101,6 +133,15 @@ API int TAiCtrlBase_getChannelCount(Ctrl *c)
     for (int i = 0; i < AI_CH; i += 2) n -= pget(ai_chan(c, i), "sig", 0) == 1;
     return n;
 }
+/* the model detects no open or shorted input: every channel is normal (0) */
+API ErrorCode TAiCtrlBase_getChannelState(Ctrl *c, int count, int32_t *state)
+{
+    if (!c) return ErrorHandleNotValid;
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
+    if (!state) return ErrorBufferIsNull;
+    for (int i = 0; i < count && i < AI_CH; i++) state[i] = 0;
+    return Success;
+}
 API Obj *TInstantAiCtrl_getCjc(Ctrl *c) { return c ? &ai_ext(c)->cjc : NULL; }
 
 /* ---- channels: settings read back as written, refused outside the features ---- */
@@ -132,6 +173,21 @@ API int TAiChannel_getIepeType(Obj *o) { return (int)pget(o, "iepe", 0); }
 API ErrorCode TAiChannel_setIepeType(Obj *o, int v) { return v == 0 ? (pset(o, "iepe", v), Success) : ErrorPropNotSpted; }
 API int TAiChannel_getImpedanceType(Obj *o) { return (int)pget(o, "impedance", 0); }
 API ErrorCode TAiChannel_setImpedanceType(Obj *o, int v) { return v == 0 ? (pset(o, "impedance", v), Success) : ErrorPropNotSpted; }
+/* the model has no burnout detection and no filters (zero cutoff ranges): only 0 is taken */
+API int TAiChannel_getBurnoutRetType(Obj *o) { return (int)pget(o, "burnout", 0); }
+API ErrorCode TAiChannel_setBurnoutRetType(Obj *o, int v) { return v == 0 ? (pset(o, "burnout", v), Success) : ErrorPropNotSpted; }
+API double TAiChannel_getBurnoutRetValue(Obj *o) { return pget(o, "burnoutValue", 0); }
+API ErrorCode TAiChannel_setBurnoutRetValue(Obj *o, double v) { return v == 0 ? (pset(o, "burnoutValue", v), Success) : ErrorPropNotSpted; }
+API double TAiChannel_getBurnShortRetValue(Obj *o) { return pget(o, "burnShortValue", 0); }
+API ErrorCode TAiChannel_setBurnShortRetValue(Obj *o, double v) { return v == 0 ? (pset(o, "burnShortValue", v), Success) : ErrorPropNotSpted; }
+API int TAiChannel_getFilterType(Obj *o) { return (int)pget(o, "filter", 0); }
+API ErrorCode TAiChannel_setFilterType(Obj *o, int v) { return v == 0 ? (pset(o, "filter", v), Success) : ErrorPropNotSpted; }
+API double TAiChannel_getFilterCutoffFreq(Obj *o) { return pget(o, "cutoff", 0); }
+API ErrorCode TAiChannel_setFilterCutoffFreq(Obj *o, double v) { return v == 0 ? (pset(o, "cutoff", v), Success) : ErrorPropNotSpted; }
+API double TAiChannel_getFilterCutoffFreq1(Obj *o) { return pget(o, "cutoff1", 0); }
+API ErrorCode TAiChannel_setFilterCutoffFreq1(Obj *o, double v) { return v == 0 ? (pset(o, "cutoff1", v), Success) : ErrorPropNotSpted; }
+API ErrorCode TAiChannel_getScaleTable(Obj *o, int *size, void *buf) { return table_get(&ai_ext(o->ctrl)->scale[o->index], size, buf); }
+API ErrorCode TAiChannel_setScaleTable(Obj *o, int size, const void *buf) { return table_set(&ai_ext(o->ctrl)->scale[o->index], size, buf); }
 
 /* the sensor description is kept per channel; sizes in characters */
 API ErrorCode TAiChannel_getSensorDescription(Obj *o, int *size, void *utfx)
@@ -244,6 +300,9 @@ static const int AI_TRIG_SOURCES[] = { 0, 16, 17, 18, 19, 20, 21, 22, 23 };   /*
 static const int AI_TRIG_ACTIONS[] = { 0, 1 };                    /* none, start */
 
 static void interval(MathInterval *x, double lo, double hi) { if (x) { x->type = 0; x->min = lo; x->max = hi; } }
+
+API void TAiFeatures_getFilterCutoffFreqRange(Obj *f, MathInterval *x) { (void)f; interval(x, 0, 0); }
+API void TAiFeatures_getFilterCutoffFreq1Range(Obj *f, MathInterval *x) { (void)f; interval(x, 0, 0); }
 
 API TArray *TAiFeatures_getConvertClockSources(Obj *f) { (void)f; return arr_ints(1, AI_CLOCK_SOURCES); }
 API void TAiFeatures_getConvertClockRange(Obj *f, MathInterval *x) { (void)f; interval(x, 1, 100000); }

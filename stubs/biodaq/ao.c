@@ -38,6 +38,10 @@ static const int AO_VRGS[] = { 3, 4, 5, 6 };
 #define AO_RATE_MAX 100000.0
 
 typedef struct MathInterval { int32_t type; double min, max; } MathInterval;
+/* scale tables (ai.c) */
+typedef struct Table { int len; unsigned char *data; } Table;
+ErrorCode table_get(Table *t, int *size, void *buf);
+ErrorCode table_set(Table *t, int size, const void *buf);
 
 static Obj *ao_features(Ctrl *c) { Obj *f = ctrl_sub(c, "AoFeatures", 1); f->kind = K_FEATURES; return f; }
 static Obj *ao_channels(Ctrl *c) { return ctrl_sub(c, "AoChannel", AO_CH); }
@@ -159,8 +163,10 @@ API ErrorCode TInstantAoCtrl_WriteAny(Ctrl *c, int chStart, int chCount, const v
 
 /* ---- TBufferedAoCtrl ---- */
 
-/* A buffered AO control's own data: the buffer of volts, one sample per channel in scan order. */
+/* An AO control's own data: the channels' scale tables; buffered: the buffer of volts, one sample
+ * per channel in scan order. */
 typedef struct AoBuf {
+    Table scale[AO_CH];
     double *data;
     int capacity;             /* samples the buffer holds: Samples x ChannelCount at Prepare */
     int count;                /* samples SetData put in */
@@ -182,7 +188,7 @@ static void ao_fire(Ctrl *c, int id, int offset, int count)
 static void ao_free_ext(Ctrl *c)
 {
     AoBuf *b = aobuf(c);
-    if (b) free(b->data);
+    if (b) { free(b->data); for (int i = 0; i < AO_CH; i++) free(b->scale[i].data); }
     free(b);
     c->ext = NULL;
 }
@@ -198,6 +204,10 @@ static AoBuf *ao_ext(Ctrl *c)
     }
     return c->ext;
 }
+
+/* the AO channels' scale tables, kept in the control's AoBuf */
+API ErrorCode TAoChannel_getScaleTable(Obj *o, int *size, void *buf) { return table_get(&ao_ext(o->ctrl)->scale[o->index], size, buf); }
+API ErrorCode TAoChannel_setScaleTable(Obj *o, int size, const void *buf) { return table_set(&ao_ext(o->ctrl)->scale[o->index], size, buf); }
 
 /* makes the buffer of Samples x ChannelCount samples; what SetData put in stays */
 static ErrorCode ao_prepare(Ctrl *c)
