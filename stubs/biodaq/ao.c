@@ -38,6 +38,10 @@ static const int AO_VRGS[] = { 3, 4, 5, 6 };
 #define AO_RATE_MAX 100000.0
 
 typedef struct MathInterval { int32_t type; double min, max; } MathInterval;
+/* scale tables (ai.c) */
+typedef struct Table { int len; unsigned char *data; } Table;
+ErrorCode table_get(Table *t, int *size, void *buf);
+ErrorCode table_set(Table *t, int size, const void *buf);
 
 static Obj *ao_features(Ctrl *c) { Obj *f = ctrl_sub(c, "AoFeatures", 1); f->kind = K_FEATURES; return f; }
 static Obj *ao_channels(Ctrl *c) { return ctrl_sub(c, "AoChannel", AO_CH); }
@@ -72,7 +76,6 @@ static ErrorCode ao_drive(Ctrl *c, int ch, double volts)
 /* ---- TAoCtrlBase ---- */
 API Obj *TAoCtrlBase_getFeatures(Ctrl *c) { return c ? ao_features(c) : NULL; }
 API TArray *TAoCtrlBase_getChannels(Ctrl *c) { return c ? arr_objs(ao_channels(c), AO_CH) : NULL; }
-API int TAoCtrlBase_getChannelCount(Ctrl *c) { return ctrl_dev(c) ? AO_CH : 0; }
 API double TAoCtrlBase_getExtRefValueForUnipolar(Ctrl *c) { return pget(&c->o, "ExtRefUnipolar", 0); }
 API ErrorCode TAoCtrlBase_setExtRefValueForUnipolar(Ctrl *c, double v) { pset(&c->o, "ExtRefUnipolar", v); return Success; }
 API double TAoCtrlBase_getExtRefValueForBipolar(Ctrl *c) { return pget(&c->o, "ExtRefBipolar", 0); }
@@ -160,8 +163,10 @@ API ErrorCode TInstantAoCtrl_WriteAny(Ctrl *c, int chStart, int chCount, const v
 
 /* ---- TBufferedAoCtrl ---- */
 
-/* A buffered AO control's own data: the buffer of volts, one sample per channel in scan order. */
+/* An AO control's own data: the channels' scale tables; buffered: the buffer of volts, one sample
+ * per channel in scan order. */
 typedef struct AoBuf {
+    Table scale[AO_CH];
     double *data;
     int capacity;             /* samples the buffer holds: Samples x ChannelCount at Prepare */
     int count;                /* samples SetData put in */
@@ -183,7 +188,7 @@ static void ao_fire(Ctrl *c, int id, int offset, int count)
 static void ao_free_ext(Ctrl *c)
 {
     AoBuf *b = aobuf(c);
-    if (b) free(b->data);
+    if (b) { free(b->data); for (int i = 0; i < AO_CH; i++) free(b->scale[i].data); }
     free(b);
     c->ext = NULL;
 }
@@ -199,6 +204,10 @@ static AoBuf *ao_ext(Ctrl *c)
     }
     return c->ext;
 }
+
+/* the AO channels' scale tables, kept in the control's AoBuf */
+API ErrorCode TAoChannel_getScaleTable(Obj *o, int *size, void *buf) { return table_get(&ao_ext(o->ctrl)->scale[o->index], size, buf); }
+API ErrorCode TAoChannel_setScaleTable(Obj *o, int size, const void *buf) { return table_set(&ao_ext(o->ctrl)->scale[o->index], size, buf); }
 
 /* makes the buffer of Samples x ChannelCount samples; what SetData put in stays */
 static ErrorCode ao_prepare(Ctrl *c)
@@ -374,18 +383,6 @@ API void TBufferedAoCtrl_Release(Ctrl *c)
     c->state = StateIdle;
 }
 
-/* status: 1 while samples are left to put out; count and offset: samples left and the next one */
-API uint8_t TBufferedAoCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset)
-{
-    AoBuf *b = c ? aobuf(c) : NULL;
-    lock();
-    int left = b ? b->count - b->pos : 0;
-    if (count) *count = left;
-    if (offset) *offset = b ? b->pos : 0;
-    unlock();
-    return left > 0;
-}
-
 API void *TBufferedAoCtrl_getBuffer(Ctrl *c) { return c && c->ext ? aobuf(c)->data : NULL; }
 API int TBufferedAoCtrl_getBufferCapacity(Ctrl *c) { return c && c->ext ? aobuf(c)->capacity : 0; }
 API Obj *TBufferedAoCtrl_getScanChannel(Ctrl *c) { return c ? scan_channel(c) : NULL; }
@@ -394,7 +391,6 @@ API Obj *TBufferedAoCtrl_getTrigger(Ctrl *c, int trigger)
 {
     return c && trigger >= 0 && trigger < 2 ? ctrl_sub(c, "Trigger", 2) + trigger : NULL;
 }
-API uint8_t TBufferedAoCtrl_getStreaming(Ctrl *c) { return c && c->ext ? aobuf(c)->streaming : 0; }
 
 API ErrorCode TBufferedAoCtrl_setStreaming(Ctrl *c, uint8_t v)
 {
