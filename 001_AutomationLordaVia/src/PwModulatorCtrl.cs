@@ -132,8 +132,8 @@ namespace Automation.LordaVia
         internal override void SerializeControl(SerializationInfo info, StreamingContext context)
         {
             base.SerializeControl(info, context);
-            // Nothing is saved in demo mode or before initialization, so a restore leaves the
-            // periods as read from the device.
+            // Nothing is saved for a read-only device or before initialization, so a restore
+            // leaves the periods as read from the device.
             if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;

@@ -177,7 +177,7 @@ namespace Automation.LordaVia
         internal override void SerializeControl(SerializationInfo info, StreamingContext context)
         {
             base.SerializeControl(info, context);
-            // Nothing is saved in demo mode or before initialization.
+            // Nothing is saved for a read-only device or before initialization.
             if (!Initialized || SelectedDevice.DeviceMode == AccessMode.ModeRead)
             {
                 return;

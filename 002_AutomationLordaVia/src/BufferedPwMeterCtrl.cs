@@ -330,21 +330,6 @@ namespace Automation.LordaVia
         }
 
         /// <summary>
-        /// Reads the measured pulse widths of a channel from the buffer without waiting.
-        /// </summary>
-        /// <param name="channel">The channel whose data is read.</param>
-        /// <param name="count">The to be read count of sample.</param>
-        /// <param name="dataBuffer">Storage the pulse widths.</param>
-        /// <returns>
-        /// <see cref="ErrorCode.Success"/>: no error occurs.
-        /// Others: An error has occurred.
-        /// </returns>
-        unsafe public ErrorCode GetData(int channel, int count, PulseWidth[] dataBuffer)
-        {
-            return NativeGetData(channel, count, dataBuffer, 0, null, null);
-        }
-
-        /// <summary>
         /// Reads the measured pulse widths of a channel from the buffer, optionally waiting until
         /// we read the specified number of samples.
         /// </summary>
@@ -362,26 +347,14 @@ namespace Automation.LordaVia
         {
             int returned2;
             double startTime2;
-            ErrorCode ret = NativeGetData(channel, count, dataBuffer, timeout, &returned2, &startTime2);
+            ErrorCode ret;
+            fixed (PulseWidth* p = dataBuffer)
+            {
+                ret = TBfdPwMeterCtrl.GetData(NativeCtrl, channel, count, p, timeout, &returned2, &startTime2);
+            }
             returned = returned2;
             startTime = startTime2;
             return ret;
-        }
-
-        /// <summary>
-        /// Shared by the GetData forms. returned and startTime may be null.
-        /// </summary>
-        unsafe private ErrorCode NativeGetData(int channel, int count, PulseWidth[] data, int timeout, int* returned, double* startTime)
-        {
-            // The driver writes count items into the pinned array, so a shorter array is refused.
-            if (data != null && data.Length < count)
-            {
-                return ErrorCode.ErrorBufferTooSmall;
-            }
-            fixed (PulseWidth* p = data)
-            {
-                return TBfdPwMeterCtrl.GetData(NativeCtrl, channel, count, p, timeout, returned, startTime);
-            }
         }
         #endregion
 

@@ -326,11 +326,6 @@ namespace Automation.LordaVia
         /// </param>
         public unsafe ErrorCode SetData(int channel, int count, PulseWidth[] dataBuffer)
         {
-            // The driver reads count items from the pinned array, so a shorter array is refused.
-            if (dataBuffer != null && dataBuffer.Length < count)
-            {
-                return ErrorCode.ErrorBufferTooSmall;
-            }
             fixed (PulseWidth* p = dataBuffer)
             {
                 return TBfdPwModulatorCtrl.SetData(NativeCtrl, channel, count, p);

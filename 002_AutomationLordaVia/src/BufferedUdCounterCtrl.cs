@@ -242,44 +242,9 @@ namespace Automation.LordaVia
         /// </returns>
         unsafe public ErrorCode GetData(int channel, int count, int[] dataBuffer)
         {
-            return NativeGetData(channel, count, dataBuffer, 0, null, null);
-        }
-
-        /// <summary>
-        /// Reads the counts of a channel from the buffer, optionally waiting until we read the
-        /// specified number of samples.
-        /// </summary>
-        /// <param name="channel">The channel whose data is read.</param>
-        /// <param name="count">The to be read count of sample.</param>
-        /// <param name="dataBuffer">Storage the counts.</param>
-        /// <param name="timeout">Time in millisecond to wait until reading the specified number of samples. Zero means non waiting.</param>
-        /// <param name="returned">Actually returned sample count.</param>
-        /// <param name="startTime">The time of the first returned sample.</param>
-        /// <returns>
-        /// <see cref="ErrorCode.Success"/>: no error occurs.
-        /// Others: An error has occurred.
-        /// </returns>
-        unsafe public ErrorCode GetData(int channel, int count, int[] dataBuffer, int timeout, out int returned, out double startTime)
-        {
-            int returned2;
-            double startTime2;
-            ErrorCode ret = NativeGetData(channel, count, dataBuffer, timeout, &returned2, &startTime2);
-            returned = returned2;
-            startTime = startTime2;
-            return ret;
-        }
-
-        /// <summary>
-        /// Shared by the GetData forms. returned and startTime may be null.
-        /// </summary>
-        unsafe private ErrorCode NativeGetData(int channel, int count, int[] data, int timeout, int* returned, double* startTime)
-        {
-            // The driver writes count items into the pinned array, so a shorter array is refused.
-            if (data != null && data.Length < count)
-                return ErrorCode.ErrorBufferTooSmall;
-            fixed (int* p = data)
+            fixed (int* p = dataBuffer)
             {
-                return TBfdUdCounterCtrl.GetData(NativeCtrl, channel, count, p, timeout, returned, startTime);
+                return TBfdUdCounterCtrl.GetData(NativeCtrl, channel, count, p, 0, null, null);
             }
         }
 

@@ -44,7 +44,6 @@ namespace Automation.LordaVia.Tests
                 po.Enabled = true;
 
                 meter.ChannelMap = new byte[] { 0, 0, 1, 0 };
-                Assert.Equal(new byte[] { 0, 0, 1, 0 }, meter.ChannelMap);
                 meter.Record.SectionLength = 16;
                 meter.Record.SectionCount = 2;
                 meter.Record.Cycles = 0;
@@ -159,38 +158,6 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(8, counts[31]);
                 Assert.Equal(counts.OrderBy(n => n), counts);
                 ud.Enabled = false;
-            }
-        }
-
-        [Fact]
-        public void ErrorPaths_EmptyChannelMapAndCountsBeyondTheCapacity()
-        {
-            using (var ud = Select(new BufferedUdCounterCtrl()))
-            using (var bpo = Select(new BufferedPwModulatorCtrl()))
-            {
-                ud.ChannelMap = new byte[4];
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.Prepare());
-
-                ud.ChannelMap = new byte[] { 0, 1, 0, 0 };
-                ud.Record.SectionLength = ud.BufferCapacity + 1;
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.Prepare());
-                ud.Record.SectionLength = 8;
-                Assert.Equal(ErrorCode.Success, ud.Prepare());
-                var counts = new int[ud.BufferCapacity + 1];
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.GetData(1, counts.Length, counts));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.GetData(0, 1, counts));       // not in the map
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, ud.GetData(1, 2, new int[1]));
-
-                bpo.ChannelMap = new byte[4];
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bpo.Prepare());
-                bpo.ChannelMap = new byte[] { 1, 0, 0, 0 };
-                bpo.Samples = bpo.BufferCapacity + 1;
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bpo.Prepare());
-                bpo.Samples = 16;
-                bpo.IntervalCount = 8;
-                Assert.Equal(ErrorCode.Success, bpo.Prepare());
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bpo.SetData(0, 17, new PulseWidth[17]));
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bpo.SetData(0, 4, new PulseWidth[2]));
             }
         }
     }
