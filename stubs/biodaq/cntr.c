@@ -208,6 +208,12 @@ API ErrorCode TCntrCtrlBase_setNoiseFilterBlockTime(Ctrl *c, double v)
     pset(&c->o, "NoiseFilterBlockTime", v);
     return Success;
 }
+/* the noise filter of the start channel (TNosFltChannel, dio.c) */
+API Obj *TCntrCtrlBase_getNoiseFilter(Ctrl *c)
+{
+    int s = ch_start(c);
+    return &ctrl_sub(c, "nosflt", CNTR_CH)[s > 0 ? s : 0];
+}
 API double TCntrCtrlBase_getMeasurementTimeout(Ctrl *c) { return pget(&c->o, "MeasurementTimeout", 1); }
 API ErrorCode TCntrCtrlBase_setMeasurementTimeout(Ctrl *c, double v)
 {
@@ -222,8 +228,12 @@ static const int OUTSIGS[] = { 0, 1, 2, 3, 4, 5, 6 };   /* OutSignalType */
 static const int NOGATE[CNTR_CH] = { 0 };
 static const int ONES[CNTR_CH] = { 1, 1, 1, 1 };
 
+static const int INTCLK[] = { 1 };   /* SignalDrop: the internal clock (one-shot delay, buffered sample clock) */
+
 typedef struct Indexer { int len; const int *v; int n; } Indexer;
 static Indexer g_capIndexer = { CNTR_CH, CAPS, sizeof CAPS / sizeof *CAPS };
+static Indexer g_clkIndexer = { CNTR_CH, INTCLK, 1 };
+static Indexer g_noIndexer = { 0, ONES, 0 };
 
 API void TCounterIndexer_Dispose(Indexer *i) { (void)i; }   /* the indexers are the model's own */
 API int TCounterIndexer_getLength(Indexer *i) { return i ? i->len : 0; }
@@ -234,6 +244,8 @@ API TArray *TCounterIndexer_getItem(Indexer *i, int ch)
 }
 
 #define LIST(name, arr, n) API TArray *TCntrFeatures_get##name(Obj *f) { (void)f; return arr_ints(n, arr); }
+#define NONE(name) LIST(name, ONES, 0)
+#define INDEXER(name, ix) API Indexer *TCntrFeatures_get##name(Obj *f) { (void)f; return &ix; }
 #define RANGE(name, lo, hi) API void TCntrFeatures_get##name(Obj *f, MathIntv *x) { (void)f; x->type = 0; x->min = lo; x->max = hi; }
 
 API int TCntrFeatures_getChannelCountMax(Obj *f) { (void)f; return CNTR_CH; }
@@ -245,6 +257,16 @@ LIST(NoiseFilterOfChannels, ONES, CNTR_CH)
 RANGE(NoiseFilterBlockTimeRange, 0, 1000)
 RANGE(MeasurementTimeoutRange, 0, 60)
 LIST(EcGateControlOfChannels, NOGATE, CNTR_CH)
+/* the model has no signal polarities, gates, external clocks, cascading or pulse-output triggers;
+ * the one-shot and the buffered counters run on the internal clock */
+INDEXER(EcClockSources, g_noIndexer) NONE(EcClockPolarities) NONE(EcGatePolarities)
+INDEXER(OsClockSources, g_clkIndexer) NONE(OsClockPolarities) INDEXER(OsGateSources, g_noIndexer) NONE(OsGatePolarities)
+NONE(TmrGatePolarities) NONE(PiCascadeGroup) NONE(PoGatePolarities) NONE(CcpGatePolarities)
+API int TCntrFeatures_getPoTriggerCount(Obj *f) { (void)f; return 0; }
+INDEXER(PoTriggerSources, g_noIndexer) NONE(PoTriggerActions) RANGE(PoTriggerDelayRange, 0, 0)
+API uint8_t TCntrFeatures_getCcpDataCtrlCodeSupported(Obj *f) { (void)f; return 0; }
+INDEXER(EcSampleClockSources, g_clkIndexer) INDEXER(PiSampleClockSources, g_clkIndexer)
+INDEXER(PoSampleClockSources, g_clkIndexer) INDEXER(UdSampleClockSources, g_clkIndexer)
 static const int FMMETHODS[] = { 0, 1, 2, 3 };   /* FreqMeasureMethod */
 LIST(FmMethods, FMMETHODS, 4)
 LIST(OsOutSignals, OUTSIGS, 7)
