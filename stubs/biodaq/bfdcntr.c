@@ -18,6 +18,9 @@
  * Trigger 0 works as common.c describes: with the action start (1) and the source 16 + k, the
  * first sample waits for the edge of AI channel k (what AO channel k drives) across the level,
  * then DelayCount clock ticks more.
+ * Setting the counter base's ChannelStart or ChannelCount sets the map to channels start ..
+ * start + count - 1, wrapping past the last counter; setting the map sets start (the first channel
+ * of its run, -1 when empty) and count (its channels in use).
  * Events carry TBfdCntrEventArgs { id + channel, channel, offset, count }. The channel objects are
  * the counter base's own ("cntr"), so TUdChannel/TPiChannel/TPoChannel settings apply.
  */
@@ -272,6 +275,16 @@ static void bfd_get_map(Ctrl *c, int count, uint8_t *map)
     unlock();
 }
 
+void bfd_map_from_start(Ctrl *c)
+{
+    Bfd *b = find(c);
+    if (!b) return;
+    int s = (int)pget(&c->o, "ChannelStart", 0), n = (int)pget(&c->o, "ChannelCount", 1);
+    lock();
+    for (int k = 0; k < CNTR_CH; k++) b->map[k] = s >= 0 && (k - s + CNTR_CH) % CNTR_CH < n;
+    unlock();
+}
+
 static ErrorCode bfd_set_map(Ctrl *c, int count, const uint8_t *map)
 {
     Bfd *b = bfd(c);
@@ -280,6 +293,11 @@ static ErrorCode bfd_set_map(Ctrl *c, int count, const uint8_t *map)
     if (c->state == StateRunning) return ErrorFuncBusy;
     lock();
     for (int k = 0; k < count && k < CNTR_CH; k++) b->map[k] = map[k] != 0;
+    int s = -1, n = nchannels(b);
+    for (int k = 0; k < CNTR_CH && s < 0; k++)
+        if (b->map[k] && (n == CNTR_CH || !b->map[(k + CNTR_CH - 1) % CNTR_CH])) s = k;
+    pset(&c->o, "ChannelStart", s);
+    pset(&c->o, "ChannelCount", n);
     unlock();
     return Success;
 }

@@ -173,6 +173,8 @@ static ErrorCode set_enabled(Ctrl *c, int on)
     return Success;
 }
 
+void bfd_map_from_start(Ctrl *c);   /* bfdcntr.c: a buffered counter's map follows start and count */
+
 static void cntr_stop(Ctrl *c) { if (c->ext && ((Cntr *)c->ext)->enabled) set_enabled(c, 0); }
 
 /* ---- TCntrCtrlBase ---- */
@@ -189,6 +191,7 @@ API ErrorCode TCntrCtrlBase_setChannelStart(Ctrl *c, int v)
     if (v >= CNTR_CH) return ErrorParamOutOfRange;
     if (X(c)->enabled) return ErrorFuncBusy;
     pset(&c->o, "ChannelStart", v);
+    bfd_map_from_start(c);
     return Success;
 }
 
@@ -198,6 +201,7 @@ API ErrorCode TCntrCtrlBase_setChannelCount(Ctrl *c, int v)
     if (v <= 0 || v > CNTR_CH) return ErrorParamOutOfRange;
     if (X(c)->enabled) return ErrorFuncBusy;
     pset(&c->o, "ChannelCount", v);
+    bfd_map_from_start(c);
     return Success;
 }
 

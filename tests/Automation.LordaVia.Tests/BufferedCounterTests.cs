@@ -84,6 +84,7 @@ namespace Automation.LordaVia.Tests
             using (var pi = Select(new PwMeterCtrl()))
             {
                 bpo.ChannelMap = new byte[] { 0, 1, 0, 0 };
+                Assert.Equal(new[] { 1, 1 }, new[] { bpo.ChannelStart, bpo.ChannelCount });
                 bpo.Samples = 8;
                 bpo.IntervalCount = 4;
                 bpo.Streaming = false;
@@ -124,7 +125,9 @@ namespace Automation.LordaVia.Tests
             using (var ud = Select(new BufferedUdCounterCtrl()))
             {
                 Assert.Equal(ErrorCode.Success, ao.Write(0, 0.0));
-                ud.ChannelMap = new byte[] { 1, 0, 0, 0 };
+                ud.ChannelStart = 3;
+                ud.ChannelCount = 2;                       // channels 3 and 0, wrapping past the last counter
+                Assert.Equal(new byte[] { 1, 0, 0, 1 }, ud.ChannelMap);
                 ud.SampleClkRate = 1e9;                    // clamped to the sample clock range
                 Assert.Equal(100000, ud.SampleClkRate);
                 ud.SampleClkRate = 200;
@@ -149,8 +152,8 @@ namespace Automation.LordaVia.Tests
                 lock (ready) Assert.Empty(ready);          // no samples before the trigger
                 Assert.Equal(ErrorCode.Success, ao.Write(0, 5.0));
                 Pulses(dout, 0, 5);
-                Assert.True(WaitFor(() => { lock (stopped) return stopped.Count == 1; }));
-                lock (ready) Assert.Equal(4, ready.Count);
+                Assert.True(WaitFor(() => { lock (stopped) return stopped.Count == 2; }));
+                lock (ready) Assert.Equal(8, ready.Count);
 
                 var counts = new int[32];
                 Assert.Equal(ErrorCode.Success, ud.GetData(0, 32, counts));
