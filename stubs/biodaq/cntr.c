@@ -7,6 +7,7 @@
  * Wiring: rising edges on DO port 0 bit k count on counter k (Dev.edges[k]); a timer pulse channel
  * puts out Dev.outFreq[k], a PWM channel Dev.outHi/outLo[k]; the meters read those on channel k.
  * The one-shot's delay is counted on the stand-in's internal 1 kHz clock (DelayCount n = n ms).
+ * A running timer pulse raises EVT_TMR_CNT0_OVERFLOW once a period, its args { id + k, channel k }.
  * An up-down counter's snap sources are the DI channel interrupts (DiintOfChannel0 + b): a rising
  * edge on DO port 0 bit b, which drives DI port 0 bit b, snaps the control's channel values.
  */
@@ -32,7 +33,7 @@ typedef struct Cntr {
     int enabled;
     int64_t base[CNTR_CH];          /* edges at enable / value reset */
     int32_t held[CNTR_CH];          /* value when disabled */
-    double osDue[CNTR_CH];          /* one-shot: time the event is due, 0 when none */
+    double osDue[CNTR_CH];          /* one-shot, timer pulse: time the next event is due, 0 when none */
     int ovf[CNTR_CH];               /* pulse-width meter: overflow raised */
     int snap[8]; int nsnap;         /* up-down: snap sources */
     int64_t snapSeen[CNTR_CH];
@@ -107,6 +108,11 @@ static void *cntr_worker(void *arg)
                 CntrEventArgs a = { EvtCtrOneShot, k };
                 ctrl_fire(c, EvtCtrOneShot, &a);
             }
+            while (c->scenario == SceTimerPulse && c->run && d->outFreq[k] > 0 && now_sec() >= x->osDue[k]) {
+                x->osDue[k] += 1 / d->outFreq[k];
+                CntrEventArgs a = { EVT_TMR_CNT0_OVERFLOW + k, k };
+                ctrl_fire(c, EVT_TMR_CNT0_OVERFLOW, &a);
+            }
             if (c->scenario == ScePwMeter && !x->ovf[k]) {
                 PulseWidth pw = measured(d, k);
                 double t = pget(&chans(c)[k], "Timeup", 0);
@@ -155,7 +161,10 @@ static ErrorCode set_enabled(Ctrl *c, int on)
         if (!on && x->enabled) x->held[k] = ec_value(c, x, k);
         if (on && !x->enabled) x->base[k] = d->edges[k];
         switch (c->scenario) {
-        case SceTimerPulse: d->outFreq[k] = on ? pget(ch, "Frequency", 0) : 0; break;
+        case SceTimerPulse:
+            d->outFreq[k] = on ? pget(ch, "Frequency", 1) : 0;
+            x->osDue[k] = on ? now_sec() + 1 / d->outFreq[k] : 0;
+            break;
         case ScePwModulator:
             d->outHi[k] = on ? pget(ch, "HiPeriod", 0) : 0;
             d->outLo[k] = on ? pget(ch, "LoPeriod", 0) : 0;
@@ -168,7 +177,8 @@ static ErrorCode set_enabled(Ctrl *c, int on)
     x->enabled = on;
     unlock();
     pset(&c->o, "Enabled", on);
-    if (on && (c->scenario == SceOneShot || c->scenario == ScePwMeter || c->scenario == SceUdCounter))
+    if (on && (c->scenario == SceOneShot || c->scenario == ScePwMeter || c->scenario == SceUdCounter
+               || c->scenario == SceTimerPulse))
         ctrl_start(c, cntr_worker);
     return Success;
 }

@@ -55,9 +55,15 @@ namespace Automation.LordaVia.Tests
             using (var tmr = Select(new TimerPulseCtrl()))
             using (var fm = Select(new FreqMeterCtrl()))
             {
+                var ticks = new List<CntrEventArgs>();
+                tmr.TimerTick += (s, e) => { lock (ticks) ticks.Add(e); };
                 tmr.ChannelStart = 1;
                 tmr.Frequency = 250;
+                var t0 = DateTime.UtcNow;
                 tmr.Enabled = true;
+                Assert.True(WaitFor(() => { lock (ticks) return ticks.Count >= 20; }));
+                Assert.InRange((DateTime.UtcNow - t0).TotalMilliseconds, 76, 150);   // one tick a 4 ms period
+                lock (ticks) Assert.All(ticks, e => Assert.Equal(1, e.Channel));
                 fm.ChannelStart = 1;
                 fm.Enabled = true;
                 double f;
@@ -69,6 +75,10 @@ namespace Automation.LordaVia.Tests
                 tmr.Enabled = false;
                 Assert.Equal(ErrorCode.Success, fm.Read(out f));
                 Assert.Equal(0, f);
+                int n;
+                lock (ticks) n = ticks.Count;
+                Thread.Sleep(50);
+                lock (ticks) Assert.Equal(n, ticks.Count);
             }
         }
 
