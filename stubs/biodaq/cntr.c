@@ -7,6 +7,7 @@
  * Wiring: rising edges on DO port 0 bit k count on counter k (Dev.edges[k]); a timer pulse channel
  * puts out Dev.outFreq[k], a PWM channel Dev.outHi/outLo[k]; the meters read those on channel k.
  * The one-shot's delay is counted on the stand-in's internal 1 kHz clock (DelayCount n = n ms).
+ * A running timer pulse raises EVT_TMR_CNT0_OVERFLOW once a period, its args { id + k, channel k }.
  * An up-down counter's snap sources are the DI channel interrupts (DiintOfChannel0 + b): a rising
  * edge on DO port 0 bit b, which drives DI port 0 bit b, snaps the control's channel values.
  */
@@ -32,7 +33,7 @@ typedef struct Cntr {
     int enabled;
     int64_t base[CNTR_CH];          /* edges at enable / value reset */
     int32_t held[CNTR_CH];          /* value when disabled */
-    double osDue[CNTR_CH];          /* one-shot: time the event is due, 0 when none */
+    double osDue[CNTR_CH];          /* one-shot, timer pulse: time the next event is due, 0 when none */
     int ovf[CNTR_CH];               /* pulse-width meter: overflow raised */
     int snap[8]; int nsnap;         /* up-down: snap sources */
     int64_t snapSeen[CNTR_CH];
@@ -107,6 +108,11 @@ static void *cntr_worker(void *arg)
                 CntrEventArgs a = { EvtCtrOneShot, k };
                 ctrl_fire(c, EvtCtrOneShot, &a);
             }
+            while (c->scenario == SceTimerPulse && c->run && d->outFreq[k] > 0 && now_sec() >= x->osDue[k]) {
+                x->osDue[k] += 1 / d->outFreq[k];
+                CntrEventArgs a = { EVT_TMR_CNT0_OVERFLOW + k, k };
+                ctrl_fire(c, EVT_TMR_CNT0_OVERFLOW, &a);
+            }
             if (c->scenario == ScePwMeter && !x->ovf[k]) {
                 PulseWidth pw = measured(d, k);
                 double t = pget(&chans(c)[k], "Timeup", 0);
@@ -155,7 +161,10 @@ static ErrorCode set_enabled(Ctrl *c, int on)
         if (!on && x->enabled) x->held[k] = ec_value(c, x, k);
         if (on && !x->enabled) x->base[k] = d->edges[k];
         switch (c->scenario) {
-        case SceTimerPulse: d->outFreq[k] = on ? pget(ch, "Frequency", 0) : 0; break;
+        case SceTimerPulse:
+            d->outFreq[k] = on ? pget(ch, "Frequency", 1) : 0;
+            x->osDue[k] = on ? now_sec() + 1 / d->outFreq[k] : 0;
+            break;
         case ScePwModulator:
             d->outHi[k] = on ? pget(ch, "HiPeriod", 0) : 0;
             d->outLo[k] = on ? pget(ch, "LoPeriod", 0) : 0;
@@ -168,10 +177,13 @@ static ErrorCode set_enabled(Ctrl *c, int on)
     x->enabled = on;
     unlock();
     pset(&c->o, "Enabled", on);
-    if (on && (c->scenario == SceOneShot || c->scenario == ScePwMeter || c->scenario == SceUdCounter))
+    if (on && (c->scenario == SceOneShot || c->scenario == ScePwMeter || c->scenario == SceUdCounter
+               || c->scenario == SceTimerPulse))
         ctrl_start(c, cntr_worker);
     return Success;
 }
+
+void bfd_map_from_start(Ctrl *c);   /* bfdcntr.c: a buffered counter's map follows start and count */
 
 static void cntr_stop(Ctrl *c) { if (c->ext && ((Cntr *)c->ext)->enabled) set_enabled(c, 0); }
 
@@ -189,6 +201,7 @@ API ErrorCode TCntrCtrlBase_setChannelStart(Ctrl *c, int v)
     if (v >= CNTR_CH) return ErrorParamOutOfRange;
     if (X(c)->enabled) return ErrorFuncBusy;
     pset(&c->o, "ChannelStart", v);
+    bfd_map_from_start(c);
     return Success;
 }
 
@@ -198,6 +211,7 @@ API ErrorCode TCntrCtrlBase_setChannelCount(Ctrl *c, int v)
     if (v <= 0 || v > CNTR_CH) return ErrorParamOutOfRange;
     if (X(c)->enabled) return ErrorFuncBusy;
     pset(&c->o, "ChannelCount", v);
+    bfd_map_from_start(c);
     return Success;
 }
 
@@ -207,6 +221,12 @@ API ErrorCode TCntrCtrlBase_setNoiseFilterBlockTime(Ctrl *c, double v)
     if (v < 0 || v > 1000) return ErrorPropValueOutOfRange;
     pset(&c->o, "NoiseFilterBlockTime", v);
     return Success;
+}
+/* the noise filter of the start channel (TNosFltChannel, dio.c) */
+API Obj *TCntrCtrlBase_getNoiseFilter(Ctrl *c)
+{
+    int s = ch_start(c);
+    return &ctrl_sub(c, "nosflt", CNTR_CH)[s > 0 ? s : 0];
 }
 API double TCntrCtrlBase_getMeasurementTimeout(Ctrl *c) { return pget(&c->o, "MeasurementTimeout", 1); }
 API ErrorCode TCntrCtrlBase_setMeasurementTimeout(Ctrl *c, double v)
@@ -222,8 +242,12 @@ static const int OUTSIGS[] = { 0, 1, 2, 3, 4, 5, 6 };   /* OutSignalType */
 static const int NOGATE[CNTR_CH] = { 0 };
 static const int ONES[CNTR_CH] = { 1, 1, 1, 1 };
 
+static const int INTCLK[] = { 1 };   /* SignalDrop: the internal clock (one-shot delay, buffered sample clock) */
+
 typedef struct Indexer { int len; const int *v; int n; } Indexer;
 static Indexer g_capIndexer = { CNTR_CH, CAPS, sizeof CAPS / sizeof *CAPS };
+static Indexer g_clkIndexer = { CNTR_CH, INTCLK, 1 };
+static Indexer g_noIndexer = { 0, ONES, 0 };
 
 API void TCounterIndexer_Dispose(Indexer *i) { (void)i; }   /* the indexers are the model's own */
 API int TCounterIndexer_getLength(Indexer *i) { return i ? i->len : 0; }
@@ -234,6 +258,8 @@ API TArray *TCounterIndexer_getItem(Indexer *i, int ch)
 }
 
 #define LIST(name, arr, n) API TArray *TCntrFeatures_get##name(Obj *f) { (void)f; return arr_ints(n, arr); }
+#define NONE(name) LIST(name, ONES, 0)
+#define INDEXER(name, ix) API Indexer *TCntrFeatures_get##name(Obj *f) { (void)f; return &ix; }
 #define RANGE(name, lo, hi) API void TCntrFeatures_get##name(Obj *f, MathIntv *x) { (void)f; x->type = 0; x->min = lo; x->max = hi; }
 
 API int TCntrFeatures_getChannelCountMax(Obj *f) { (void)f; return CNTR_CH; }
@@ -245,6 +271,16 @@ LIST(NoiseFilterOfChannels, ONES, CNTR_CH)
 RANGE(NoiseFilterBlockTimeRange, 0, 1000)
 RANGE(MeasurementTimeoutRange, 0, 60)
 LIST(EcGateControlOfChannels, NOGATE, CNTR_CH)
+/* the model has no signal polarities, gates, external clocks, cascading or pulse-output triggers;
+ * the one-shot and the buffered counters run on the internal clock */
+INDEXER(EcClockSources, g_noIndexer) NONE(EcClockPolarities) NONE(EcGatePolarities)
+INDEXER(OsClockSources, g_clkIndexer) NONE(OsClockPolarities) INDEXER(OsGateSources, g_noIndexer) NONE(OsGatePolarities)
+NONE(TmrGatePolarities) NONE(PiCascadeGroup) NONE(PoGatePolarities) NONE(CcpGatePolarities)
+API int TCntrFeatures_getPoTriggerCount(Obj *f) { (void)f; return 0; }
+INDEXER(PoTriggerSources, g_noIndexer) NONE(PoTriggerActions) RANGE(PoTriggerDelayRange, 0, 0)
+API uint8_t TCntrFeatures_getCcpDataCtrlCodeSupported(Obj *f) { (void)f; return 0; }
+INDEXER(EcSampleClockSources, g_clkIndexer) INDEXER(PiSampleClockSources, g_clkIndexer)
+INDEXER(PoSampleClockSources, g_clkIndexer) INDEXER(UdSampleClockSources, g_clkIndexer)
 static const int FMMETHODS[] = { 0, 1, 2, 3 };   /* FreqMeasureMethod */
 LIST(FmMethods, FMMETHODS, 4)
 LIST(OsOutSignals, OUTSIGS, 7)

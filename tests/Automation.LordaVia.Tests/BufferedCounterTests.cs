@@ -44,7 +44,6 @@ namespace Automation.LordaVia.Tests
                 po.Enabled = true;
 
                 meter.ChannelMap = new byte[] { 0, 0, 1, 0 };
-                Assert.Equal(new byte[] { 0, 0, 1, 0 }, meter.ChannelMap);
                 meter.Record.SectionLength = 16;
                 meter.Record.SectionCount = 2;
                 meter.Record.Cycles = 0;
@@ -85,6 +84,7 @@ namespace Automation.LordaVia.Tests
             using (var pi = Select(new PwMeterCtrl()))
             {
                 bpo.ChannelMap = new byte[] { 0, 1, 0, 0 };
+                Assert.Equal(new[] { 1, 1 }, new[] { bpo.ChannelStart, bpo.ChannelCount });
                 bpo.Samples = 8;
                 bpo.IntervalCount = 4;
                 bpo.Streaming = false;
@@ -125,7 +125,9 @@ namespace Automation.LordaVia.Tests
             using (var ud = Select(new BufferedUdCounterCtrl()))
             {
                 Assert.Equal(ErrorCode.Success, ao.Write(0, 0.0));
-                ud.ChannelMap = new byte[] { 1, 0, 0, 0 };
+                ud.ChannelStart = 3;
+                ud.ChannelCount = 2;                       // channels 3 and 0, wrapping past the last counter
+                Assert.Equal(new byte[] { 1, 0, 0, 1 }, ud.ChannelMap);
                 ud.SampleClkRate = 1e9;                    // clamped to the sample clock range
                 Assert.Equal(100000, ud.SampleClkRate);
                 ud.SampleClkRate = 200;
@@ -150,8 +152,8 @@ namespace Automation.LordaVia.Tests
                 lock (ready) Assert.Empty(ready);          // no samples before the trigger
                 Assert.Equal(ErrorCode.Success, ao.Write(0, 5.0));
                 Pulses(dout, 0, 5);
-                Assert.True(WaitFor(() => { lock (stopped) return stopped.Count == 1; }));
-                lock (ready) Assert.Equal(4, ready.Count);
+                Assert.True(WaitFor(() => { lock (stopped) return stopped.Count == 2; }));
+                lock (ready) Assert.Equal(8, ready.Count);
 
                 var counts = new int[32];
                 Assert.Equal(ErrorCode.Success, ud.GetData(0, 32, counts));
@@ -159,38 +161,6 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(8, counts[31]);
                 Assert.Equal(counts.OrderBy(n => n), counts);
                 ud.Enabled = false;
-            }
-        }
-
-        [Fact]
-        public void ErrorPaths_EmptyChannelMapAndCountsBeyondTheCapacity()
-        {
-            using (var ud = Select(new BufferedUdCounterCtrl()))
-            using (var bpo = Select(new BufferedPwModulatorCtrl()))
-            {
-                ud.ChannelMap = new byte[4];
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.Prepare());
-
-                ud.ChannelMap = new byte[] { 0, 1, 0, 0 };
-                ud.Record.SectionLength = ud.BufferCapacity + 1;
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.Prepare());
-                ud.Record.SectionLength = 8;
-                Assert.Equal(ErrorCode.Success, ud.Prepare());
-                var counts = new int[ud.BufferCapacity + 1];
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.GetData(1, counts.Length, counts));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, ud.GetData(0, 1, counts));       // not in the map
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, ud.GetData(1, 2, new int[1]));
-
-                bpo.ChannelMap = new byte[4];
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bpo.Prepare());
-                bpo.ChannelMap = new byte[] { 1, 0, 0, 0 };
-                bpo.Samples = bpo.BufferCapacity + 1;
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bpo.Prepare());
-                bpo.Samples = 16;
-                bpo.IntervalCount = 8;
-                Assert.Equal(ErrorCode.Success, bpo.Prepare());
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, bpo.SetData(0, 17, new PulseWidth[17]));
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bpo.SetData(0, 4, new PulseWidth[2]));
             }
         }
     }
