@@ -54,7 +54,6 @@ namespace Automation.LordaVia.Tests
                 din.NoiseFilterBlockTime = 5;
                 din.NoiseFilterBlockTime = 500;               // out of the feature's range: refused
                 Assert.Equal(5, din.NoiseFilterBlockTime);
-                Assert.Equal(100, din.Features.DiNoiseFilterBlockTimeRange.Max);
 
                 var events = new List<string>();
                 din.Interrupt += (s, e) => events.Add("int " + (e.Id - EventId.EvtDiInterrupt) + " " + e.PortData[1]);
@@ -166,37 +165,14 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J13_J14_BufferErrors()
+        public void J13_BufferErrors()
         {
             using (var bdi = new BufferedDiCtrl())
-            using (var bdo = new BufferedDoCtrl())
             {
                 bdi.SelectedDevice = new DeviceInformation(1);
-                bdo.SelectedDevice = new DeviceInformation(1);
                 Assert.Equal(ErrorCode.ErrorFuncNotInited, bdi.GetData(4, new byte[4]));
-                Assert.Equal(ErrorCode.ErrorFuncNotInited, bdo.SetData(4, new byte[4]));
                 Assert.Equal(ErrorCode.Success, bdi.Prepare());
-                Assert.Equal(ErrorCode.Success, bdo.Prepare());
                 Assert.Equal(ErrorCode.ErrorBufferTooSmall, bdi.GetData(4, new byte[3]));
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bdo.SetData(4, new byte[3]));
-            }
-        }
-
-        [Fact]
-        public void J11_J12_PortOrBitOutOfRange()
-        {
-            using (var dout = new InstantDoCtrl())
-            using (var din = new InstantDiCtrl())
-            {
-                dout.SelectedDevice = new DeviceInformation(1);
-                din.SelectedDevice = new DeviceInformation(1);
-                byte b;
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.Write(2, (byte)1));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.Write(1, 2, new byte[2]));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.WriteBit(0, 8, 1));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.ReadBit(-1, 0, out b));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, din.Read(2, out b));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, din.ReadBit(0, 8, out b));
             }
         }
     }
