@@ -107,6 +107,19 @@ API TArray *TDioFeatures_getDiintTriggerEdges(Obj *f)
 API TArray *TDioFeatures_getDiintOfChannels(Obj *f) { (void)f; return di_channels(); }
 API TArray *TDioFeatures_getDiCosintOfPorts(Obj *f) { (void)f; return di_ports(); }
 API TArray *TDioFeatures_getDiPmintOfPorts(Obj *f) { (void)f; return di_ports(); }
+API TArray *TDioFeatures_getDiintGateOfChannels(Obj *f) { (void)f; return arr_new(0, 1); }   /* no gates */
+API TArray *TDioFeatures_getDiSnapEventSources(Obj *f)
+{
+    static const int evts[] = { EvtDiInterrupt, EvtDiStatusChange, EvtDiPatternMatch };
+    return f->ctrl->scenario == SceInstantDi ? arr_ints(3, evts) : arr_new(0, sizeof(int));
+}
+API TArray *TDioFeatures_getDoFreezeSignalSources(Obj *f) { (void)f; return arr_new(0, sizeof(int)); }
+API void TDioFeatures_getDoReflectWdtFeedIntervalRange(Obj *f, DioInterval *x) { (void)f; memset(x, 0, sizeof *x); }
+API int TDioFeatures_getDoPresetValueDepository(Obj *f) { (void)f; return 1; }   /* DepositoryOnSystem: kept per port object */
+#define DO_CIRCUIT_TTL 0         /* DoCircuitType: the model's outputs are plain logic */
+API TArray *TDioFeatures_getDoCircuitSelectableTypes(Obj *f) { (void)f; int t = DO_CIRCUIT_TTL; return arr_ints(1, &t); }
+API int TDioFeatures_getResolution(Obj *f) { (void)f; return 8; }   /* 8 lines a port */
+API int TDioFeatures_getDataSize(Obj *f) { (void)f; return 1; }     /* one byte a port */
 
 /* ---- TDioPort ---- */
 API int TDioPort_getPort(Obj *p) { return p->index; }
@@ -117,6 +130,24 @@ API ErrorCode TDioPort_setDirection(Obj *p, int v)
 }
 API uint8_t TDioPort_getDiInversePort(Obj *p) { return (uint8_t)pget(p, "DiInverse", 0); }
 API ErrorCode TDioPort_setDiInversePort(Obj *p, uint8_t v) { pset(p, "DiInverse", v); return Success; }
+/* open state: the values DiOpenState names (PullHigh 0, PullLow 0x11, TriState 0x33); stored only,
+ * as every input line is wired to its output line */
+API uint8_t TDioPort_getDiOpenState(Obj *p) { return (uint8_t)pget(p, "DiOpenState", 0); }
+API ErrorCode TDioPort_setDiOpenState(Obj *p, uint8_t v)
+{
+    if (v != 0 && v != 0x11 && v != 0x33) return ErrorPropValueOutOfRange;
+    pset(p, "DiOpenState", v);
+    return Success;
+}
+API uint8_t TDioPort_getDoPresetValue(Obj *p) { return (uint8_t)pget(p, "DoPreset", 0); }
+API ErrorCode TDioPort_setDoPresetValue(Obj *p, uint8_t v) { pset(p, "DoPreset", v); return Success; }
+API int TDioPort_getDoCircuitType(Obj *p) { return (int)pget(p, "DoCircuit", DO_CIRCUIT_TTL); }
+API ErrorCode TDioPort_setDoCircuitType(Obj *p, int v)
+{
+    if (v != DO_CIRCUIT_TTL) return ErrorPropValueOutOfRange;
+    pset(p, "DoCircuit", v);
+    return Success;
+}
 
 /* ---- TInstantDoCtrl ---- */
 API ErrorCode TInstantDoCtrl_WriteAny(Ctrl *c, int start, int count, const uint8_t *buf)
@@ -294,10 +325,33 @@ API TArray *TDioFeatures_getDoConvertClockSources(Obj *f) { (void)f; return cloc
 static void clock_range(DioInterval *x) { x->type = 0; x->min = CLOCK_MIN; x->max = CLOCK_MAX; }
 API void TDioFeatures_getDiConvertClockRange(Obj *f, DioInterval *x) { (void)f; clock_range(x); }
 API void TDioFeatures_getDoConvertClockRange(Obj *f, DioInterval *x) { (void)f; clock_range(x); }
-API int TDioFeatures_getDiTriggerCount(Obj *f) { (void)f; return 0; }   /* the model has no triggers */
-API int TDioFeatures_getDoTriggerCount(Obj *f) { (void)f; return 0; }
+API int TDioFeatures_getDiSamplingMethod(Obj *f) { (void)f; return 0; }   /* EqualTimeSwitch */
+API int TDioFeatures_getDoSamplingMethod(Obj *f) { (void)f; return 0; }
 API uint8_t TDioFeatures_getDiRetriggerable(Obj *f) { (void)f; return 0; }
 API uint8_t TDioFeatures_getDoRetriggerable(Obj *f) { (void)f; return 0; }
+
+/* one trigger, the start trigger (common.c): source none or AI channel k (16 + k), action none or
+ * start; a second trigger index has none of it */
+#define TRIG_SRC_AI0    16
+#define TRIG_ACT_START  1
+static const int TRIG_SOURCES[] = { 0, 16, 17, 18, 19, 20, 21, 22, 23 };
+static const int TRIG_ACTIONS[] = { 0, TRIG_ACT_START };
+static TArray *trig_list(int t, int n, const int *v) { return t == 0 ? arr_ints(n, v) : arr_new(0, sizeof(int)); }
+static void trig_delay(int t, DioInterval *x) { x->type = 0; x->min = 0; x->max = t == 0 ? 1000000 : 0; }
+API int TDioFeatures_getDiTriggerCount(Obj *f) { (void)f; return 1; }
+API int TDioFeatures_getDoTriggerCount(Obj *f) { (void)f; return 1; }
+API TArray *TDioFeatures_getDiTriggerSources(Obj *f, int t) { (void)f; return trig_list(t, 9, TRIG_SOURCES); }
+API TArray *TDioFeatures_getDoTriggerSources(Obj *f, int t) { (void)f; return trig_list(t, 9, TRIG_SOURCES); }
+API TArray *TDioFeatures_getDiTriggerActions(Obj *f, int t) { (void)f; return trig_list(t, 2, TRIG_ACTIONS); }
+API TArray *TDioFeatures_getDoTriggerActions(Obj *f, int t) { (void)f; return trig_list(t, 2, TRIG_ACTIONS); }
+API void TDioFeatures_getDiTriggerDelayRange(Obj *f, int t, DioInterval *x) { (void)f; trig_delay(t, x); }
+API void TDioFeatures_getDoTriggerDelayRange(Obj *f, int t, DioInterval *x) { (void)f; trig_delay(t, x); }
+API int TDioFeatures_getDiTriggerSourceVrg(Obj *f, int t) { (void)f; return t == 0 ? 3 : 0; }   /* ±10 V */
+API int TDioFeatures_getDoTriggerSourceVrg(Obj *f, int t) { (void)f; return t == 0 ? 3 : 0; }
+API double TDioFeatures_getDiTriggerHysteresisIndexMax(Obj *f, int t) { (void)f; return t == 0 ? 10 : 0; }
+API double TDioFeatures_getDoTriggerHysteresisIndexMax(Obj *f, int t) { (void)f; return t == 0 ? 10 : 0; }
+API int TDioFeatures_getDiTriggerHysteresisIndexStep(Obj *f, int t) { (void)f; return t == 0; }
+API int TDioFeatures_getDoTriggerHysteresisIndexStep(Obj *f, int t) { (void)f; return t == 0; }
 
 /* TScanPort: the ports a buffered DIO control scans and how its buffer is cut into sections */
 API int TScanPort_getPortStart(Obj *o) { return (int)pget(o, "PortStart", 0); }
@@ -343,8 +397,13 @@ API ErrorCode TScanPort_setPortMap(Obj *o, int count, const uint8_t *map)
     return Success;
 }
 
-/* the convert clock of the buffered DIO controls is the shared one (common.c) */
+/* the convert clock and trigger of the buffered DIO controls are the shared ones (common.c) */
 double TConvertClock_getRate(Obj *o);
+int TTrigger_getSource(Obj *o);
+int TTrigger_getEdge(Obj *o);
+int TTrigger_getAction(Obj *o);
+int TTrigger_getDelayCount(Obj *o);
+double TTrigger_getLevel(Obj *o);
 
 typedef struct Bfd {
     uint8_t *buf; int cap;         /* one byte a port sample */
@@ -360,6 +419,7 @@ typedef struct BfdArgs { int32_t id, offset, count, markCount; } BfdArgs;
 
 static Obj *scan_port(Ctrl *c) { return ctrl_sub(c, "scanPort", 1); }
 static Obj *cnvt_clock(Ctrl *c) { return ctrl_sub(c, "convertClock", 1); }
+static Obj *trigger(Ctrl *c) { return ctrl_sub(c, "trigger", 1); }
 
 static void bfd_fire(Ctrl *c, int id, int offset, int count)
 {
@@ -416,12 +476,32 @@ static void wait_samples(Ctrl *c, Bfd *b, int samples)
     for (int i = 0; i < (ms > 0 ? ms : 1) && c->run; i++) sleep_ms(1);
 }
 
-/* DI: each section samples the scanned input ports from the wiring */
+/* the start trigger: with the action start on AI channel k, waits until the volts on AI channel k
+ * (what AO channel k drives) cross the level on the trigger's edge (1 rising, 2 falling), then
+ * DelayCount samples of the convert clock */
+static void wait_trigger(Ctrl *c, Bfd *b, Dev *d)
+{
+    Obj *t = trigger(c);
+    int ch = TTrigger_getSource(t) - TRIG_SRC_AI0;
+    if (TTrigger_getAction(t) != TRIG_ACT_START || ch < 0 || ch >= AI_CH) return;
+    double level = TTrigger_getLevel(t), prev = ch < AO_CH ? d->ao[ch] : 0;
+    int falling = TTrigger_getEdge(t) == 2;
+    while (c->run) {
+        double v = ch < AO_CH ? d->ao[ch] : 0;
+        if (falling ? (prev > level && v <= level) : (prev < level && v >= level)) break;
+        prev = v;
+        sleep_ms(1);
+    }
+    if (TTrigger_getDelayCount(t) > 0) wait_samples(c, b, TTrigger_getDelayCount(t));
+}
+
+/* DI: after the start trigger, each section samples the scanned input ports from the wiring */
 static void *bdi_worker(void *arg)
 {
     Ctrl *c = arg;
     Bfd *b = c->ext;
     Dev *d = ctrl_dev(c);
+    wait_trigger(c, b, d);
     for (int n = 0; c->run && (b->streaming || n < b->sects); n++) {
         wait_samples(c, b, b->sect / b->ports);
         if (!c->run) break;
@@ -443,13 +523,15 @@ static void *bdi_worker(void *arg)
     return NULL;
 }
 
-/* DO: each section of the data SetData gave is written to the scanned output ports */
+/* DO: after the start trigger, each section of the data SetData gave is written to the scanned
+ * output ports */
 static void *bdo_worker(void *arg)
 {
     Ctrl *c = arg;
     Bfd *b = c->ext;
     Dev *d = ctrl_dev(c);
     int pos = 0;
+    wait_trigger(c, b, d);
     while (c->run && pos < b->count) {
         int n = b->count - pos < b->sect ? b->count - pos : b->sect;
         wait_samples(c, b, n / b->ports);
@@ -483,6 +565,21 @@ static ErrorCode bfd_start(Ctrl *c, void *(*worker)(void *))
     return Success;
 }
 
+/* one non-streaming pass over the prepared buffer, with the events of Start; returns when it ends */
+static ErrorCode bfd_run_once(Ctrl *c, void *(*worker)(void *))
+{
+    ErrorCode e = c->state == StateRunning ? ErrorFuncBusy : c->ext && ((Bfd *)c->ext)->buf ? Success : bfd_prepare(c);
+    if (e != Success) return e;
+    Bfd *b = c->ext;
+    int streaming = b->streaming;
+    b->streaming = 0;
+    if ((e = bfd_start(c, worker)) == Success)
+        while (c->state == StateRunning) sleep_ms(1);
+    ctrl_join(c);
+    b->streaming = streaming;
+    return e;
+}
+
 static ErrorCode bfd_stop_run(Ctrl *c)
 {
     if (!ctrl_dev(c)) return ErrorFuncNotInited;
@@ -501,6 +598,7 @@ static int bfd_status(Ctrl *c, int *count, int *offset)
 /* ---- TBufferedDiCtrl ---- */
 API ErrorCode TBufferedDiCtrl_Prepare(Ctrl *c) { return bfd_prepare(c); }
 API ErrorCode TBufferedDiCtrl_Start(Ctrl *c) { return bfd_start(c, bdi_worker); }
+API ErrorCode TBufferedDiCtrl_RunOnce(Ctrl *c) { return bfd_run_once(c, bdi_worker); }
 API ErrorCode TBufferedDiCtrl_Stop(Ctrl *c) { return bfd_stop_run(c); }
 API void TBufferedDiCtrl_Release(Ctrl *c) { if (c) bfd_release(c); }
 API uint8_t TBufferedDiCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return bfd_status(c, count, offset); }
@@ -508,6 +606,7 @@ API void *TBufferedDiCtrl_getBuffer(Ctrl *c) { Bfd *b = c->ext; return b ? b->bu
 API int TBufferedDiCtrl_getBufferCapacity(Ctrl *c) { Bfd *b = c->ext; return b ? b->cap : 0; }
 API Obj *TBufferedDiCtrl_getScanPort(Ctrl *c) { return scan_port(c); }
 API Obj *TBufferedDiCtrl_getConvertClock(Ctrl *c) { return cnvt_clock(c); }
+API Obj *TBufferedDiCtrl_getTrigger(Ctrl *c, int t) { return t == 0 ? trigger(c) : NULL; }
 API uint8_t TBufferedDiCtrl_getStreaming(Ctrl *c) { return pget(&c->o, "Streaming", 0) != 0; }
 API ErrorCode TBufferedDiCtrl_setStreaming(Ctrl *c, uint8_t v)
 {
@@ -543,6 +642,7 @@ API ErrorCode TBufferedDiCtrl_GetData(Ctrl *c, int count, uint8_t *buf, int time
 /* ---- TBufferedDoCtrl ---- */
 API ErrorCode TBufferedDoCtrl_Prepare(Ctrl *c) { return bfd_prepare(c); }
 API ErrorCode TBufferedDoCtrl_Start(Ctrl *c) { return bfd_start(c, bdo_worker); }
+API ErrorCode TBufferedDoCtrl_RunOnce(Ctrl *c) { return bfd_run_once(c, bdo_worker); }
 API ErrorCode TBufferedDoCtrl_Stop(Ctrl *c, int action) { (void)action; return bfd_stop_run(c); }
 API void TBufferedDoCtrl_Release(Ctrl *c) { if (c) bfd_release(c); }
 API uint8_t TBufferedDoCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return bfd_status(c, count, offset); }
@@ -550,6 +650,7 @@ API void *TBufferedDoCtrl_getBuffer(Ctrl *c) { Bfd *b = c->ext; return b ? b->bu
 API int TBufferedDoCtrl_getBufferCapacity(Ctrl *c) { Bfd *b = c->ext; return b ? b->cap : 0; }
 API Obj *TBufferedDoCtrl_getScanPort(Ctrl *c) { return scan_port(c); }
 API Obj *TBufferedDoCtrl_getConvertClock(Ctrl *c) { return cnvt_clock(c); }
+API Obj *TBufferedDoCtrl_getTrigger(Ctrl *c, int t) { return t == 0 ? trigger(c) : NULL; }
 
 API ErrorCode TBufferedDoCtrl_SetData(Ctrl *c, int count, const uint8_t *buf)
 {

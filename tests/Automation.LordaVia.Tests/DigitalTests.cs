@@ -119,6 +119,24 @@ namespace Automation.LordaVia.Tests
                 Assert.True(got.Count >= 24);
                 Assert.All(errors, e => Assert.Equal(ErrorCode.Success, e));
                 for (int i = 0; i < got.Count; i++) Assert.Equal(i % 2 == 0 ? 0x5A : 0xC3, got[i]);
+
+                using (var ao = new InstantAoCtrl())
+                {
+                    ao.SelectedDevice = new DeviceInformation(1);
+                    ao.Write(0, 0.0);
+                    bdi.Streaming = false;
+                    bdi.Trigger.Source = (SignalDrop)16;          // AI channel 0
+                    bdi.Trigger.Action = (TriggerAction)1;        // start
+                    bdi.Trigger.Level = 1.0;
+                    got.Clear();
+                    var late = new Thread(() => { Thread.Sleep(100); dout.Write(0, 2, new byte[] { 0x66, 0x99 }); ao.Write(0, 2.0); });
+                    late.Start();
+                    Assert.Equal(ErrorCode.Success, bdi.RunOnce());   // one pass after the trigger; returns when it ends
+                    late.Join();
+                }
+                Assert.Equal(2, stopped);
+                Assert.Equal(16, got.Count);                          // two sections of 4 scans of 2 ports
+                for (int i = 0; i < got.Count; i++) Assert.Equal(i % 2 == 0 ? 0x66 : 0x99, got[i]);
             }
         }
 
@@ -150,10 +168,24 @@ namespace Automation.LordaVia.Tests
                 var data = new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 };
                 Assert.Equal(ErrorCode.Success, bdo.Prepare());
                 Assert.Equal(ErrorCode.Success, bdo.SetData(6, data));
-                Assert.Equal(ErrorCode.Success, bdo.Start());
-                WaitFor(() => stopped == 1);
+                int before = -1;
+                using (var ao = new InstantAoCtrl())
+                {
+                    ao.SelectedDevice = new DeviceInformation(1);
+                    ao.Write(0, 0.0);
+                    bdo.Trigger.Source = (SignalDrop)16;          // AI channel 0
+                    bdo.Trigger.Action = (TriggerAction)1;        // start
+                    bdo.Trigger.Level = 1.0;
+                    var late = new Thread(() => { Thread.Sleep(100); before = seen.Count; ao.Write(0, 2.0); });
+                    late.Start();
+                    Assert.Equal(ErrorCode.Success, bdo.RunOnce());   // one pass after the trigger; returns when it ends
+                    late.Join();
+                }
+                Assert.Equal(0, before);                              // nothing put out before the trigger
+                Assert.Equal(1, stopped);
                 Assert.Equal(new[] { 3, 3 }, sent);
                 Assert.Equal(data, seen);
+                bdo.Trigger.Action = (TriggerAction)0;
 
                 bdo.ConvertClock.Rate = 10;                       // a section now takes 300 ms
                 Assert.Equal(ErrorCode.Success, bdo.Start());
