@@ -643,7 +643,13 @@ API ErrorCode TBufferedDiCtrl_GetData(Ctrl *c, int count, uint8_t *buf, int time
 API ErrorCode TBufferedDoCtrl_Prepare(Ctrl *c) { return bfd_prepare(c); }
 API ErrorCode TBufferedDoCtrl_Start(Ctrl *c) { return bfd_start(c, bdo_worker); }
 API ErrorCode TBufferedDoCtrl_RunOnce(Ctrl *c) { return bfd_run_once(c, bdo_worker); }
-API ErrorCode TBufferedDoCtrl_Stop(Ctrl *c, int action) { (void)action; return bfd_stop_run(c); }
+/* action 0 keeps the buffer for another start; any other also releases it (the control goes idle) */
+API ErrorCode TBufferedDoCtrl_Stop(Ctrl *c, int action)
+{
+    ErrorCode e = bfd_stop_run(c);
+    if (e == Success && action != 0) bfd_release(c);
+    return e;
+}
 API void TBufferedDoCtrl_Release(Ctrl *c) { if (c) bfd_release(c); }
 API uint8_t TBufferedDoCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return bfd_status(c, count, offset); }
 API void *TBufferedDoCtrl_getBuffer(Ctrl *c) { Bfd *b = c->ext; return b ? b->buf : NULL; }

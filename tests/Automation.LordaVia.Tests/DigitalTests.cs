@@ -193,6 +193,9 @@ namespace Automation.LordaVia.Tests
                 WaitFor(() => stopped == 2);
                 Assert.Equal(2, stopped);
                 Assert.Equal(2, sent.Count);                      // stopped before its first section
+                Assert.Equal(ErrorCode.Success, bdo.Start());
+                Assert.Equal(ErrorCode.Success, bdo.Stop(1));
+                Assert.Equal(ControlState.Idle, bdo.State);       // any action but 0 releases the buffer
             }
         }
 
