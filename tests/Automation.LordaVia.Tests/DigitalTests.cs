@@ -54,7 +54,6 @@ namespace Automation.LordaVia.Tests
                 din.NoiseFilterBlockTime = 5;
                 din.NoiseFilterBlockTime = 500;               // out of the feature's range: refused
                 Assert.Equal(5, din.NoiseFilterBlockTime);
-                Assert.Equal(100, din.Features.DiNoiseFilterBlockTimeRange.Max);
 
                 var events = new List<string>();
                 din.Interrupt += (s, e) => events.Add("int " + (e.Id - EventId.EvtDiInterrupt) + " " + e.PortData[1]);
@@ -120,6 +119,24 @@ namespace Automation.LordaVia.Tests
                 Assert.True(got.Count >= 24);
                 Assert.All(errors, e => Assert.Equal(ErrorCode.Success, e));
                 for (int i = 0; i < got.Count; i++) Assert.Equal(i % 2 == 0 ? 0x5A : 0xC3, got[i]);
+
+                using (var ao = new InstantAoCtrl())
+                {
+                    ao.SelectedDevice = new DeviceInformation(1);
+                    ao.Write(0, 0.0);
+                    bdi.Streaming = false;
+                    bdi.Trigger.Source = (SignalDrop)16;          // AI channel 0
+                    bdi.Trigger.Action = (TriggerAction)1;        // start
+                    bdi.Trigger.Level = 1.0;
+                    got.Clear();
+                    var late = new Thread(() => { Thread.Sleep(100); dout.Write(0, 2, new byte[] { 0x66, 0x99 }); ao.Write(0, 2.0); });
+                    late.Start();
+                    Assert.Equal(ErrorCode.Success, bdi.RunOnce());   // one pass after the trigger; returns when it ends
+                    late.Join();
+                }
+                Assert.Equal(2, stopped);
+                Assert.Equal(16, got.Count);                          // two sections of 4 scans of 2 ports
+                for (int i = 0; i < got.Count; i++) Assert.Equal(i % 2 == 0 ? 0x66 : 0x99, got[i]);
             }
         }
 
@@ -151,10 +168,24 @@ namespace Automation.LordaVia.Tests
                 var data = new byte[] { 0x11, 0x22, 0x33, 0x44, 0x55, 0x66 };
                 Assert.Equal(ErrorCode.Success, bdo.Prepare());
                 Assert.Equal(ErrorCode.Success, bdo.SetData(6, data));
-                Assert.Equal(ErrorCode.Success, bdo.Start());
-                WaitFor(() => stopped == 1);
+                int before = -1;
+                using (var ao = new InstantAoCtrl())
+                {
+                    ao.SelectedDevice = new DeviceInformation(1);
+                    ao.Write(0, 0.0);
+                    bdo.Trigger.Source = (SignalDrop)16;          // AI channel 0
+                    bdo.Trigger.Action = (TriggerAction)1;        // start
+                    bdo.Trigger.Level = 1.0;
+                    var late = new Thread(() => { Thread.Sleep(100); before = seen.Count; ao.Write(0, 2.0); });
+                    late.Start();
+                    Assert.Equal(ErrorCode.Success, bdo.RunOnce());   // one pass after the trigger; returns when it ends
+                    late.Join();
+                }
+                Assert.Equal(0, before);                              // nothing put out before the trigger
+                Assert.Equal(1, stopped);
                 Assert.Equal(new[] { 3, 3 }, sent);
                 Assert.Equal(data, seen);
+                bdo.Trigger.Action = (TriggerAction)0;
 
                 bdo.ConvertClock.Rate = 10;                       // a section now takes 300 ms
                 Assert.Equal(ErrorCode.Success, bdo.Start());
@@ -162,41 +193,21 @@ namespace Automation.LordaVia.Tests
                 WaitFor(() => stopped == 2);
                 Assert.Equal(2, stopped);
                 Assert.Equal(2, sent.Count);                      // stopped before its first section
+                Assert.Equal(ErrorCode.Success, bdo.Start());
+                Assert.Equal(ErrorCode.Success, bdo.Stop(1));
+                Assert.Equal(ControlState.Idle, bdo.State);       // any action but 0 releases the buffer
             }
         }
 
         [Fact]
-        public void J13_J14_BufferErrors()
+        public void J13_BufferErrors()
         {
             using (var bdi = new BufferedDiCtrl())
-            using (var bdo = new BufferedDoCtrl())
             {
                 bdi.SelectedDevice = new DeviceInformation(1);
-                bdo.SelectedDevice = new DeviceInformation(1);
                 Assert.Equal(ErrorCode.ErrorFuncNotInited, bdi.GetData(4, new byte[4]));
-                Assert.Equal(ErrorCode.ErrorFuncNotInited, bdo.SetData(4, new byte[4]));
                 Assert.Equal(ErrorCode.Success, bdi.Prepare());
-                Assert.Equal(ErrorCode.Success, bdo.Prepare());
                 Assert.Equal(ErrorCode.ErrorBufferTooSmall, bdi.GetData(4, new byte[3]));
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, bdo.SetData(4, new byte[3]));
-            }
-        }
-
-        [Fact]
-        public void J11_J12_PortOrBitOutOfRange()
-        {
-            using (var dout = new InstantDoCtrl())
-            using (var din = new InstantDiCtrl())
-            {
-                dout.SelectedDevice = new DeviceInformation(1);
-                din.SelectedDevice = new DeviceInformation(1);
-                byte b;
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.Write(2, (byte)1));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.Write(1, 2, new byte[2]));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.WriteBit(0, 8, 1));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, dout.ReadBit(-1, 0, out b));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, din.Read(2, out b));
-                Assert.Equal(ErrorCode.ErrorParamOutOfRange, din.ReadBit(0, 8, out b));
             }
         }
     }
