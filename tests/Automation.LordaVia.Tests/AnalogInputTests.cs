@@ -135,6 +135,11 @@ namespace Automation.LordaVia.Tests
                 Assert.True(stopped.Wait(1000));
                 Assert.Equal(ControlState.Stopped, ai.State);
                 lock (ready) Assert.NotEmpty(ready);
+
+                lock (ready) ready.Clear();
+                Assert.Equal(ErrorCode.Success, ai.RunOnce());   // returns when its one-buffer pass has ended
+                Assert.True(stopped.Wait(0));
+                lock (ready) Assert.Equal(new[] { 60, 60, 60 }, ready.Select(e => e.Count));
             }
         }
 

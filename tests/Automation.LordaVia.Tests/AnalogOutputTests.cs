@@ -107,6 +107,11 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(new[] { "EvtBufferedAoDataTransmitted 0 4", "EvtBufferedAoDataTransmitted 4 4", "EvtBufferedAoTransStopped 0 8" }, events.Wait());
                 Assert.Equal(ControlState.Stopped, ao.State);
                 Assert.Equal(new[] { 2.0, -2.0 }, ReadAi(0));
+
+                ao.Trigger.Action = (TriggerAction)0;
+                Assert.Equal(ErrorCode.Success, ao.SetData(8, new[] { 0.5, -0.5, 1, -1, 1.5, -1.5, 0.25, -0.25 }));
+                Assert.Equal(ErrorCode.Success, ao.RunOnce());     // returns when its one pass has ended
+                Assert.Equal(new[] { 0.25, -0.25 }, ReadAi(0));
             }
         }
 
