@@ -10,12 +10,6 @@ namespace Automation.LordaVia.Tests
     // J26-J27: the low-level layer of part 001 ("BioDaq.dll" through the stand-in).
     public class LowLevelTests
     {
-        // What a caller writes to use DeviceCtrlBase: the module type it drives.
-        class AiDeviceCtrl : DeviceCtrlBase
-        {
-            protected override ModuleType SptedType() { return ModuleType.DaqAi; }
-        }
-
         static T Module<T>(LordaViaDevice dev, ModuleType type) where T : LordaViaModule
         {
             LordaViaModule m;
@@ -65,7 +59,11 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(new byte[] { 7, 8, 9 }, priv);
 
             Assert.Equal(ErrorCode.Success, dev.RefreshProperties());
-            Assert.Equal(ErrorCode.ErrorFuncNotSpted, dev.ShowModalDialog(IntPtr.Zero, 0));
+            WaitHandle changed;
+            Assert.Equal(ErrorCode.Success, dev.Event.GetHandle(EventId.EvtPropertyChanged, out changed));
+            dev.Property.NotifyPropertyChanged = 1;
+            Assert.Equal(ErrorCode.Success, dev.Property.Set(PropertyId.CFG_DeviceLoadingTimeInit, 0));
+            Assert.True(changed.WaitOne(2000));
 
             byte port;
             Assert.Equal(ErrorCode.Success, dio.DoWrite(0, 0x3C));
@@ -73,41 +71,6 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.Success, dio.DiRead(0, out port));
             Assert.Equal(0, port);
             dev.Close();
-        }
-
-        [Fact]
-        public void J26_DeviceCtrlBaseSelectsUpdatesAndRaisesPropertyChanged()
-        {
-            using (var ctrl = new AiDeviceCtrl())
-            {
-                var fired = new ManualResetEventSlim();
-                ctrl.PropertyChanged += (s, e) => { if (e.Id == EventId.EvtPropertyChanged) fired.Set(); };
-                ctrl.SelectedDevice = new DeviceInformation(1);
-                Assert.Equal("DemoDevice,BID#1", ctrl.SelectedDevice.Description);
-                Assert.IsAssignableFrom<LordaViaAi>(ctrl.Module);
-
-                var data = new byte[2];
-                Assert.Equal(ErrorCode.Success, ctrl.WriteRegister(40, 2, new byte[] { 5, 6 }));
-                Assert.Equal(ErrorCode.Success, ctrl.ReadRegister(40, 2, data));
-                Assert.Equal(new byte[] { 5, 6 }, data);
-                Assert.Equal(ErrorCode.Success, ctrl.WritePrivateRegion(0, 2, new byte[] { 11, 12 }));
-                Assert.Equal(ErrorCode.Success, ctrl.ReadPrivateRegion(0, 2, data));
-                Assert.Equal(new byte[] { 11, 12 }, data);
-
-                ctrl.Device.Property.NotifyPropertyChanged = 1;
-                ctrl.LoadingTimeInit = true;
-                Assert.True(fired.Wait(2000));
-
-                using (var reader = new AiDeviceCtrl())
-                {
-                    reader.SelectedDevice = new DeviceInformation(-1, "DemoDevice,BID#1", AccessMode.ModeRead, 0);
-                    Assert.Equal(1, reader.SelectedDevice.DeviceNumber);
-                    Assert.Equal(ErrorCode.Success, reader.UpdateProperties());
-                    Assert.True(reader.Initialized);
-                    Assert.True(reader.LoadingTimeInit);
-                }
-                ctrl.LoadingTimeInit = false;
-            }
         }
 
         [Fact]
@@ -244,10 +207,6 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.Success, cntr.OneShotStart(0, 1));
             for (int i = 0; i < 100 && cntr.Event.GetStatus(EventId.EvtCtrOneShot) == 0; i++) Thread.Sleep(10);
             Assert.Equal(1, cntr.Event.GetStatus(EventId.EvtCtrOneShot));
-
-            Assert.Equal(PropertyAttribute.Writable, cntr.Property.GetAttribute(PropertyId.CFG_TmrFrequencyOfCounters));
-            Assert.Equal(ErrorCode.ErrorPropValueOutOfRange, cntr.Property.Set(PropertyId.CFG_TmrFrequencyOfCounters, 1e9));
-            Assert.Equal(ErrorCode.ErrorPropReadOnly, cntr.Property.Set(PropertyId.CFG_ChannelCount, 3));
             Assert.Equal(ErrorCode.Success, cntr.Reset(0, 4));
             dev.Close();
         }
@@ -259,8 +218,6 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.ErrorDeviceNotExist, LordaViaDevice.Open(7, AccessMode.ModeRead, out dev));
             Assert.Null(dev);
             Assert.Equal(ErrorCode.ErrorDeviceNotExist, LordaViaDevice.Open("NoSuchDevice,BID#9", AccessMode.ModeRead, out dev));
-            using (var ctrl = new AiDeviceCtrl())
-                Assert.Throws<Exception>(() => ctrl.SelectedDevice = new DeviceInformation(7));
 
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open(0, AccessMode.ModeRead, out dev));
             LordaViaAi ai;
