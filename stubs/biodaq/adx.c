@@ -3,7 +3,7 @@
  * (AdxDevice*, AdxProperty*, AdxEvent*, AdxAi*, AdxAo*, AdxDi*, AdxDo*, counters) over the same two
  * simulated devices and the same wiring. A device handle is an AdxDev; each has one module of each
  * type (AI, AO, DIO, counter), an AdxMod whose properties are answered from the model and stored
- * per module when written. Device events are Mono wait handles (see ev_new).
+ * per module when written. Device and module events are Mono wait handles (see ev_new).
  */
 #include "biodaq.h"
 #include <dlfcn.h>
@@ -32,16 +32,23 @@ typedef struct Ivl { int32_t type; double min, max; } Ivl;   /* MathInterval */
 /* a wait handle the managed side can wait on; see ev_new */
 typedef struct Ev { int id; void *handle; void *domain; } Ev;
 
+/* a snap armed on a DI line interrupt: ports or counters start..start+count-1 */
+typedef struct Snap { int on, start, count; uint8_t port[DI_PORTS]; int32_t load[CNTR_CH], hold[CNTR_CH]; } Snap;
+#define CMP_MAX 256
+
 typedef struct AdxMod {
     int type;
     AdxDev *dev;
     double val[PROP_COUNT][AI_CH];  /* written values */
     uint8_t set[PROP_COUNT];        /* 1 once written */
     int status[1024];               /* last status of each event id (AdxEventGetLastStatus) */
-    /* a buffered operation */
-    void *buf; int count; int once; volatile int run; pthread_t worker; int hasWorker;
+    Ev ev[1024];                    /* wait handle of each event id */
+    /* a buffered operation; DIO: buf[0] DI, buf[1] DO */
+    void *buf[2]; int count[2]; int once; volatile int run; pthread_t worker; int hasWorker;
     int64_t base[CNTR_CH];          /* counter: edges at start */
     int cmode[CNTR_CH];             /* counter: what each counter does (0 idle, 1 one-shot ...) */
+    Snap snap[DI_PORTS * 8];        /* DIO, counter: snaps on DiintOfChannel0 + line */
+    int32_t cmp[CNTR_CH][CMP_MAX]; int ncmp[CNTR_CH], cmpNext[CNTR_CH];   /* counter: compare values */
 } AdxMod;
 
 struct AdxDev {
@@ -143,6 +150,9 @@ static void *ev_native(Ev *e)
 }
 
 /* ---- devices ---- */
+static void (*g_next_do_write)(Dev *d, int port, uint8_t before, uint8_t after);
+static void adx_on_do_write(Dev *d, int port, uint8_t before, uint8_t after);
+
 API ErrorCode AdxDeviceOpen(int number, int mode, void **handle)
 {
     if (handle) *handle = NULL;
@@ -155,6 +165,7 @@ API ErrorCode AdxDeviceOpen(int number, int mode, void **handle)
     lock();
     a->next = g_open;
     g_open = a;
+    if (g_on_do_write != adx_on_do_write) { g_next_do_write = g_on_do_write; g_on_do_write = adx_on_do_write; }
     unlock();
     *handle = a;
     return Success;
@@ -174,7 +185,7 @@ API ErrorCode AdxDeviceClose(void *h)
     for (AdxDev **p = &g_open; *p; p = &(*p)->next)
         if (*p == a) { *p = a->next; break; }
     unlock();
-    for (int i = 0; i < 4; i++) { mod_stop(&a->mods[i]); free(a->mods[i].buf); }
+    for (int i = 0; i < 4; i++) { mod_stop(&a->mods[i]); free(a->mods[i].buf[0]); free(a->mods[i].buf[1]); }
     free(a);   /* the Mono events stay with their GC handles */
     return Success;
 }
@@ -413,12 +424,21 @@ API ErrorCode AdxEventGetHandle(void *h, int id, void **handle)
 {
     if (handle) *handle = NULL;
     AdxDev *a = dev_of(h);
-    if (!a) return mod_of(h, 0) ? ErrorEventNotSpted : ErrorHandleNotValid;
-    if (id < EvtDeviceRemoved || id > EvtPropertyChanged) return ErrorEventNotSpted;
+    AdxMod *m = a ? NULL : mod_of(h, 0);
+    if (!a && !m) return ErrorHandleNotValid;
+    if (a ? id < EvtDeviceRemoved || id > EvtPropertyChanged : id <= EvtPropertyChanged || id >= 1024) return ErrorEventNotSpted;
     if (!mono_ok()) return ErrorFuncNotSpted;
-    ev_new(&a->ev[id], id);
-    *handle = a->ev[id].handle ? ev_native(&a->ev[id]) : NULL;
+    Ev *e = a ? &a->ev[id] : &m->ev[id];
+    ev_new(e, id);
+    *handle = e->handle ? ev_native(e) : NULL;
     return *handle ? Success : ErrorFuncNotSpted;
+}
+
+/* sets the module's status of event id; the caller sets the returned wait handle (ev_set) outside the lock */
+static Ev *mod_raise(AdxMod *m, int id, int status)
+{
+    m->status[id] = status;
+    return &m->ev[id];
 }
 
 API ErrorCode AdxEventGetLastStatus(void *h, int id, int32_t *l, int32_t *r)
@@ -514,16 +534,17 @@ static int iprop(AdxMod *m, int id) { return (int)pval(m, m->dev, pdesc(m->type,
 static void bfd_step(AdxMod *m, int i)
 {
     Dev *d = m->dev->d;
+    void *buf = m->buf[m->once >> 1];
     if (m->type == MOD_AI) {
         int ch = iprop(m, CFG_ScanChannelStart) + i % iprop(m, CFG_ScanChannelCount);
         const VrgInfo *v = ch_vrg(m, ch % AI_CH);
         lock();
         double x = ai_volts(d, ch % AI_CH);
         unlock();
-        ((uint16_t *)m->buf)[i] = to_raw(v, x < v->lo ? v->lo : x > v->hi ? v->hi : x, AI_RAW_BITS);
+        ((uint16_t *)buf)[i] = to_raw(v, x < v->lo ? v->lo : x > v->hi ? v->hi : x, AI_RAW_BITS);
     } else if (m->type == MOD_AO) {
         int ch = (iprop(m, CFG_ScanChannelStart) + i % iprop(m, CFG_ScanChannelCount)) % AO_CH;
-        double x = from_raw(ch_vrg(m, ch), ((uint16_t *)m->buf)[i] & 0xFFF, AO_RAW_BITS);
+        double x = from_raw(ch_vrg(m, ch), ((uint16_t *)buf)[i] & 0xFFF, AO_RAW_BITS);
         lock();
         d->ao[ch] = x;
         unlock();
@@ -531,11 +552,11 @@ static void bfd_step(AdxMod *m, int i)
         /* DIO: once >= 2 marks buffered DO, else buffered DI */
         if (m->once & 2) {
             int p = (iprop(m, CFG_DoScanPortStart) + i % iprop(m, CFG_DoScanPortCount)) % DO_PORTS;
-            dev_write_do(d, p, ((uint8_t *)m->buf)[i]);
+            dev_write_do(d, p, ((uint8_t *)buf)[i]);
         } else {
             int p = (iprop(m, CFG_DiScanPortStart) + i % iprop(m, CFG_DiScanPortCount)) % DI_PORTS;
             lock();
-            ((uint8_t *)m->buf)[i] = d->doPort[p];
+            ((uint8_t *)buf)[i] = d->doPort[p];
             unlock();
         }
     }
@@ -558,15 +579,16 @@ static void *bfd_worker(void *arg)
 {
     AdxMod *m = arg;
     do {
-        for (int i = 0; i < m->count && m->run; i++) bfd_step(m, i);
-        m->status[ev_ready(m)] = m->count;
+        for (int i = 0; i < m->count[m->once >> 1] && m->run; i++) bfd_step(m, i);
+        ev_set(mod_raise(m, ev_ready(m), m->count[m->once >> 1]));
         if (!(m->once & 1)) sleep_ms(10);
     } while (m->run && !(m->once & 1));
-    m->status[ev_stopped(m)] = 1;
+    ev_set(mod_raise(m, ev_stopped(m), 1));
     return NULL;
 }
 
-static ErrorCode bfd_prepare(void *h, int type, int count, int size, void **data)
+/* d: 1 the DO buffer of a DIO module, else 0 */
+static ErrorCode bfd_prepare(void *h, int type, int d, int count, int size, void **data)
 {
     if (data) *data = NULL;
     AdxMod *m = mod_of(h, type);
@@ -574,10 +596,10 @@ static ErrorCode bfd_prepare(void *h, int type, int count, int size, void **data
     if (!data) return ErrorBufferIsNull;
     if (count < 1) return ErrorParamOutOfRange;
     mod_stop(m);
-    free(m->buf);
-    m->buf = calloc(count, size);
-    m->count = count;
-    *data = m->buf;
+    free(m->buf[d]);
+    m->buf[d] = calloc(count, size);
+    m->count[d] = count;
+    *data = m->buf[d];
     return Success;
 }
 
@@ -586,7 +608,7 @@ static ErrorCode bfd_run(void *h, int type, int flags, int async)
 {
     AdxMod *m = mod_of(h, type);
     if (!m) return ErrorHandleNotValid;
-    if (!m->buf) return ErrorFuncNotInited;
+    if (!m->buf[flags >> 1]) return ErrorFuncNotInited;
     mod_stop(m);
     m->once = flags;
     m->run = 1;
@@ -603,37 +625,38 @@ static ErrorCode bfd_stop(void *h, int type)
     return Success;
 }
 
-static ErrorCode bfd_release(void *h, int type)
+static ErrorCode bfd_release(void *h, int type, int d)
 {
     AdxMod *m = mod_of(h, type);
     if (!m) return ErrorHandleNotValid;
     mod_stop(m);
-    free(m->buf);
-    m->buf = NULL;
-    m->count = 0;
+    free(m->buf[d]);
+    m->buf[d] = NULL;
+    m->count[d] = 0;
     return Success;
 }
 
-API ErrorCode AdxBufferedAiPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_AI, n, 2, d); }
+API ErrorCode AdxBufferedAiPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_AI, 0, n, 2, d); }
 API ErrorCode AdxBufferedAiRunOnce(void *h, int async) { return bfd_run(h, MOD_AI, 1, async); }
 API ErrorCode AdxBufferedAiRun(void *h) { return bfd_run(h, MOD_AI, 0, 1); }
 API ErrorCode AdxBufferedAiStop(void *h) { return bfd_stop(h, MOD_AI); }
-API ErrorCode AdxBufferedAiRelease(void *h) { return bfd_release(h, MOD_AI); }
-API ErrorCode AdxBufferedAoPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_AO, n, 2, d); }
+API ErrorCode AdxBufferedAiRelease(void *h) { return bfd_release(h, MOD_AI, 0); }
+API ErrorCode AdxBufferedAoPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_AO, 0, n, 2, d); }
 API ErrorCode AdxBufferedAoRunOnce(void *h, int async) { return bfd_run(h, MOD_AO, 1, async); }
 API ErrorCode AdxBufferedAoRun(void *h) { return bfd_run(h, MOD_AO, 0, 1); }
-API ErrorCode AdxBufferedAoStop(void *h, int action) { (void)action; return bfd_stop(h, MOD_AO); }
-API ErrorCode AdxBufferedAoRelease(void *h) { return bfd_release(h, MOD_AO); }
-API ErrorCode AdxBufferedDiPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_DIO, n, 1, d); }
+/* action 0 keeps the buffer for another run, any other releases it */
+API ErrorCode AdxBufferedAoStop(void *h, int action) { return action ? bfd_release(h, MOD_AO, 0) : bfd_stop(h, MOD_AO); }
+API ErrorCode AdxBufferedAoRelease(void *h) { return bfd_release(h, MOD_AO, 0); }
+API ErrorCode AdxBufferedDiPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_DIO, 0, n, 1, d); }
 API ErrorCode AdxBufferedDiRunOnce(void *h, int async) { return bfd_run(h, MOD_DIO, 1, async); }
 API ErrorCode AdxBufferedDiRun(void *h) { return bfd_run(h, MOD_DIO, 0, 1); }
 API ErrorCode AdxBufferedDiStop(void *h) { return bfd_stop(h, MOD_DIO); }
-API ErrorCode AdxBufferedDiRelease(void *h) { return bfd_release(h, MOD_DIO); }
-API ErrorCode AdxBufferedDoPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_DIO, n, 1, d); }
+API ErrorCode AdxBufferedDiRelease(void *h) { return bfd_release(h, MOD_DIO, 0); }
+API ErrorCode AdxBufferedDoPrepare(void *h, int n, void **d) { return bfd_prepare(h, MOD_DIO, 1, n, 1, d); }
 API ErrorCode AdxBufferedDoRunOnce(void *h, int async) { return bfd_run(h, MOD_DIO, 3, async); }
 API ErrorCode AdxBufferedDoRun(void *h) { return bfd_run(h, MOD_DIO, 2, 1); }
-API ErrorCode AdxBufferedDoStop(void *h, int action) { (void)action; return bfd_stop(h, MOD_DIO); }
-API ErrorCode AdxBufferedDoRelease(void *h) { return bfd_release(h, MOD_DIO); }
+API ErrorCode AdxBufferedDoStop(void *h, int action) { return action ? bfd_release(h, MOD_DIO, 1) : bfd_stop(h, MOD_DIO); }
+API ErrorCode AdxBufferedDoRelease(void *h) { return bfd_release(h, MOD_DIO, 1); }
 
 /* raw samples of the scan channels, chOffset: the scan position of the first one */
 API ErrorCode AdxBufferedAiScaleData(void *h, uint16_t *raw, double *scaled, int count, int *chOffset)
@@ -750,8 +773,9 @@ static void *oneshot_worker(void *arg)
     Shot *s = arg;
     sleep_ms(s->ms);
     lock();
-    if (s->m->cmode[s->k] == C_ONESHOT) s->m->status[EvtCtrOneShot + s->k]++;
+    Ev *e = s->m->cmode[s->k] == C_ONESHOT ? mod_raise(s->m, EvtCtrOneShot + s->k, s->m->status[EvtCtrOneShot + s->k] + 1) : NULL;
     unlock();
+    if (e) ev_set(e);
     free(s);
     return NULL;
 }
@@ -873,3 +897,87 @@ API ErrorCode AdxPwmInRead(void *h, int s, int n, double *hi, double *lo)
     unlock();
     return Success;
 }
+
+/* ---- snaps and compares: a rising edge on DI line ch (DO port ch / 8, bit ch % 8) raises the snaps
+ *      armed on DiintOfChannel0 + ch; an up-down count reaching its next compare value raises
+ *      EvtUdCounter + counter. The status counts the events since the flag was cleared. ---- */
+static void adx_on_do_write(Dev *d, int port, uint8_t before, uint8_t after)
+{
+    if (g_next_do_write) g_next_do_write(d, port, before, after);
+    Ev *ev[64]; int n = 0;
+    lock();
+    for (AdxDev *a = g_open; a; a = a->next) {
+        if (a->d != d) continue;
+        for (int b = 0; b < 8; b++)
+            for (AdxMod *m = &a->mods[MOD_DIO - MOD_AI]; m <= &a->mods[MOD_CNTR - MOD_AI]; m++) {
+                Snap *s = &m->snap[port * 8 + b];
+                if (!s->on || (before >> b & 1) || !(after >> b & 1)) continue;
+                for (int i = 0; i < s->count; i++)
+                    if (m->type == MOD_DIO) s->port[i] = d->doPort[s->start + i];
+                    else s->hold[i] = (int32_t)(d->edges[s->start + i] - m->base[s->start + i]);
+                int id = DiintOfChannel0 + port * 8 + b;
+                if (n < 64) ev[n++] = mod_raise(m, id, m->status[id] + 1);
+            }
+        AdxMod *c = &a->mods[MOD_CNTR - MOD_AI];
+        for (int k = 0; k < CNTR_CH && port == 0; k++)
+            while (c->cmode[k] == C_UPDOWN && c->cmpNext[k] < c->ncmp[k] && d->edges[k] - c->base[k] >= c->cmp[k][c->cmpNext[k]]) {
+                c->cmpNext[k]++;
+                if (n < 64) ev[n++] = mod_raise(c, EvtUdCounter + k, c->status[EvtUdCounter + k] + 1);
+            }
+    }
+    unlock();
+    for (int i = 0; i < n; i++) ev_set(ev[i]);
+}
+
+/* DIO: a snaps the DI ports; counter: a (load) keeps the counts at the start, b (hold) those at the edge */
+static ErrorCode snap_start(void *h, int type, int id, int start, int count, int max, void **a, void **b)
+{
+    if (a) *a = NULL;
+    if (b) *b = NULL;
+    AdxMod *m = mod_of(h, type);
+    if (!m) return ErrorHandleNotValid;
+    if (!a || (type == MOD_CNTR && !b)) return ErrorBufferIsNull;
+    if (!PORTS_OK(start, count, max)) return ErrorParamOutOfRange;
+    if (id < DiintOfChannel0 || id >= DiintOfChannel0 + DI_PORTS * 8) return ErrorParamNotSpted;
+    Snap *s = &m->snap[id - DiintOfChannel0];
+    lock();
+    *s = (Snap){ 1, start, count };
+    for (int i = 0; i < count && type == MOD_CNTR; i++) s->load[i] = (int32_t)(m->dev->d->edges[start + i] - m->base[start + i]);
+    unlock();
+    *a = type == MOD_DIO ? (void *)s->port : (void *)s->load;
+    if (b) *b = s->hold;
+    return Success;
+}
+
+static ErrorCode snap_stop(void *h, int type, int id)
+{
+    AdxMod *m = mod_of(h, type);
+    if (!m) return ErrorHandleNotValid;
+    if (id < DiintOfChannel0 || id >= DiintOfChannel0 + DI_PORTS * 8) return ErrorParamNotSpted;
+    m->snap[id - DiintOfChannel0].on = 0;
+    return Success;
+}
+
+API ErrorCode AdxDiSnapStart(void *h, int id, int s, int n, void **buf) { return snap_start(h, MOD_DIO, id, s, n, DI_PORTS, buf, NULL); }
+API ErrorCode AdxDiSnapStop(void *h, int id) { return snap_stop(h, MOD_DIO, id); }
+API ErrorCode AdxCounterSnapStart(void *h, int id, int s, int n, void **load, void **hold)
+{ return snap_start(h, MOD_CNTR, id, s, n, CNTR_CH, load, hold); }
+API ErrorCode AdxCounterSnapStop(void *h, int id) { return snap_stop(h, MOD_CNTR, id); }
+
+/* the compare values of counter k: a table, or count values start + i * inc */
+static ErrorCode cmp_set(void *h, int k, int count, const int32_t *table, int start, int inc)
+{
+    AdxMod *m = mod_of(h, MOD_CNTR);
+    if (!m) return ErrorHandleNotValid;
+    if (k < 0 || k >= CNTR_CH || count < 0 || count > CMP_MAX) return ErrorParamOutOfRange;
+    lock();
+    for (int i = 0; i < count; i++) m->cmp[k][i] = table ? table[i] : start + i * inc;
+    m->ncmp[k] = count;
+    m->cmpNext[k] = 0;
+    unlock();
+    return Success;
+}
+
+API ErrorCode AdxCounterCompareSetTable(void *h, int k, int n, int32_t *t) { return t ? cmp_set(h, k, n, t, 0, 0) : ErrorBufferIsNull; }
+API ErrorCode AdxCounterCompareSetInterval(void *h, int k, int s, int inc, int n) { return cmp_set(h, k, n, NULL, s, inc); }
+API ErrorCode AdxCounterCompareClear(void *h, int k) { return cmp_set(h, k, 0, NULL, 0, 0); }

@@ -97,7 +97,10 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.Success, ai.Property.Set(PropertyId.CFG_ScanChannelCount, 2));
             IntPtr buffer;
             Assert.Equal(ErrorCode.Success, ai.BfdAiPrepare(4, out buffer));
-            Assert.Equal(ErrorCode.Success, ai.BfdAiRunOnce(false));
+            WaitHandle ready;
+            Assert.Equal(ErrorCode.Success, ai.Event.GetHandle(EventId.EvtBufferedAiDataReady, out ready));
+            Assert.Equal(ErrorCode.Success, ai.BfdAiRunOnce(true));
+            Assert.True(ready.WaitOne(2000));
             var data = new double[4];
             int offset = 0;
             Assert.Equal(ErrorCode.Success, ai.BfdAiScaleData(buffer, data, 4, ref offset));
@@ -130,7 +133,8 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.Success, ao.BfdAoRunOnce(false));
             Assert.Equal(3.0, read(0), 1);
             Assert.Equal(-3.0, read(1), 1);
-            Assert.Equal(ErrorCode.Success, ao.BfdAoRelease());
+            Assert.Equal(ErrorCode.Success, ao.BfdAoStop(1));   // any action but 0 releases the buffer
+            Assert.Equal(ErrorCode.ErrorFuncNotInited, ao.BfdAoRunOnce(false));
             dev.Close();
         }
 
@@ -141,8 +145,16 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open(1, AccessMode.ModeWrite, out dev));
             var dio = Module<LordaViaDio>(dev, ModuleType.DaqDio);
             byte v, bit;
+            IntPtr snap;
+            WaitHandle snapped;
+            EventId line9 = EventId.DiintOfChannel0 + 9;   // DI port 1 bit 1
+            Assert.Equal(ErrorCode.Success, dio.Event.GetHandle(line9, out snapped));
+            Assert.Equal(ErrorCode.Success, dio.DiSnapStart(line9, 1, 1, out snap));
             Assert.Equal(ErrorCode.Success, dio.DoWrite(1, 0xA5));
             Assert.Equal(ErrorCode.Success, dio.DoWriteBit(1, 1, 1));
+            Assert.True(snapped.WaitOne(2000));
+            Assert.Equal(0xA7, Marshal.ReadByte(snap));
+            Assert.Equal(ErrorCode.Success, dio.DiSnapStop(line9));
             Assert.Equal(ErrorCode.Success, dio.DiRead(1, out v));
             Assert.Equal(0xA7, v);
             Assert.Equal(ErrorCode.Success, dio.DiReadBit(1, 2, out bit));
@@ -153,14 +165,18 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(0, bit);
 
             IntPtr outBuf, inBuf;
-            Assert.Equal(ErrorCode.Success, dio.BfdDoPrepare(3, out outBuf));
-            Marshal.Copy(new byte[] { 0x11, 0x22, 0x33 }, 0, outBuf, 3);
-            Assert.Equal(ErrorCode.Success, dio.BfdDoRunOnce(false));
+            Assert.Equal(ErrorCode.Success, dio.Property.Set(PropertyId.CFG_DoScanPortCount, 2));
+            Assert.Equal(ErrorCode.Success, dio.Property.Set(PropertyId.CFG_DiScanPortCount, 2));
+            Assert.Equal(ErrorCode.Success, dio.BfdDoPrepare(2, out outBuf));
+            Marshal.Copy(new byte[] { 0x66, 0x99 }, 0, outBuf, 2);
             Assert.Equal(ErrorCode.Success, dio.BfdDiPrepare(2, out inBuf));
+            Assert.Equal(ErrorCode.Success, dio.BfdDoRunOnce(false));
             Assert.Equal(ErrorCode.Success, dio.BfdDiRunOnce(false));
             var got = new byte[2];
             Marshal.Copy(inBuf, got, 0, 2);
-            Assert.Equal(new byte[] { 0x33, 0x33 }, got);
+            Assert.Equal(new byte[] { 0x66, 0x99 }, got);
+            Assert.Equal(ErrorCode.Success, dio.BfdDoStop(1));   // any action but 0 releases the buffer
+            Assert.Equal(ErrorCode.ErrorFuncNotInited, dio.BfdDoRunOnce(false));
             Assert.Equal(ErrorCode.Success, dio.BfdDiRelease());
             dev.Close();
         }
@@ -184,9 +200,21 @@ namespace Automation.LordaVia.Tests
             pulses(3, 2);
             Assert.Equal(ErrorCode.Success, cntr.UpDownCountRead(3, out count));
             Assert.Equal(2, count);
+            IntPtr load, hold;
+            EventId line3 = EventId.DiintOfChannel0 + 3;   // DI port 0 bit 3, driven by DO port 0 bit 3
+            Assert.Equal(ErrorCode.Success, cntr.CounterSnapStart(line3, 3, 1, out load, out hold));
             Assert.Equal(ErrorCode.Success, cntr.UpDownCountValueReset(3, 1));
             Assert.Equal(ErrorCode.Success, cntr.UpDownCountRead(3, out count));
             Assert.Equal(0, count);
+            WaitHandle reached;
+            var table = new[] { 1, 3, 5 };
+            Assert.Equal(ErrorCode.Success, cntr.Event.GetHandle(EventId.EvtUdCounter + 3, out reached));
+            Assert.Equal(ErrorCode.Success, cntr.CounterCompareSetTable(3, table.Length, table));
+            pulses(3, 4);
+            Assert.True(reached.WaitOne(2000));
+            Assert.Equal(2, cntr.Event.GetStatus(EventId.EvtUdCounter + 3));   // 1 and 3 reached, 5 not
+            Assert.Equal(new[] { 2, 4 }, new[] { Marshal.ReadInt32(load), Marshal.ReadInt32(hold) });
+            Assert.Equal(ErrorCode.Success, cntr.CounterSnapStop(line3));
 
             double f, hi, lo;
             Assert.Equal(ErrorCode.Success, cntr.Property.Set(PropertyId.CFG_TmrFrequencyOfCounters, 250.0));
