@@ -813,8 +813,6 @@ API double AdxTranslateTemperatureScale(int degreeType, double celsius)
     }
 }
 
-API void AdxUnloadIdleDrivers(void) {}
-
 /* EthManagedEdge, UTF-32 layout: three strings of 256 characters */
 typedef struct Edge { wchar_t name[256], account[256], access[256]; } Edge;
 
