@@ -261,7 +261,6 @@ API void TDaqCtrlBase_Dispose(Ctrl *c)
     if (!c) return;
     ctrl_deselect(c);
     if (c->freeExt) c->freeExt(c);
-    if (c->devctrl) ctrl_free(c->devctrl);
     ctrl_free(c);
 }
 

@@ -86,6 +86,12 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(ErrorCode.Success, dev.getHwSpecific("Offset", out offset));
                 Assert.Equal(0.25, offset);
             }
+
+            // a control whose Device was read, left to the finalizer: both native objects are released once
+            for (int i = 0; i < 4; i++)
+                new Action(() => { var ai = new InstantAiCtrl(); ai.SelectedDevice = new DeviceInformation(0); Assert.Equal(ProductId.BD_DEMO, ai.Device.ProductId); })();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         [Fact]
