@@ -321,41 +321,32 @@ API TArray *TDaqCtrlBase_getSupportedModes(Ctrl *c)
 
 static Ctrl *devctrl_new(int number, int mode);
 
+/* the control's own device object: number -1 until a device is selected, then following the selection */
 API Ctrl *TDaqCtrlBase_getDevice(Ctrl *c)
 {
-    Dev *d = ctrl_dev(c);
-    if (!d) return NULL;
-    if (!c->devctrl) c->devctrl = devctrl_new(d->number, c->mode);
-    c->devctrl->devnum = d->number;
+    if (!c) return NULL;
+    if (!c->devctrl) c->devctrl = devctrl_new(c->devnum, c->mode);
     return c->devctrl;
 }
 
 API void *TDaqCtrlBase_getModule(Ctrl *c) { return ctrl_dev(c) ? (void *)c : NULL; }
 
 /* A profile of the stand-in is a text file of "name=value" lines, each stored as a setting of
- * the control; "DeviceNumber=n" selects device n. */
+ * the control; it loads onto the selected device and never selects one. */
 API ErrorCode TDaqCtrlBase_LoadProfile(Ctrl *c, const void *fileName)
 {
     if (!c) return ErrorHandleNotValid;
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
     char path[1024];
     if (!fileName || wcstombs(path, fileName, sizeof path) == (size_t)-1) return ErrorFileOpenFailed;
     FILE *f = fopen(path, "r");
     if (!f) return ErrorFileOpenFailed;
     char line[256], name[64];
     double v;
-    ErrorCode err = Success;
-    while (fgets(line, sizeof line, f)) {
-        if (sscanf(line, " %63[^= ] = %lf", name, &v) != 2) continue;
-        if (strcmp(name, "DeviceNumber") == 0) {
-            DevInfo x = { (int)v, 0, 2, { 0 } };
-            err = TDaqCtrlBase_setSelectedDevice(c, &x);
-            if (err != Success) break;
-        } else {
-            pset(&c->o, name, v);
-        }
-    }
+    while (fgets(line, sizeof line, f))
+        if (sscanf(line, " %63[^= ] = %lf", name, &v) == 2) pset(&c->o, name, v);
     fclose(f);
-    return err;
+    return Success;
 }
 
 /* the stand-in's own managed edge: the only one it lists and accepts */
@@ -639,26 +630,26 @@ static void u16put(char16_t *dst, int n, const char *s)
     dst[i] = 0;
 }
 
+static Firmware g_fw[DEV_COUNT];
+
 API TArray *TFirmwareCtrl_getFirmwares(Ctrl *c)
 {
     Dev *d = ctrl_dev(c);
     if (!d) return arr_new(0, sizeof(Firmware));
-    if (!c->ext) {
-        Firmware *f = calloc(1, sizeof *f);
+    Firmware *f = &g_fw[d->number];
+    if (!f->o.kind) {
         f->o.kind = K_FIRMWARE;
-        f->o.ctrl = c;
         u16put(f->desc, 64, "DemoDevice firmware");
         u16put(f->notice, 64, "");
         u16put(f->title, 64, "");         /* the stand-in's firmware asks for no activation */
         u16put(f->onDevice, 32, "1.0");
         u16put(f->onFile, 32, "");
         f->progress = 0;
-        c->ext = f;
     }
     TArray *a = calloc(1, sizeof *a);
     a->len = 1;
     a->size = sizeof(Firmware);
-    a->data = c->ext;
+    a->data = (char *)f;
     return a;
 }
 
@@ -680,18 +671,18 @@ API ErrorCode TFirmware_LoadFwFile(Firmware *f, const void *path)
     fclose(fp);
     if (!ok) return ErrorParamFmtUnexpted;
     u16put(f->onFile, 32, ver);
-    f->progress = 0;
     return Success;
 }
 
 static void *overwrite_worker(void *arg)
 {
     Firmware *f = arg;
-    while (f->progress < 100 && f->hasWorker) {
+    while (f->progress < 90 && f->hasWorker) {
         sleep_ms(5);
         f->progress += 10;
     }
-    if (f->progress >= 100) memcpy(f->onDevice, f->onFile, sizeof f->onDevice);
+    /* progress reaches 100 only once the new version is in place */
+    if (f->hasWorker) { memcpy(f->onDevice, f->onFile, sizeof f->onDevice); __sync_synchronize(); f->progress = 100; }
     return NULL;
 }
 

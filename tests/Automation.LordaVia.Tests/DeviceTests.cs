@@ -48,8 +48,9 @@ namespace Automation.LordaVia.Tests
         {
             using (var ctrl = new FirmwareCtrls())
             {
-                ctrl.SelectedDevice = new DeviceInformation(1);
                 DeviceCtrl dev = ctrl.Device;
+                Assert.Equal(-1, dev.DeviceNumber);
+                ctrl.SelectedDevice = new DeviceInformation(1);
                 Assert.Equal(1, dev.DeviceNumber);
                 Assert.Equal(ctrl.SelectedDevice.Description, dev.Description);
                 Assert.Equal(ProductId.BD_DEMO, dev.ProductId);
@@ -95,16 +96,19 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J3_LoadProfileSelectsTheDeviceItNames()
+        public void J3_LoadProfileLoadsOntoTheSelectedDevice()
         {
             string path = Path.GetTempFileName();
             try
             {
-                File.WriteAllText(path, "DeviceNumber=1\n");
-                using (var ctrl = new FirmwareCtrls())
+                File.WriteAllText(path, "acRate=250\nacCount=3\n");
+                using (var ctrl = new InstantAiCtrl())
                 {
+                    Assert.Equal(ErrorCode.ErrorFuncNotInited, ctrl.LoadProfile(path));
+                    ctrl.SelectedDevice = new DeviceInformation(1);
                     Assert.Equal(ErrorCode.Success, ctrl.LoadProfile(path));
-                    Assert.Equal(1, ctrl.Device.DeviceNumber);
+                    Assert.Equal(250.0, ctrl.AutoConvertClockRate);
+                    Assert.Equal(3, ctrl.AutoConvertChannelCount);
                 }
             }
             finally { File.Delete(path); }
@@ -172,20 +176,27 @@ namespace Automation.LordaVia.Tests
             string path = Path.GetTempFileName();
             try
             {
-                File.WriteAllText(path, "version 2.5\n");
                 using (var ctrl = new FirmwareCtrls())
                 {
                     ctrl.SelectedDevice = new DeviceInformation(0);
                     FirmwareCtrl fw = ctrl.Firmwares.Single();
                     Assert.Equal(ErrorCode.ErrorFuncNotInited, fw.Overwrite(FwAction.FwNormal, ""));
                     Assert.Equal(ErrorCode.ErrorFileOpenFailed, fw.LoadFwFile(path + ".missing"));
-                    Assert.Equal(ErrorCode.Success, fw.LoadFwFile(path));
-                    Assert.Equal("2.5", fw.VersionOnFile);
-                    Assert.Equal(ErrorCode.Success, fw.Overwrite(FwAction.FwNormal, ""));
-                    for (int i = 0; i < 200 && fw.OverwriteProgressing < 100; i++) Thread.Sleep(10);
-                    Assert.Equal(100, fw.OverwriteProgressing);
-                    Thread.Sleep(20);
-                    Assert.Equal("2.5", fw.VersionOnDevice);
+                    foreach (string version in new[] { "2.5", "3.7-rc2" })   // a second overwrite after the first has finished
+                    {
+                        File.WriteAllText(path, "version " + version + "\n");
+                        Assert.Equal(ErrorCode.Success, fw.LoadFwFile(path));
+                        Assert.Equal(version, fw.VersionOnFile);
+                        Assert.Equal(ErrorCode.Success, fw.Overwrite(FwAction.FwNormal, ""));
+                        for (int i = 0; i < 200 && fw.OverwriteProgressing < 100; i++) Thread.Sleep(10);
+                        Assert.Equal(100, fw.OverwriteProgressing);
+                        Assert.Equal(version, fw.VersionOnDevice);
+                    }
+                }
+                using (var other = new FirmwareCtrls())   // the image is the device's, not the control's
+                {
+                    other.SelectedDevice = new DeviceInformation(0);
+                    Assert.Equal("3.7-rc2", other.Firmwares.Single().VersionOnDevice);
                 }
             }
             finally { File.Delete(path); }
