@@ -602,6 +602,31 @@ API ErrorCode TDeviceCtrl_setHwSpecific(Ctrl *c, const wchar_t *name, int size, 
     return h ? Success : ErrorBufferTooSmall;
 }
 
+/* a relative time counts from the last SynchronizeTimebase on the stand-in's own clock (now_sec) */
+API ErrorCode TDeviceCtrl_SynchronizeTimebase(Ctrl *c) { DEV_OR(c, ErrorHandleNotValid); (void)d; pset(&c->o, "Timebase", now_sec()); return Success; }
+API double TDeviceCtrl_CalculateAbsoluteTime(Ctrl *c, double relativeTime) { return c ? pget(&c->o, "Timebase", 0) + relativeTime : 0; }
+
+/* the model has no fusion types, programmable signals or real-time signal endpoints */
+API TArray *TDeviceCtrl_getSupportedFusionTypes(Ctrl *c) { (void)c; return arr_new(0, sizeof(int)); }
+API TArray *TDeviceCtrl_getProgrammableSignals(Ctrl *c) { (void)c; return arr_new(0, sizeof(int)); }
+API ErrorCode TDeviceCtrl_getProgrammableSignalsDirection(Ctrl *c, int length, int32_t *dir) { (void)c; (void)dir; return length > 0 ? ErrorParamOutOfRange : Success; }
+API ErrorCode TDeviceCtrl_setProgrammableSignalsDirection(Ctrl *c, int length, int32_t *dir) { (void)c; (void)dir; return length > 0 ? ErrorPropValueOutOfRange : Success; }
+API TArray *TDeviceCtrl_getRtSignalEndpoints(Ctrl *c) { (void)c; return arr_new(0, sizeof(int)); }
+API TArray *TDeviceCtrl_getRtEndpointXSupportedSources(Ctrl *c, int rep) { (void)c; (void)rep; return arr_new(0, sizeof(int)); }
+API int TDeviceCtrl_getRtEndpointXSource(Ctrl *c, int rep) { (void)c; (void)rep; return 0; /* SigInvalid */ }
+API ErrorCode TDeviceCtrl_setRtEndpointXSource(Ctrl *c, int rep, int source) { (void)c; (void)rep; (void)source; return ErrorPropValueOutOfRange; }
+
+/* the signal noise filter takes the block time range of the DI noise filter (dio.c NOSFLT_MAX) */
+API double TDeviceCtrl_getSignalNoiseFilterBlockTime(Ctrl *c) { return c ? pget(&c->o, "SignalNoiseFilterBlockTime", 0) : 0; }
+API ErrorCode TDeviceCtrl_setSignalNoiseFilterBlockTime(Ctrl *c, double v)
+{
+    DEV_OR(c, ErrorHandleNotValid);
+    (void)d;
+    if (v < 0 || v > 100) return ErrorPropValueOutOfRange;
+    pset(&c->o, "SignalNoiseFilterBlockTime", v);
+    return Success;
+}
+
 /* ---- wiring ---- */
 void dev_write_do(Dev *d, int port, uint8_t value)
 {
