@@ -261,7 +261,6 @@ API void TDaqCtrlBase_Dispose(Ctrl *c)
     if (!c) return;
     ctrl_deselect(c);
     if (c->freeExt) c->freeExt(c);
-    if (c->devctrl) ctrl_free(c->devctrl);
     ctrl_free(c);
 }
 
@@ -322,41 +321,32 @@ API TArray *TDaqCtrlBase_getSupportedModes(Ctrl *c)
 
 static Ctrl *devctrl_new(int number, int mode);
 
+/* the control's own device object: number -1 until a device is selected, then following the selection */
 API Ctrl *TDaqCtrlBase_getDevice(Ctrl *c)
 {
-    Dev *d = ctrl_dev(c);
-    if (!d) return NULL;
-    if (!c->devctrl) c->devctrl = devctrl_new(d->number, c->mode);
-    c->devctrl->devnum = d->number;
+    if (!c) return NULL;
+    if (!c->devctrl) c->devctrl = devctrl_new(c->devnum, c->mode);
     return c->devctrl;
 }
 
 API void *TDaqCtrlBase_getModule(Ctrl *c) { return ctrl_dev(c) ? (void *)c : NULL; }
 
 /* A profile of the stand-in is a text file of "name=value" lines, each stored as a setting of
- * the control; "DeviceNumber=n" selects device n. */
+ * the control; it loads onto the selected device and never selects one. */
 API ErrorCode TDaqCtrlBase_LoadProfile(Ctrl *c, const void *fileName)
 {
     if (!c) return ErrorHandleNotValid;
+    if (!ctrl_dev(c)) return ErrorFuncNotInited;
     char path[1024];
     if (!fileName || wcstombs(path, fileName, sizeof path) == (size_t)-1) return ErrorFileOpenFailed;
     FILE *f = fopen(path, "r");
     if (!f) return ErrorFileOpenFailed;
     char line[256], name[64];
     double v;
-    ErrorCode err = Success;
-    while (fgets(line, sizeof line, f)) {
-        if (sscanf(line, " %63[^= ] = %lf", name, &v) != 2) continue;
-        if (strcmp(name, "DeviceNumber") == 0) {
-            DevInfo x = { (int)v, 0, 2, { 0 } };
-            err = TDaqCtrlBase_setSelectedDevice(c, &x);
-            if (err != Success) break;
-        } else {
-            pset(&c->o, name, v);
-        }
-    }
+    while (fgets(line, sizeof line, f))
+        if (sscanf(line, " %63[^= ] = %lf", name, &v) == 2) pset(&c->o, name, v);
     fclose(f);
-    return err;
+    return Success;
 }
 
 /* the stand-in's own managed edge: the only one it lists and accepts */
@@ -612,6 +602,31 @@ API ErrorCode TDeviceCtrl_setHwSpecific(Ctrl *c, const wchar_t *name, int size, 
     return h ? Success : ErrorBufferTooSmall;
 }
 
+/* a relative time counts from the last SynchronizeTimebase on the stand-in's own clock (now_sec) */
+API ErrorCode TDeviceCtrl_SynchronizeTimebase(Ctrl *c) { DEV_OR(c, ErrorHandleNotValid); (void)d; pset(&c->o, "Timebase", now_sec()); return Success; }
+API double TDeviceCtrl_CalculateAbsoluteTime(Ctrl *c, double relativeTime) { return c ? pget(&c->o, "Timebase", 0) + relativeTime : 0; }
+
+/* the model has no fusion types, programmable signals or real-time signal endpoints */
+API TArray *TDeviceCtrl_getSupportedFusionTypes(Ctrl *c) { (void)c; return arr_new(0, sizeof(int)); }
+API TArray *TDeviceCtrl_getProgrammableSignals(Ctrl *c) { (void)c; return arr_new(0, sizeof(int)); }
+API ErrorCode TDeviceCtrl_getProgrammableSignalsDirection(Ctrl *c, int length, int32_t *dir) { (void)c; (void)dir; return length > 0 ? ErrorParamOutOfRange : Success; }
+API ErrorCode TDeviceCtrl_setProgrammableSignalsDirection(Ctrl *c, int length, int32_t *dir) { (void)c; (void)dir; return length > 0 ? ErrorPropValueOutOfRange : Success; }
+API TArray *TDeviceCtrl_getRtSignalEndpoints(Ctrl *c) { (void)c; return arr_new(0, sizeof(int)); }
+API TArray *TDeviceCtrl_getRtEndpointXSupportedSources(Ctrl *c, int rep) { (void)c; (void)rep; return arr_new(0, sizeof(int)); }
+API int TDeviceCtrl_getRtEndpointXSource(Ctrl *c, int rep) { (void)c; (void)rep; return 0; /* SigInvalid */ }
+API ErrorCode TDeviceCtrl_setRtEndpointXSource(Ctrl *c, int rep, int source) { (void)c; (void)rep; (void)source; return ErrorPropValueOutOfRange; }
+
+/* the signal noise filter takes the block time range of the DI noise filter (dio.c NOSFLT_MAX) */
+API double TDeviceCtrl_getSignalNoiseFilterBlockTime(Ctrl *c) { return c ? pget(&c->o, "SignalNoiseFilterBlockTime", 0) : 0; }
+API ErrorCode TDeviceCtrl_setSignalNoiseFilterBlockTime(Ctrl *c, double v)
+{
+    DEV_OR(c, ErrorHandleNotValid);
+    (void)d;
+    if (v < 0 || v > 100) return ErrorPropValueOutOfRange;
+    pset(&c->o, "SignalNoiseFilterBlockTime", v);
+    return Success;
+}
+
 /* ---- wiring ---- */
 void dev_write_do(Dev *d, int port, uint8_t value)
 {
@@ -640,26 +655,26 @@ static void u16put(char16_t *dst, int n, const char *s)
     dst[i] = 0;
 }
 
+static Firmware g_fw[DEV_COUNT];
+
 API TArray *TFirmwareCtrl_getFirmwares(Ctrl *c)
 {
     Dev *d = ctrl_dev(c);
     if (!d) return arr_new(0, sizeof(Firmware));
-    if (!c->ext) {
-        Firmware *f = calloc(1, sizeof *f);
+    Firmware *f = &g_fw[d->number];
+    if (!f->o.kind) {
         f->o.kind = K_FIRMWARE;
-        f->o.ctrl = c;
         u16put(f->desc, 64, "DemoDevice firmware");
         u16put(f->notice, 64, "");
         u16put(f->title, 64, "");         /* the stand-in's firmware asks for no activation */
         u16put(f->onDevice, 32, "1.0");
         u16put(f->onFile, 32, "");
         f->progress = 0;
-        c->ext = f;
     }
     TArray *a = calloc(1, sizeof *a);
     a->len = 1;
     a->size = sizeof(Firmware);
-    a->data = c->ext;
+    a->data = (char *)f;
     return a;
 }
 
@@ -681,18 +696,18 @@ API ErrorCode TFirmware_LoadFwFile(Firmware *f, const void *path)
     fclose(fp);
     if (!ok) return ErrorParamFmtUnexpted;
     u16put(f->onFile, 32, ver);
-    f->progress = 0;
     return Success;
 }
 
 static void *overwrite_worker(void *arg)
 {
     Firmware *f = arg;
-    while (f->progress < 100 && f->hasWorker) {
+    while (f->progress < 90 && f->hasWorker) {
         sleep_ms(5);
         f->progress += 10;
     }
-    if (f->progress >= 100) memcpy(f->onDevice, f->onFile, sizeof f->onDevice);
+    /* progress reaches 100 only once the new version is in place */
+    if (f->hasWorker) { memcpy(f->onDevice, f->onFile, sizeof f->onDevice); __sync_synchronize(); f->progress = 100; }
     return NULL;
 }
 
@@ -812,8 +827,6 @@ API double AdxTranslateTemperatureScale(int degreeType, double celsius)
     default: return celsius;
     }
 }
-
-API void AdxUnloadIdleDrivers(void) {}
 
 /* EthManagedEdge, UTF-32 layout: three strings of 256 characters */
 typedef struct Edge { wchar_t name[256], account[256], access[256]; } Edge;

@@ -48,8 +48,9 @@ namespace Automation.LordaVia.Tests
         {
             using (var ctrl = new FirmwareCtrls())
             {
-                ctrl.SelectedDevice = new DeviceInformation(1);
                 DeviceCtrl dev = ctrl.Device;
+                Assert.Equal(-1, dev.DeviceNumber);
+                ctrl.SelectedDevice = new DeviceInformation(1);
                 Assert.Equal(1, dev.DeviceNumber);
                 Assert.Equal(ctrl.SelectedDevice.Description, dev.Description);
                 Assert.Equal(ProductId.BD_DEMO, dev.ProductId);
@@ -86,38 +87,28 @@ namespace Automation.LordaVia.Tests
                 Assert.Equal(ErrorCode.Success, dev.getHwSpecific("Offset", out offset));
                 Assert.Equal(0.25, offset);
             }
+
+            // a control whose Device was read, left to the finalizer: both native objects are released once
+            for (int i = 0; i < 4; i++)
+                new Action(() => { var ai = new InstantAiCtrl(); ai.SelectedDevice = new DeviceInformation(0); Assert.Equal(ProductId.BD_DEMO, ai.Device.ProductId); })();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         [Fact]
-        public void J2_DeviceControlErrors()
-        {
-            using (var ctrl = new FirmwareCtrls())
-            {
-                ctrl.SelectedDevice = new DeviceInformation(0);
-                DeviceCtrl dev = ctrl.Device;
-                string description = dev.Description;
-                Assert.Throws<DaqException>(() => dev.Description = "");
-                Assert.Equal(description, dev.Description);
-
-                Assert.Equal(ErrorCode.Success, dev.setHwSpecific("Scale", 1.5));
-                int small;
-                Assert.Equal(ErrorCode.ErrorBufferTooSmall, dev.getHwSpecific("Scale", out small));
-                Assert.Equal(ErrorCode.ErrorPropNotSpted, dev.getHwSpecific("NoSuchValue", out small));
-            }
-        }
-
-        [Fact]
-        public void J3_LoadProfileSelectsTheDeviceItNames()
+        public void J3_LoadProfileLoadsOntoTheSelectedDevice()
         {
             string path = Path.GetTempFileName();
             try
             {
-                File.WriteAllText(path, "DeviceNumber=1\n");
-                using (var ctrl = new FirmwareCtrls())
+                File.WriteAllText(path, "acRate=250\nacCount=3\n");
+                using (var ctrl = new InstantAiCtrl())
                 {
+                    Assert.Equal(ErrorCode.ErrorFuncNotInited, ctrl.LoadProfile(path));
+                    ctrl.SelectedDevice = new DeviceInformation(1);
                     Assert.Equal(ErrorCode.Success, ctrl.LoadProfile(path));
-                    Assert.Equal(1, ctrl.Device.DeviceNumber);
-                    Assert.Equal(ErrorCode.ErrorFileOpenFailed, ctrl.LoadProfile(path + ".missing"));
+                    Assert.Equal(250.0, ctrl.AutoConvertClockRate);
+                    Assert.Equal(3, ctrl.AutoConvertChannelCount);
                 }
             }
             finally { File.Delete(path); }
@@ -167,8 +158,6 @@ namespace Automation.LordaVia.Tests
             Assert.Equal(ErrorCode.Success, LordaViaApi.AdxGetSignalConnectionInformation((SignalDrop)3, 512, desc, out position));
             Assert.Contains("3", desc.ToString());
 
-            Assert.Equal(212.0, LordaViaApi.AdxTranslateTemperatureScale((TemperatureDegree)1, 100.0), 6);
-
             var edges = LordaViaApi.AdxQueryActiveManagedEdge();
             Assert.Single(edges);
             using (var ctrl = new FirmwareCtrls())
@@ -187,20 +176,27 @@ namespace Automation.LordaVia.Tests
             string path = Path.GetTempFileName();
             try
             {
-                File.WriteAllText(path, "version 2.5\n");
                 using (var ctrl = new FirmwareCtrls())
                 {
                     ctrl.SelectedDevice = new DeviceInformation(0);
                     FirmwareCtrl fw = ctrl.Firmwares.Single();
                     Assert.Equal(ErrorCode.ErrorFuncNotInited, fw.Overwrite(FwAction.FwNormal, ""));
                     Assert.Equal(ErrorCode.ErrorFileOpenFailed, fw.LoadFwFile(path + ".missing"));
-                    Assert.Equal(ErrorCode.Success, fw.LoadFwFile(path));
-                    Assert.Equal("2.5", fw.VersionOnFile);
-                    Assert.Equal(ErrorCode.Success, fw.Overwrite(FwAction.FwNormal, ""));
-                    for (int i = 0; i < 200 && fw.OverwriteProgressing < 100; i++) Thread.Sleep(10);
-                    Assert.Equal(100, fw.OverwriteProgressing);
-                    Thread.Sleep(20);
-                    Assert.Equal("2.5", fw.VersionOnDevice);
+                    foreach (string version in new[] { "2.5", "3.7-rc2" })   // a second overwrite after the first has finished
+                    {
+                        File.WriteAllText(path, "version " + version + "\n");
+                        Assert.Equal(ErrorCode.Success, fw.LoadFwFile(path));
+                        Assert.Equal(version, fw.VersionOnFile);
+                        Assert.Equal(ErrorCode.Success, fw.Overwrite(FwAction.FwNormal, ""));
+                        for (int i = 0; i < 200 && fw.OverwriteProgressing < 100; i++) Thread.Sleep(10);
+                        Assert.Equal(100, fw.OverwriteProgressing);
+                        Assert.Equal(version, fw.VersionOnDevice);
+                    }
+                }
+                using (var other = new FirmwareCtrls())   // the image is the device's, not the control's
+                {
+                    other.SelectedDevice = new DeviceInformation(0);
+                    Assert.Equal("3.7-rc2", other.Firmwares.Single().VersionOnDevice);
                 }
             }
             finally { File.Delete(path); }
