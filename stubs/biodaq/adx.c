@@ -468,8 +468,6 @@ static const VrgInfo *ch_vrg(AdxMod *m, int ch)
     return vrg_find((int)pval(m, m->dev, p, ch));
 }
 
-static double ai_volts(Dev *d, int ch) { return ch < AO_CH ? d->ao[ch] : 0; }
-
 static uint16_t to_raw(const VrgInfo *v, double x, int bits)
 {
     double full = (1 << bits) - 1;
@@ -492,7 +490,7 @@ API ErrorCode AdxAiReadSamples(void *h, int chStart, int chCount, uint16_t *raw,
         int ch = (chStart + i) % AI_CH;
         const VrgInfo *v = ch_vrg(m, ch);
         lock();
-        double x = ai_volts(m->dev->d, ch);
+        double x = wire_volts(m->dev->d, ch);
         unlock();
         if (x < v->lo) x = v->lo;
         if (x > v->hi) x = v->hi;
@@ -539,7 +537,7 @@ static void bfd_step(AdxMod *m, int i)
         int ch = iprop(m, CFG_ScanChannelStart) + i % iprop(m, CFG_ScanChannelCount);
         const VrgInfo *v = ch_vrg(m, ch % AI_CH);
         lock();
-        double x = ai_volts(d, ch % AI_CH);
+        double x = wire_volts(d, ch % AI_CH);
         unlock();
         ((uint16_t *)buf)[i] = to_raw(v, x < v->lo ? v->lo : x > v->hi ? v->hi : x, AI_RAW_BITS);
     } else if (m->type == MOD_AO) {

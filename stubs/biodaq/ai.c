@@ -14,18 +14,6 @@
  */
 #include "biodaq.h"
 
-/* the shared setting objects (common.c) */
-int TScanChannel_getChannelStart(Obj *o);
-int TScanChannel_getChannelCount(Obj *o);
-int TScanChannel_getIntervalCount(Obj *o);
-int TScanChannel_getSamples(Obj *o);
-double TConvertClock_getRate(Obj *o);
-int TTrigger_getSource(Obj *o);
-int TTrigger_getEdge(Obj *o);
-int TTrigger_getAction(Obj *o);
-int TTrigger_getDelayCount(Obj *o);
-double TTrigger_getLevel(Obj *o);
-
 #define AI_RAW_MAX ((1 << AI_RAW_BITS) - 1)
 
 /* ---- features ---- */
@@ -232,7 +220,6 @@ API ErrorCode TCjcSetting_setUpdateFreq(Obj *o, double v)
 }
 
 /* ---- reading a channel from the wiring ---- */
-static double wire_volts(Dev *d, int ch) { return ch >= 0 && ch < AO_CH ? d->ao[ch] : 0.0; }
 
 /* the scaled value of channel ch (in its unit) and its raw code; lock held by the caller */
 static double ai_sample(Ctrl *c, Dev *d, int ch, uint16_t *raw)
@@ -448,16 +435,7 @@ static void *acq_worker(void *arg)
     Acq *a = acq_of(c);
     Dev *d = ctrl_dev(c);
     if (a->trigAction == 1 && a->trigSrc >= 16) {   /* wait for the edge across the level */
-        int ch = a->trigSrc - 16;
-        double prev = wire_volts(d, ch);
-        for (;;) {
-            if (!c->run) return NULL;
-            double v = wire_volts(d, ch);
-            if (a->trigEdge == 1 ? (prev < a->trigLevel && v >= a->trigLevel)
-                                 : (prev > a->trigLevel && v <= a->trigLevel)) break;
-            prev = v;
-            sleep_ms(1);
-        }
+        if (!trigger_crossed(d, a->trigSrc, a->trigEdge, a->trigLevel, ctrl_running, c)) return NULL;
         a->marks++;
         double delay = a->trigDelay * a->period;
         for (double t0 = now_sec(); c->run && now_sec() - t0 < delay; ) sleep_ms(1);

@@ -7,16 +7,6 @@
 #include "biodaq.h"
 
 /* the shared setting objects (common.c), kept with the control */
-int TScanChannel_getChannelStart(Obj *o);
-int TScanChannel_getChannelCount(Obj *o);
-int TScanChannel_getSamples(Obj *o);
-int TScanChannel_getIntervalCount(Obj *o);
-double TConvertClock_getRate(Obj *o);
-int TTrigger_getSource(Obj *o);
-int TTrigger_getEdge(Obj *o);
-int TTrigger_getAction(Obj *o);
-int TTrigger_getDelayCount(Obj *o);
-double TTrigger_getLevel(Obj *o);
 static Obj *scan_channel(Ctrl *c) { return ctrl_sub(c, "ScanChannel", 1); }
 static Obj *convert_clock(Ctrl *c) { return ctrl_sub(c, "ConvertClock", 1); }
 static int scan_start(Ctrl *c) { return TScanChannel_getChannelStart(scan_channel(c)); }
@@ -31,9 +21,7 @@ static const int AO_VRGS[] = { 3, 4, 5, 6 };
 #define AO_RAW_MAX ((1 << AO_RAW_BITS) - 1)
 /* the stand-in's own numbers for the signal drops and trigger actions it offers */
 #define SIG_INTERNAL_CLOCK 1
-#define SIG_AI_CH0         16     /* 16 + k: AI channel k (common.c) */
 #define TRIG_ACT_NONE      0
-#define TRIG_ACT_DELAY_TO_START 1
 #define AO_RATE_MIN 1.0
 #define AO_RATE_MAX 100000.0
 
@@ -102,14 +90,14 @@ API TArray *TAoFeatures_getTriggerSources(Obj *f, int trigger)
 {
     (void)f;
     int s[1 + AI_CH] = { 0 /* SigInvalid */ };
-    for (int k = 0; k < AI_CH; k++) s[1 + k] = SIG_AI_CH0 + k;
+    for (int k = 0; k < AI_CH; k++) s[1 + k] = SIG_AI0 + k;
     return trigger == 0 ? arr_ints(1 + AI_CH, s) : arr_new(0, sizeof(int));
 }
 
 API TArray *TAoFeatures_getTriggerActions(Obj *f, int trigger)
 {
     (void)f;
-    int a[] = { TRIG_ACT_NONE, TRIG_ACT_DELAY_TO_START };
+    int a[] = { TRIG_ACT_NONE, TRIG_ACT_START };
     return trigger == 0 ? arr_ints(2, a) : arr_new(0, sizeof(int));
 }
 
@@ -268,18 +256,7 @@ API ErrorCode TBufferedAoCtrl_SetData(Ctrl *c, int dt, int count, const void *bu
 static double ao_wait_trigger(Ctrl *c, Dev *d, double rate)
 {
     Obj *t = ctrl_sub(c, "Trigger", 2);
-    int ch = TTrigger_getSource(t) - SIG_AI_CH0;
-    if (TTrigger_getAction(t) != TRIG_ACT_DELAY_TO_START || ch < 0 || ch >= AI_CH) return now_sec();
-    double level = TTrigger_getLevel(t);
-    int falling = TTrigger_getEdge(t) == 2;
-    double prev = ch < AO_CH ? d->ao[ch] : 0;
-    while (c->run) {
-        double v = ch < AO_CH ? d->ao[ch] : 0;
-        if (falling ? (prev > level && v <= level) : (prev < level && v >= level)) break;
-        prev = v;
-        sleep_ms(1);
-    }
-    return now_sec() + TTrigger_getDelayCount(t) / rate;
+    return trigger_wait(d, t, ctrl_running, c) ? now_sec() + TTrigger_getDelayCount(t) / rate : now_sec();
 }
 
 /* The output worker: after the start trigger, if one is set, sample i goes to channel

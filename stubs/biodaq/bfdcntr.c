@@ -28,8 +28,6 @@
 
 #define BFD_CAP 1024              /* a channel's buffer capacity, in samples */
 #define SIG_INTERNAL_CLOCK 1      /* the stand-in's signal drops (common.c): 1 internal clock, */
-#define SIG_AI0 16                /* 16 + k AI channel k */
-#define TRIG_ACT_START 1          /* trigger actions: 0 none, 1 start */
 #define TRIGGER_MAX 4
 
 /* PulseWidth as the managed side lays it out: two doubles, in seconds */
@@ -45,12 +43,7 @@ enum { DOWN_COUNT = 1, UP_COUNT = 2 };   /* CountingType, as cntr.c numbers it *
 Obj *TCntrCtrlBase_getFeatures(Ctrl *c);
 uint8_t TCntrCtrlBase_getEnabled(Ctrl *c);
 void TArray_Dispose(TArray *a);
-/* the trigger's settings (common.c) and the record's (ai.c) */
-int TTrigger_getSource(Obj *o);
-int TTrigger_getEdge(Obj *o);
-int TTrigger_getAction(Obj *o);
-int TTrigger_getDelayCount(Obj *o);
-double TTrigger_getLevel(Obj *o);
+/* the record's settings (ai.c) */
 int TRecord_getSectionLength(Obj *o);
 int TRecord_getSectionCount(Obj *o);
 int TRecord_getCycles(Obj *o);
@@ -77,9 +70,9 @@ static Bfd *g_bfds;
 static Obj *record(Ctrl *c) { return ctrl_sub(c, "Record", 1); }
 static Obj *chans(Ctrl *c) { return ctrl_sub(c, "cntr", CNTR_CH); }
 static Obj *trigger(Ctrl *c, int i) { return i >= 0 && i < TRIGGER_MAX ? ctrl_sub(c, "trigger", TRIGGER_MAX) + i : NULL; }
-static double wire_volts(Dev *d, int ch) { return ch >= 0 && ch < AO_CH ? d->ao[ch] : 0.0; }
 
 static void bfd_release(Bfd *b);
+static int bfd_going(void *b) { return ((Bfd *)b)->run && TCntrCtrlBase_getEnabled(((Bfd *)b)->c); }
 
 static Bfd *find(Ctrl *c)
 {
@@ -195,10 +188,6 @@ static void *worker(void *arg)
         int sect = out ? (int)pget(&c->o, "IntervalCount", 64) : TRecord_getSectionLength(record(c));
         int64_t total = out ? (pget(&c->o, "Streaming", 0) ? 0 : b->len)
                             : (int64_t)TRecord_getCycles(record(c)) * b->len;
-        Obj *t = trigger(c, 0);
-        int src = TTrigger_getSource(t) - SIG_AI0, edge = TTrigger_getEdge(t);
-        int trig = TTrigger_getAction(t) == TRIG_ACT_START && src >= 0 && src < AI_CH;
-        double level = TTrigger_getLevel(t), prev = trig ? wire_volts(d, src) : 0;
         lock();
         for (int k = 0; k < CNTR_CH; k++) {
             b->wr[k] = 0;
@@ -210,15 +199,8 @@ static void *worker(void *arg)
         c->state = StateRunning;
         unlock();
         /* a start trigger: the first sample is DelayCount clock ticks after the edge across the level */
-        while (trig && b->run && TCntrCtrlBase_getEnabled(c)) {
-            double v = wire_volts(d, src);
-            if (edge == 1 ? prev < level && v >= level : prev > level && v <= level) {
-                b->t0 = now_sec() + TTrigger_getDelayCount(t) / b->rate;
-                break;
-            }
-            prev = v;
-            sleep_ms(1);
-        }
+        Obj *t = trigger(c, 0);
+        if (trigger_wait(d, t, bfd_going, b)) b->t0 = now_sec() + TTrigger_getDelayCount(t) / b->rate;
 
         int64_t n = 0;
         while (b->run && TCntrCtrlBase_getEnabled(c) && (total == 0 || n < total)) {

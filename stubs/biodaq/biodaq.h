@@ -204,9 +204,30 @@ typedef struct VrgInfo { int vrg; double lo, hi; int unit; const wchar_t *desc; 
 extern const VrgInfo g_vrgs[];
 const VrgInfo *vrg_find(int vrg);
 
+/* ---- the setting objects that buffered controls share (common.c) ---- */
+#define SIG_AI0         16    /* signal drop 16 + k: AI channel k (a trigger source) */
+#define TRIG_ACT_START  1     /* trigger action: start */
+int TScanChannel_getChannelStart(Obj *o);
+int TScanChannel_getChannelCount(Obj *o);
+int TScanChannel_getIntervalCount(Obj *o);
+int TScanChannel_getSamples(Obj *o);
+double TConvertClock_getRate(Obj *o);
+int TTrigger_getSource(Obj *o);
+int TTrigger_getEdge(Obj *o);
+int TTrigger_getAction(Obj *o);
+int TTrigger_getDelayCount(Obj *o);
+double TTrigger_getLevel(Obj *o);
+/* waits, while go(arg), until the volts on AI channel src - SIG_AI0 cross level on edge (1 rising,
+ * 2 falling): 1 once crossed, 0 when go(arg) ended the wait */
+int trigger_crossed(Dev *d, int src, int edge, double level, int (*go)(void *), void *arg);
+/* the same for a trigger object: 0 at once when it is no start trigger on an AI channel */
+int trigger_wait(Dev *d, Obj *t, int (*go)(void *), void *arg);
+int ctrl_running(void *c);                            /* a control's worker goes on: c->run */
+
 /* ---- wiring ---- */
 void dev_write_do(Dev *d, int port, uint8_t value);   /* DO port write: edges count on counters */
 extern void (*g_on_do_write)(Dev *d, int port, uint8_t before, uint8_t after);
+double wire_volts(Dev *d, int ch);                    /* AI channel ch: what AO channel ch drives, else 0 */
 double now_sec(void);
 void sleep_ms(int ms);
 

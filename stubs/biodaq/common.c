@@ -3,7 +3,8 @@
  * controls of several kinds share: scan channel (TScanChannel_*), convert clock (TConvertClock_*),
  * trigger (TTrigger_*) and conversion (TConversion_*). Each is an Obj of its control (ctrl_sub);
  * its settings are stored and read back as written, and a value outside what the model offers is
- * refused with ErrorPropValueOutOfRange. The control's worker reads them when it runs.
+ * refused with ErrorPropValueOutOfRange. The control's worker reads them when it runs, and waits for
+ * its start trigger through trigger_wait / trigger_crossed below.
  * Signal drops of the stand-in: 0 none (SigInvalid), 1 internal clock, 16 + k AI channel k.
  */
 #include "biodaq.h"
@@ -88,4 +89,28 @@ API ErrorCode TConversion_setChannelMap(Obj *o, int count, const uint8_t *map)
         pset(o, name, map[i]);
     }
     return Success;
+}
+
+/* ---- the start trigger, as the buffered workers wait for it ---- */
+double wire_volts(Dev *d, int ch) { return ch >= 0 && ch < AO_CH ? d->ao[ch] : 0.0; }
+
+int ctrl_running(void *c) { return ((Ctrl *)c)->run; }
+
+int trigger_crossed(Dev *d, int src, int edge, double level, int (*go)(void *), void *arg)
+{
+    double prev = wire_volts(d, src - SIG_AI0);
+    while (go(arg)) {
+        double v = wire_volts(d, src - SIG_AI0);
+        if (edge == 1 ? prev < level && v >= level : prev > level && v <= level) return 1;
+        prev = v;
+        sleep_ms(1);
+    }
+    return 0;
+}
+
+int trigger_wait(Dev *d, Obj *t, int (*go)(void *), void *arg)
+{
+    int src = TTrigger_getSource(t);
+    if (TTrigger_getAction(t) != TRIG_ACT_START || src < SIG_AI0 || src >= SIG_AI0 + AI_CH) return 0;
+    return trigger_crossed(d, src, TTrigger_getEdge(t), TTrigger_getLevel(t), go, arg);
 }

@@ -332,8 +332,6 @@ API uint8_t TDioFeatures_getDoRetriggerable(Obj *f) { (void)f; return 0; }
 
 /* one trigger, the start trigger (common.c): source none or AI channel k (16 + k), action none or
  * start; a second trigger index has none of it */
-#define TRIG_SRC_AI0    16
-#define TRIG_ACT_START  1
 static const int TRIG_SOURCES[] = { 0, 16, 17, 18, 19, 20, 21, 22, 23 };
 static const int TRIG_ACTIONS[] = { 0, TRIG_ACT_START };
 static TArray *trig_list(int t, int n, const int *v) { return t == 0 ? arr_ints(n, v) : arr_new(0, sizeof(int)); }
@@ -396,14 +394,6 @@ API ErrorCode TScanPort_setPortMap(Obj *o, int count, const uint8_t *map)
     for (int i = 0; i < count && i < DIO_PORTS; i++) pset(o, MAPNAMES[i], map[i]);
     return Success;
 }
-
-/* the convert clock and trigger of the buffered DIO controls are the shared ones (common.c) */
-double TConvertClock_getRate(Obj *o);
-int TTrigger_getSource(Obj *o);
-int TTrigger_getEdge(Obj *o);
-int TTrigger_getAction(Obj *o);
-int TTrigger_getDelayCount(Obj *o);
-double TTrigger_getLevel(Obj *o);
 
 typedef struct Bfd {
     uint8_t *buf; int cap;         /* one byte a port sample */
@@ -482,17 +472,8 @@ static void wait_samples(Ctrl *c, Bfd *b, int samples)
 static void wait_trigger(Ctrl *c, Bfd *b, Dev *d)
 {
     Obj *t = trigger(c);
-    int ch = TTrigger_getSource(t) - TRIG_SRC_AI0;
-    if (TTrigger_getAction(t) != TRIG_ACT_START || ch < 0 || ch >= AI_CH) return;
-    double level = TTrigger_getLevel(t), prev = ch < AO_CH ? d->ao[ch] : 0;
-    int falling = TTrigger_getEdge(t) == 2;
-    while (c->run) {
-        double v = ch < AO_CH ? d->ao[ch] : 0;
-        if (falling ? (prev > level && v <= level) : (prev < level && v >= level)) break;
-        prev = v;
-        sleep_ms(1);
-    }
-    if (TTrigger_getDelayCount(t) > 0) wait_samples(c, b, TTrigger_getDelayCount(t));
+    if (trigger_wait(d, t, ctrl_running, c) && TTrigger_getDelayCount(t) > 0)
+        wait_samples(c, b, TTrigger_getDelayCount(t));
 }
 
 /* DI: after the start trigger, each section samples the scanned input ports from the wiring */
