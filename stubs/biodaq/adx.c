@@ -150,9 +150,6 @@ static void *ev_native(Ev *e)
 }
 
 /* ---- devices ---- */
-static void (*g_next_do_write)(Dev *d, int port, uint8_t before, uint8_t after);
-static void adx_on_do_write(Dev *d, int port, uint8_t before, uint8_t after);
-
 API ErrorCode AdxDeviceOpen(int number, int mode, void **handle)
 {
     if (handle) *handle = NULL;
@@ -165,7 +162,6 @@ API ErrorCode AdxDeviceOpen(int number, int mode, void **handle)
     lock();
     a->next = g_open;
     g_open = a;
-    if (g_on_do_write != adx_on_do_write) { g_next_do_write = g_on_do_write; g_on_do_write = adx_on_do_write; }
     unlock();
     *handle = a;
     return Success;
@@ -901,7 +897,6 @@ API ErrorCode AdxPwmInRead(void *h, int s, int n, double *hi, double *lo)
  *      EvtUdCounter + counter. The status counts the events since the flag was cleared. ---- */
 static void adx_on_do_write(Dev *d, int port, uint8_t before, uint8_t after)
 {
-    if (g_next_do_write) g_next_do_write(d, port, before, after);
     Ev *ev[64]; int n = 0;
     lock();
     for (AdxDev *a = g_open; a; a = a->next) {
@@ -926,6 +921,7 @@ static void adx_on_do_write(Dev *d, int port, uint8_t before, uint8_t after)
     unlock();
     for (int i = 0; i < n; i++) ev_set(ev[i]);
 }
+__attribute__((constructor)) static void adx_init(void) { on_do_write(adx_on_do_write); }
 
 /* DIO: a snaps the DI ports; counter: a (load) keeps the counts at the start, b (hold) those at the edge */
 static ErrorCode snap_start(void *h, int type, int id, int start, int count, int max, void **a, void **b)

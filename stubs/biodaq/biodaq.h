@@ -226,7 +226,7 @@ int ctrl_running(void *c);                            /* a control's worker goes
 
 /* ---- wiring ---- */
 void dev_write_do(Dev *d, int port, uint8_t value);   /* DO port write: edges count on counters */
-extern void (*g_on_do_write)(Dev *d, int port, uint8_t before, uint8_t after);
+void on_do_write(void (*fn)(Dev *d, int port, uint8_t before, uint8_t after));   /* fn runs after each DO port write (two at most) */
 double wire_volts(Dev *d, int ch);                    /* AI channel ch: what AO channel ch drives, else 0 */
 double now_sec(void);
 void sleep_ms(int ms);

@@ -11,7 +11,7 @@
 Dev g_devs[DEV_COUNT];
 pthread_mutex_t g_lock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 Ctrl *g_ctrls;
-void (*g_on_do_write)(Dev *d, int port, uint8_t before, uint8_t after);
+static void (*g_do_hooks[2])(Dev *d, int port, uint8_t before, uint8_t after);   /* dio.c, adx.c */
 
 void lock(void) { pthread_mutex_lock(&g_lock); }
 void unlock(void) { pthread_mutex_unlock(&g_lock); }
@@ -637,7 +637,13 @@ void dev_write_do(Dev *d, int port, uint8_t value)
         for (int k = 0; k < CNTR_CH; k++)
             if (!(before & (1 << k)) && (value & (1 << k))) d->edges[k]++;
     unlock();
-    if (g_on_do_write) g_on_do_write(d, port, before, value);
+    for (int i = 0; i < 2 && g_do_hooks[i]; i++) g_do_hooks[i](d, port, before, value);
+}
+
+void on_do_write(void (*fn)(Dev *d, int port, uint8_t before, uint8_t after))
+{
+    for (int i = 0; i < 2; i++)
+        if (!g_do_hooks[i]) { g_do_hooks[i] = fn; return; }
 }
 
 /* ---- firmware (TFirmware_*): one firmware image per device ---- */

@@ -310,7 +310,7 @@ static void dio_on_do_write(Dev *d, int port, uint8_t before, uint8_t after)
     for (int i = 0; i < n; i++) snap_check(list[i], d, port, before, after);
 }
 
-__attribute__((constructor)) static void dio_init(void) { g_on_do_write = dio_on_do_write; }
+__attribute__((constructor)) static void dio_init(void) { on_do_write(dio_on_do_write); }
 
 /* ---- buffered DI and DO: scan port, convert clock, the buffer and its worker ---- */
 #define CLOCK_SOURCE  1          /* the stand-in's one convert clock source: its internal clock */
