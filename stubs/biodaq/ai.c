@@ -567,10 +567,7 @@ API ErrorCode TBufferedAiCtrl_RunOnce(Ctrl *c)
     pset(&c->o, "streaming", 0);
     ErrorCode e = acq_prepare(c);
     if (e == Success) e = acq_start(c);
-    if (e == Success) {
-        while (c->state == StateRunning) sleep_ms(1);   /* the pass ends by itself */
-        ctrl_join(c);
-    }
+    if (e == Success) ctrl_finish(c);
     return e;
 }
 API uint8_t TBufferedAiCtrl_GetBufferStatus(Ctrl *c, int *count, int *offset) { return acq_status(c, count, offset); }

@@ -327,10 +327,7 @@ API ErrorCode TBufferedAoCtrl_RunOnce(Ctrl *c)
     int streaming = c->ext ? aobuf(c)->streaming : 0;
     if (streaming) aobuf(c)->streaming = 0;
     ErrorCode err = TBufferedAoCtrl_Start(c);
-    if (err == Success) {
-        while (c->state == StateRunning) sleep_ms(1);   /* the pass ends by itself */
-        ctrl_join(c);
-    }
+    if (err == Success) ctrl_finish(c);
     if (streaming) aobuf(c)->streaming = 1;
     return err;
 }

@@ -186,6 +186,7 @@ int ctrl_has_handler(Ctrl *c, int id);
 void ctrl_add_handler(Ctrl *c, int id, void *fn, void *user);
 void ctrl_remove_handler(Ctrl *c, int id, void *fn, void *user);
 void ctrl_join(Ctrl *c);                          /* ends and joins the worker thread */
+void ctrl_finish(Ctrl *c);                        /* waits for a one-pass worker to end by itself, then joins it */
 void ctrl_start(Ctrl *c, void *(*fn)(void *));    /* runs fn(c) on the worker thread */
 
 /* ---- TArray: len items of size bytes; getItem returns the address of item i ---- */

@@ -198,6 +198,12 @@ void ctrl_join(Ctrl *c)
     }
 }
 
+void ctrl_finish(Ctrl *c)
+{
+    while (c->state == StateRunning) sleep_ms(1);   /* the pass ends by itself */
+    ctrl_join(c);
+}
+
 void ctrl_start(Ctrl *c, void *(*fn)(void *))
 {
     ctrl_join(c);

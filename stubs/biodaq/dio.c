@@ -554,9 +554,7 @@ static ErrorCode bfd_run_once(Ctrl *c, void *(*worker)(void *))
     Bfd *b = c->ext;
     int streaming = b->streaming;
     b->streaming = 0;
-    if ((e = bfd_start(c, worker)) == Success)
-        while (c->state == StateRunning) sleep_ms(1);
-    ctrl_join(c);
+    if ((e = bfd_start(c, worker)) == Success) ctrl_finish(c);
     b->streaming = streaming;
     return e;
 }
