@@ -38,6 +38,7 @@ __attribute__((constructor)) static void init_devices(void)
 /* ---- property store ---- */
 static Prop *pfind(Obj *o, const char *name)
 {
+    if (!o) return NULL;
     for (int i = 0; i < o->nprops; i++)
         if (strcmp(o->props[i].name, name) == 0) return &o->props[i];
     return NULL;
@@ -839,6 +840,9 @@ API double AdxTranslateTemperatureScale(int degreeType, double celsius)
     default: return celsius;
     }
 }
+
+/* the stand-in loads no drivers, so none is idle */
+API void AdxUnloadIdleDrivers(void) {}
 
 /* EthManagedEdge, UTF-32 layout: three strings of 256 characters */
 typedef struct Edge { wchar_t name[256], account[256], access[256]; } Edge;
