@@ -683,8 +683,8 @@ namespace Automation.LordaVia {
 			StringBuilder buffer = new StringBuilder(256);
 			ListablePropertyItem[] items = new ListablePropertyItem[spted.Length];
 			for (int i = 0; i < spted.Length; i++) {
-				// The buffer holds 256 characters while the call is given 512 as its size.
-				if (LordaViaApi.AdxGetValueRangeInformation(spted[i], 512, buffer, out interval, out unit) == ErrorCode.Success)
+				// The call is given the buffer's capacity as its size.
+				if (LordaViaApi.AdxGetValueRangeInformation(spted[i], buffer.Capacity, buffer, out interval, out unit) == ErrorCode.Success)
 					display = buffer.ToString();
 				else
 					display = spted[i].ToString();
@@ -702,7 +702,7 @@ namespace Automation.LordaVia {
 			StringBuilder buffer = new StringBuilder(256);
 			ListablePropertyItem[] items = new ListablePropertyItem[spted.Length];
 			for (int i = 0; i < spted.Length; i++) {
-				if (LordaViaApi.AdxGetSignalConnectionInformation(spted[i], 512, buffer, out pos) == ErrorCode.Success)
+				if (LordaViaApi.AdxGetSignalConnectionInformation(spted[i], buffer.Capacity, buffer, out pos) == ErrorCode.Success)
 					display = buffer.ToString();
 				else
 					display = spted[i].ToString();
