@@ -14,7 +14,7 @@ namespace Automation.LordaVia
         /// bytes.
         /// </summary>
         [SuppressUnmanagedCodeSecurity]
-        [DllImport("kernel32.dll ", EntryPoint = "CopyMemory")]
+        [DllImport("kernel32.dll ", EntryPoint = "RtlMoveMemory")]
         public static extern unsafe void CopyMemory(void* dst, void* src, int length);
     }
 }
