@@ -199,7 +199,7 @@ namespace Automation.LordaVia
       UpdateHardware(PropertyId.CFG_DirectionOfPorts);
     }
     /// <summary>
-    /// Type 5 accepts any byte. Type 3 accepts only 0x00 or 0xFF, for a whole port in or out. Type
+    /// Type 5 accepts any byte. Types 2 and 3 accept only 0x00 or 0xFF, for a whole port in or out. Type
     /// 4 also accepts 0x0F and 0xF0, the two half-port splits. Every other type rejects every
     /// value.
     /// </summary>
@@ -212,6 +212,7 @@ namespace Automation.LordaVia
       {
         case 5:
           ret = true; break;
+        case 2:
         case 3:
           if (value == 0x00 || value == 0xFF)
             ret = true;
