@@ -385,16 +385,25 @@ namespace Automation.LordaVia
             Module.Property.Get(PropertyId.CFG_DoScanPortStart, out m_portStart);
             Module.Property.Get(PropertyId.CFG_DoScanPortCount, out m_portCount);
             Module.Property.Get(PropertyId.CFG_DoConvertClockRatePerPort, out m_cnvtClkRate);
-            Module.Property.Get(PropertyId.CFG_TriggerSourceLevel, out m_trigLevel);
-            Module.Property.Get(PropertyId.CFG_TriggerSourceLevel1, out m_trigLevel1);
-            Module.Property.Get(PropertyId.CFG_TriggerDelayCount, out m_trigDelayPerChan);
-            Module.Property.Get(PropertyId.CFG_TriggerDelayCount1, out m_trigDelayPerChan1);
-            // This converts the driver's total delay back to a per-port value, reversing the
-            // multiplication above. For example, 40 with 4 ports gives 10.
-            if (Features.SamplingMethod == SamplingMethod.CycleOriented)
+            if (Features.TriggerSupported)
             {
-                m_trigDelayPerChan /= m_portCount;
-                m_trigDelayPerChan1 /= m_portCount;
+                Module.Property.Get(PropertyId.CFG_DoTriggerSourceLevel, out m_trigLevel);
+                Module.Property.Get(PropertyId.CFG_DoTriggerDelayCount, out m_trigDelayPerChan);
+                // This converts the driver's total delay back to a per-port value, reversing the
+                // multiplication above. For example, 40 with 4 ports gives 10.
+                if (Features.SamplingMethod == SamplingMethod.CycleOriented)
+                {
+                    m_trigDelayPerChan /= m_portCount;
+                }
+                if (Features.Trigger1Supported)
+                {
+                    Module.Property.Get(PropertyId.CFG_DoTriggerSourceLevel1, out m_trigLevel1);
+                    Module.Property.Get(PropertyId.CFG_DoTriggerDelayCount1, out m_trigDelayPerChan1);
+                    if (Features.SamplingMethod == SamplingMethod.CycleOriented)
+                    {
+                        m_trigDelayPerChan1 /= m_portCount;
+                    }
+                }
             }
 
             // The buffer length is derived from the settings read back, so it matches the port
@@ -639,7 +648,7 @@ namespace Automation.LordaVia
 
         SignalDrop ITrigger.getSource(int tag)
         {
-            return (SignalDrop)m_trigSrc;
+            return (SignalDrop)(tag == tagTrigger1 ? m_trigSrc1 : m_trigSrc);
         }
 
         void ITrigger.setSource(int tag, SignalDrop value)
@@ -647,31 +656,31 @@ namespace Automation.LordaVia
             if (IsStateRunning()) throw new Exception(ErrorCode.ErrorFuncBusy.ToString());
             if (Array.IndexOf<SignalDrop>(Features.TriggerSources, value) == -1)
                 throw new Exception(ErrorCode.ErrorPropValueNotSpted.ToString());
-            m_trigSrc = (int)value;
+            if (tag == tagTrigger1) m_trigSrc1 = (int)value; else m_trigSrc = (int)value;
             m_ctlState = ControlState.Idle;
         }
 
         ActiveSignal ITrigger.getEdge(int tag)
         {
-            return (ActiveSignal)m_trigEdge;
+            return (ActiveSignal)(tag == tagTrigger1 ? m_trigEdge1 : m_trigEdge);
         }
 
         void ITrigger.setEdge(int tag, ActiveSignal value)
         {
             if (IsStateRunning()) throw new Exception(ErrorCode.ErrorFuncBusy.ToString());
-            m_trigEdge = (int)value;
+            if (tag == tagTrigger1) m_trigEdge1 = (int)value; else m_trigEdge = (int)value;
             m_ctlState = ControlState.Idle;
         }
 
         double ITrigger.getLevel(int tag)
         {
-            return this.m_trigLevel;
+            return tag == tagTrigger1 ? this.m_trigLevel1 : this.m_trigLevel;
         }
 
         void ITrigger.setLevel(int tag, double value)
         {
             if (IsStateRunning()) throw new Exception(ErrorCode.ErrorFuncBusy.ToString());
-            this.m_trigLevel = value;
+            if (tag == tagTrigger1) this.m_trigLevel1 = value; else this.m_trigLevel = value;
             m_ctlState = ControlState.Idle;
         }
 
@@ -682,7 +691,7 @@ namespace Automation.LordaVia
 
         TriggerAction ITrigger.getAction(int tag)
         {
-            return (TriggerAction)m_trigAction;
+            return (TriggerAction)(tag == tagTrigger1 ? m_trigAction1 : m_trigAction);
         }
 
         void ITrigger.setAction(int tag, TriggerAction value)
@@ -690,19 +699,19 @@ namespace Automation.LordaVia
             if (IsStateRunning()) throw new Exception(ErrorCode.ErrorFuncBusy.ToString());
             if (Array.IndexOf<TriggerAction>(Features.TriggerActions, value) == -1)
                 throw new Exception(ErrorCode.ErrorPropValueNotSpted.ToString());
-            m_trigAction = (int)value;
+            if (tag == tagTrigger1) m_trigAction1 = (int)value; else m_trigAction = (int)value;
             m_ctlState = ControlState.Idle;
         }
 
         int ITrigger.getDelayCount(int tag)
         {
-            return this.m_trigDelayPerChan;
+            return tag == tagTrigger1 ? this.m_trigDelayPerChan1 : this.m_trigDelayPerChan;
         }
 
         void ITrigger.setDelayCount(int tag, int value)
         {
             if (IsStateRunning()) throw new Exception(ErrorCode.ErrorFuncBusy.ToString());
-            this.m_trigDelayPerChan = value;
+            if (tag == tagTrigger1) this.m_trigDelayPerChan1 = value; else this.m_trigDelayPerChan = value;
             m_ctlState = ControlState.Idle;
         }
 
