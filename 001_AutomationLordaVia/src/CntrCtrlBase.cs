@@ -346,6 +346,7 @@ namespace Automation.LordaVia
             if (m_channel != -1)
             {
                 InitializeCounter(true);
+                StartCounter(true);
             }
         }
 
