@@ -412,16 +412,15 @@ namespace Automation.LordaVia
         }
         
         /// <summary>
-        /// This reads the first int of the source list, not its length, so a list whose first entry
-        /// is 0 reports unsupported.
+        /// A second trigger exists when the device reports more than one trigger.
         /// </summary>
         public bool Trigger1Supported
         {
             get
             {
                 int count = 0;
-                m_owner.Module.Property.Get(PropertyId.CFG_FeatureDiTriggerSources1, out count);
-                if (count != 0)
+                count = TriggerCount;
+                if (count > 1)
                 {
                     return true;
                 }
