@@ -351,15 +351,14 @@ namespace Automation.LordaVia
         }
 
         /// <summary>
-        /// Reads the property as a single int; any nonzero value counts as support for the second
+        /// Any source listed for the second trigger counts as support for the second
         /// trigger.
         /// </summary>
         public bool Trigger1Supported
         {
             get
             {
-                int trigger1 = 0;
-                m_owner.Module.Property.Get(PropertyId.CFG_FeatureDoTriggerSources1, out trigger1);
+                int trigger1 = m_owner.Module.Property.GetLength(PropertyId.CFG_FeatureDoTriggerSources1);
                 if(trigger1 != 0)
                 {
                     return true;
