@@ -231,6 +231,7 @@ namespace Automation.LordaVia
 
             m_keepGoing = true;
             m_thread = new Thread(new ThreadStart(NativeEventMonitorThread));
+            m_thread.IsBackground = true;
             m_thread.Start();
         }
 
@@ -252,7 +253,7 @@ namespace Automation.LordaVia
 
             BuildActiveEventArray(out ids, out handles);
 
-            while (m_keepGoing)
+            while (m_keepGoing && m_thread == Thread.CurrentThread)
             {
                 // The timeout is infinite and the context is exited. The WaitTimeout branch only
                 // guards the loop and is not expected to run.
