@@ -464,7 +464,7 @@ namespace Automation.LordaVia
                     RegisterDefaultEvents();
                 }
             }
-            else if (m_udCntrEvent != null)
+            else
             {
                 // unregister all native events
                 foreach (EventId evtId in m_activeEvents.Keys)
@@ -540,10 +540,13 @@ namespace Automation.LordaVia
             // Event ids for each kind are consecutive per channel, so channel n uses the base id +
             // n.
             EventId evtId = (EventId)((int)EventId.CntrEventCh0 + Channel);
-            result = RegisterNativeEvent(evtId, OnNativeEvents);
-            if (result == ErrorCode.Success)
+            if (!m_activeEvents.ContainsKey(evtId))
             {
-                m_activeEvents.Add(evtId, IntPtr.Zero);
+                result = RegisterNativeEvent(evtId, OnNativeEvents);
+                if (result == ErrorCode.Success)
+                {
+                    m_activeEvents.Add(evtId, IntPtr.Zero);
+                }
             }
 
             evtId = (EventId)((int)EventId.CntrTerminalCountEvent0 + Channel);
