@@ -218,7 +218,7 @@ namespace Automation.LordaVia
                 if ( m_triggers==null ) {
                     m_triggers = new Trigger[2];
                 }
-                if ( m_triggers[1]==null ) {
+                if ( Features.TriggerCount > 1 && m_triggers[1]==null ) {
                     // Slot 1 pairs with native trigger index 1 and data set 1.
                     m_triggers[1] = new Trigger( this,
                                                  m_triggersDataSet[1],
