@@ -701,16 +701,16 @@ namespace Automation.LordaVia
         /// <returns>A trigger.</returns>
         protected Trigger getTrigger(int trigIdx)
         {
-            // Indices 4 and up return null; a negative index throws from the array access.
-            if (trigIdx >= 4) return null;
+            // Indices 4 and up, or at or above TriggerCount, return null; a negative index throws
+            // from the array access.
+            if (trigIdx >= 4 || trigIdx >= Features.TriggerCount) return null;
             if (m_triggers == null)
             {
                 m_triggers = new Trigger[4];
             }
             if (m_triggers[trigIdx] == null)
             {
-                // The wrapper is bound to the cached data set for this index, which is null for
-                // indices at or above TriggerCount.
+                // The wrapper is bound to the cached data set for this index.
                 m_triggers[trigIdx] = new Trigger(
                     this, 
                     m_triggersDataSet[trigIdx], 
