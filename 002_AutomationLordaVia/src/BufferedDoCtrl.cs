@@ -131,9 +131,9 @@ namespace Automation.LordaVia
                 if (m_triggers == null) {
                     m_triggers = new Trigger[2];
                 }
-                if (m_triggers[0] == null) {
-                    // m_triggersDataSet is null until InitializeControl runs, so reading this
-                    // earlier throws; slot 1 is also null when the device reports fewer than two
+                if (m_triggers[0] == null && m_triggersDataSet != null && m_triggersDataSet[0] != null) {
+                    // m_triggersDataSet is null until InitializeControl runs, so the trigger stays
+                    // null until then; slot 1 is also null when the device reports fewer than two
                     // triggers.
                     m_triggers[0] = new Trigger(
                         this, m_triggersDataSet[0], TBufferedDoCtrl.getTrigger(NativeCtrl, 0), 0);
@@ -150,7 +150,7 @@ namespace Automation.LordaVia
                 if (m_triggers == null) {
                     m_triggers = new Trigger[2];
                 }
-                if (m_triggers[1] == null) {
+                if (m_triggers[1] == null && m_triggersDataSet != null && m_triggersDataSet[1] != null) {
                     m_triggers[1] = new Trigger(
                         this, m_triggersDataSet[1], TBufferedDoCtrl.getTrigger(NativeCtrl, 1), 1);
                 }
