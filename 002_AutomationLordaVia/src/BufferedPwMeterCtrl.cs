@@ -626,11 +626,10 @@ namespace Automation.LordaVia
         protected
         Trigger getTrigger(int idx)
         {
-            if (idx >= 4)
+            if (idx >= 4 || !Initialized)
                 return null;
 
-            // Wrappers are created lazily and cached per slot; m_triggers is null before
-            // initialization.
+            // Wrappers are created lazily and cached per slot.
             if (m_triggers[idx] == null)
             {
                 m_triggers[idx]
