@@ -255,7 +255,7 @@ namespace Automation.LordaVia
                 // matches the new start and count.
                 if (!Designing)
                 {
-                    TBfdPwMeterCtrl.getChannelMap(NativeCtrl, m_channelMap.Length, m_channelMap);
+                    TBfdPwModulatorCtrl.getChannelMap(NativeCtrl, m_channelMap.Length, m_channelMap);
                 }
                 else
                 {
@@ -281,7 +281,7 @@ namespace Automation.LordaVia
                 // ChannelStart.
                 if (!Designing)
                 {
-                    TBfdPwMeterCtrl.getChannelMap(NativeCtrl, m_channelMap.Length, m_channelMap);
+                    TBfdPwModulatorCtrl.getChannelMap(NativeCtrl, m_channelMap.Length, m_channelMap);
                 }
                 else
                 {
@@ -636,9 +636,9 @@ namespace Automation.LordaVia
 
         protected Trigger getTrigger(int idx)
         {
-            // Indices 4 and above return null. Trigger objects are created lazily and cached for
-            // each index.
-            if (idx >= 4)
+            // Indices 4 and above, or any index before initialization, return null. Trigger
+            // objects are created lazily and cached for each index.
+            if (idx >= 4 || !Initialized)
             {
                 return null;
             }
