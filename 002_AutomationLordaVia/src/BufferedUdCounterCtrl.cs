@@ -188,7 +188,7 @@ namespace Automation.LordaVia
                 // matches the new start.
                 base.ChannelStart = value;
                 if (!Designing)
-                    TBfdPwMeterCtrl.getChannelMap(NativeCtrl, m_channelMap.Length, m_channelMap);
+                    TBfdUdCounterCtrl.getChannelMap(NativeCtrl, m_channelMap.Length, m_channelMap);
                 else
                     ResyncChannelMap(base.ChannelStart, base.ChannelCount, m_channelMap);
             }
@@ -471,8 +471,9 @@ namespace Automation.LordaVia
         #region private members
         protected Trigger getTrigger(int idx)
         {
-            // Indexes 4 and above return null. Negative indexes are not checked here.
-            if (idx >= 4)
+            // Indexes 4 and above, or any index before initialization, return null. Negative
+            // indexes are not checked here.
+            if (idx >= 4 || !Initialized)
                 return null;
             if (m_triggers[idx] == null)
                 m_triggers[idx] = new Trigger(this, m_triggersDataSet[idx], TBfdUdCounterCtrl.getTrigger(NativeCtrl, idx), idx);
