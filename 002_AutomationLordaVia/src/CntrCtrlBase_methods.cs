@@ -158,8 +158,8 @@ namespace Automation.LordaVia
 		//This method can calculate and resync the values of chanStart and chanCount
 		protected void Resync_CH_Start_Count(byte[] ch_map)
 		{
-			// mask is built but not used for the result; start is the lowest set index, not the
-			// wrap-around start.
+			// mask is built but not used for the result; start is the first index of the set run,
+			// which may wrap past the last channel.
 			uint mask = 0;
 			int start = -1, count = 0;
 			for (int i = 0; i < Features.ChannelCountMax; i++)
@@ -168,7 +168,7 @@ namespace Automation.LordaVia
 				{
 					mask |= (uint)0x01 << i;
 					count++;
-					if (start == -1)
+					if (start == -1 || ch_map[(i + Features.ChannelCountMax - 1) % Features.ChannelCountMax] == 0)
 						start = i;
 				}
 			}
