@@ -156,8 +156,8 @@ namespace Automation.LordaVia
         }
 
         /// <summary>
-        /// The designer list always uses the generic ConvertClockSources feature, even for DI and
-        /// DO controllers.
+        /// The designer list uses the same sources feature as the Source setter for the controller
+        /// kind.
         /// </summary>
         object[] IListableProperty.GetSupportedValues(ITypeDescriptorContext context)
         {
@@ -166,7 +166,8 @@ namespace Automation.LordaVia
             string name = context.PropertyDescriptor.Name;
             if (name == "Source")
             {
-                vals = m_owner.ReadFeature("ConvertClockSources");
+                vals = m_owner.ReadFeature(m_owner is BufferedDiCtrl ? "DiConvertClockSources"
+                    : m_owner is BufferedDoCtrl ? "DoConvertClockSources" : "ConvertClockSources");
             }
 
             if (vals == null)
