@@ -177,7 +177,7 @@ namespace Automation.LordaVia {
 		}
 
 		/// <summary>
-		/// Type 5 accepts any mask, 3 only Input or Output, 4 also the two mixed directions; every
+		/// Type 5 accepts any mask, 2 and 3 only Input or Output, 4 also the two mixed directions; every
 		/// other type code is rejected, so setting DirectionMask on such a port always throws.
 		/// </summary>
 		internal bool IsPortDirValid(int port, byte value) {
@@ -186,7 +186,7 @@ namespace Automation.LordaVia {
 			if (type == 5) {
 				return true;
 			}
-			if (type == 3) {
+			if (type == 3 || type == 2) {
 				return (value == (byte)DioPortDir.Input) || (value == (byte)DioPortDir.Output) ;
 			} else if (type == 4) {
 				switch (value) {
