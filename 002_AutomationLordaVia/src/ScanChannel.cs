@@ -67,8 +67,10 @@ namespace Automation.LordaVia
                         value = ChannelCountMax - 1;
 
                     // Rounds down to a multiple of ChannelStartBase; with a base of 4, 15 becomes
-                    // 12. A base of 0 would throw on the modulo.
+                    // 12. A base of 0 is treated as 1.
                     int ChannelStartBase = (int)m_owner.ReadFeature("ChannelStartBase");
+                    if (ChannelStartBase == 0)
+                        ChannelStartBase = 1;
                     if (value % ChannelStartBase != 0)
                         value = value / ChannelStartBase * ChannelStartBase;
                 }
@@ -207,9 +209,11 @@ namespace Automation.LordaVia
                 case "ChannelStart":
                     {
                         int ChannelStartBase = (int)m_owner.ReadFeature("ChannelStartBase");
+                        if (ChannelStartBase == 0)
+                            ChannelStartBase = 1;
                         // The list length is ChannelCountMax / ChannelStartBase, rounded down;
                         // with a max of 16 and a base of 4 it gives 0, 4, 8, 12. Here a base of 0
-                        // is not guarded.
+                        // is treated as 1.
                         int[] tmpValues = new int[(int)m_owner.ReadFeature("ChannelCountMax") / ChannelStartBase];
                         for (int i = 0; i < tmpValues.Length; ++i)
                             tmpValues[i] = i * ChannelStartBase;
