@@ -646,13 +646,13 @@ namespace Automation.LordaVia
         }
 
         /// <summary>
-        /// Returns null for an index of four or more. Trigger objects are created lazily and cached
-        /// per index. An index below four but not below Features.TriggerCount gets a null data set
-        /// slot.
+        /// Returns null for an index of four or more, for an index not below Features.TriggerCount,
+        /// or before the control is initialized. Trigger objects are created lazily and cached
+        /// per index.
         /// </summary>
         protected Trigger getTrigger(int trigIdx)
         {
-            if (trigIdx >= 4)
+            if (trigIdx >= 4 || trigIdx >= Features.TriggerCount || m_triggersDataSet == null)
             {
                 return null;
             }
