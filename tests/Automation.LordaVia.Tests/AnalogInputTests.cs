@@ -88,6 +88,7 @@ namespace Automation.LordaVia.Tests
             using (var ai = new BufferedAiCtrl())
             {
                 ai.SelectedDevice = new DeviceInformation(0);
+                Assert.Null(ai.Trigger1);               // the stand-in reports one trigger
                 ai.ScanChannel.ChannelStart = 0;
                 ai.ScanChannel.ChannelCount = 3;
                 ai.ScanChannel.Samples = 100;
@@ -150,6 +151,7 @@ namespace Automation.LordaVia.Tests
             using (var ai = new WaveformAiCtrl())
             {
                 ai.SelectedDevice = new DeviceInformation(1);
+                Assert.Null(ai.Trigger1);               // the stand-in reports one trigger
                 ai.Conversion.ChannelStart = 0;
                 ai.Conversion.ChannelCount = 2;
                 ai.Conversion.ClockRate = 1000;

@@ -81,6 +81,7 @@ namespace Automation.LordaVia.Tests
             using (var ao = new BufferedAoCtrl())
             {
                 ao.SelectedDevice = new DeviceInformation(0);
+                Assert.Null(ao.Trigger1);                            // the stand-in reports one trigger
                 ao.ScanChannel.ChannelStart = 0;
                 ao.ScanChannel.ChannelCount = 2;
                 ao.ScanChannel.Samples = 4;

@@ -150,6 +150,7 @@ namespace Automation.LordaVia.Tests
                 dout.SelectedDevice = new DeviceInformation(1);
                 bdo.SelectedDevice = new DeviceInformation(1);
                 din.SelectedDevice = new DeviceInformation(1);
+                Assert.Null(bdo.Trigger1);                        // the stand-in reports one trigger
                 dout.Write(1, (byte)0);
                 bdo.ScanPort.PortStart = 1;
                 bdo.ScanPort.PortCount = 1;
