@@ -11,8 +11,8 @@ namespace Automation.LordaVia
     /// </summary>
     public static partial class LordaViaApi
     {
-        // The members up to the matching #endif are held by the 002 part of this partial class, which is
-        // the copy that is built.
+        // The members up to the matching #endif are held by the 002 part of this partial class
+        // (LordaViaApi.cs), which is the copy that is built.
 #if LORDAVIA_001_COPY
         /// <summary>
         /// Character capacity to give a StringBuilder that receives a device description.
