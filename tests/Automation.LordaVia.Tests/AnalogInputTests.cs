@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J6-J8: instant, buffered and waveform analog input; what they read is what AO wrote
+    // Instant, buffered and waveform analog input; what they read is what AO wrote
     // (AO channel k drives AI channel k, the other inputs read 0 V).
     public class AnalogInputTests
     {
@@ -25,7 +25,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J6_InstantReadChannelsCjcAndSensorCalibration()
+        public void InstantReadChannelsCjcAndSensorCalibration()
         {
             using (var ao = Output(0, 2.5, -1.5))
             using (var ai = new InstantAiCtrl())
@@ -70,7 +70,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J6_ErrorPaths()
+        public void InstantAiErrorPaths()
         {
             using (var ai = new InstantAiCtrl())
             {
@@ -82,7 +82,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J7_BufferedAiTriggeredRunThenStreamingStop()
+        public void BufferedAiTriggeredRunThenStreamingStop()
         {
             using (var ao = Output(0, 1.25, -0.5))
             using (var ai = new BufferedAiCtrl())
@@ -145,7 +145,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J8_WaveformAiRecordAndMarks()
+        public void WaveformAiRecordAndMarks()
         {
             using (var ao = Output(1, 0.0, 3.0))
             using (var ai = new WaveformAiCtrl())

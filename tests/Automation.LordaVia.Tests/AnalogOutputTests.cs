@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J9-J10: instant and buffered analog output; AO channel k drives AI channel k of the stand-in.
+    // Instant and buffered analog output; AO channel k drives AI channel k of the stand-in.
     public class AnalogOutputTests
     {
         static double[] ReadAi(int device)
@@ -21,7 +21,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J9_InstantAoWritesWhatAiReads()
+        public void InstantAoWritesWhatAiReads()
         {
             using (var ao = new InstantAoCtrl())
             {
@@ -42,7 +42,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J9_InstantAoRefusesAValueRangeNotListed()
+        public void InstantAoRefusesAValueRangeNotListed()
         {
             using (var ao = new InstantAoCtrl())
             {
@@ -76,7 +76,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J10_BufferedAoPutsTheBufferOutWithEvents()
+        public void BufferedAoPutsTheBufferOutWithEvents()
         {
             using (var ao = new BufferedAoCtrl())
             {
@@ -117,7 +117,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J10_BufferedAoStreamsRawDataUntilStopped()
+        public void BufferedAoStreamsRawDataUntilStopped()
         {
             using (var ao = new BufferedAoCtrl())
             {
@@ -142,7 +142,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J10_BufferedAoRefusesBadDataAndClampsSettings()
+        public void BufferedAoRefusesBadDataAndClampsSettings()
         {
             using (var ao = new BufferedAoCtrl())
             {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J23-J25: the buffered counters. A meter samples the pulse widths a channel puts out, the
+    // The buffered counters. A meter samples the pulse widths a channel puts out, the
     // modulator puts out the pulse widths handed in, the up-down counter samples the rising edges
     // written on DO port 0 bit k; the stand-in's trigger source 16 + k is AI channel k (AO k drives it).
     public class BufferedCounterTests
@@ -34,7 +34,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J23_BufferedPwMeterSamplesThePulseWidthsPutOut()
+        public void BufferedPwMeterSamplesThePulseWidthsPutOut()
         {
             using (var po = Select(new PwModulatorCtrl()))
             using (var meter = Select(new BufferedPwMeterCtrl()))
@@ -78,7 +78,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J24_BufferedPwModulatorPutsOutTheWidthsHandedIn()
+        public void BufferedPwModulatorPutsOutTheWidthsHandedIn()
         {
             using (var bpo = Select(new BufferedPwModulatorCtrl()))
             using (var pi = Select(new PwMeterCtrl()))
@@ -118,7 +118,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J25_BufferedUdCounterSamplesTheEdgesFromItsTrigger()
+        public void BufferedUdCounterSamplesTheEdgesFromItsTrigger()
         {
             using (var dout = Select(new InstantDoCtrl()))
             using (var ao = Select(new InstantAoCtrl()))

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J15-J22: the instant counters. Rising edges written on DO port 0 bit k count on counter k;
+    // The instant counters. Rising edges written on DO port 0 bit k count on counter k;
     // what a counter channel puts out (timer pulse, PWM) is what the meters read on that channel.
     public class CounterTests
     {
@@ -33,7 +33,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J15_EventCounterCountsTheEdgesWritten()
+        public void EventCounterCountsTheEdgesWritten()
         {
             using (var dout = Select(new InstantDoCtrl()))
             using (var ec = Select(new EventCounterCtrl()))
@@ -50,7 +50,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J16_J18_FreqMeterReadsWhatTheTimerPulsePutsOut()
+        public void FreqMeterReadsWhatTheTimerPulsePutsOut()
         {
             using (var tmr = Select(new TimerPulseCtrl()))
             using (var fm = Select(new FreqMeterCtrl()))
@@ -83,7 +83,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J17_OneShotFiresAfterItsDelay()
+        public void OneShotFiresAfterItsDelay()
         {
             using (var os = Select(new OneShotCtrl()))
             {
@@ -101,7 +101,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J19_J20_PwMeterReadsWhatThePwModulatorPutsOut()
+        public void PwMeterReadsWhatThePwModulatorPutsOut()
         {
             using (var po = Select(new PwModulatorCtrl(), 1))
             using (var pi = Select(new PwMeterCtrl(), 1))
@@ -127,7 +127,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J21_UdCounterCountsResetsSnapsAndCompares()
+        public void UdCounterCountsResetsSnapsAndCompares()
         {
             using (var dout = Select(new InstantDoCtrl()))
             using (var ud = Select(new UdCounterCtrl()))
@@ -173,7 +173,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J22_AbsCounterReadsPositionAndStatusFromItsChannelSettings()
+        public void AbsCounterReadsPositionAndStatusFromItsChannelSettings()
         {
             using (var dout = Select(new InstantDoCtrl(), 1))
             using (var abs = Select(new AbsCounterCtrl(), 1))

@@ -9,11 +9,11 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J1-J5: device list and selection, device control, control state, driver helpers, firmware.
+    // Device list and selection, device control, control state, driver helpers, firmware.
     public class DeviceTests
     {
         [Fact]
-        public void J1_InstalledDevicesAndSelection()
+        public void InstalledDevicesAndSelection()
         {
             var installed = DeviceCtrl.InstalledDevices;
             Assert.Equal(new[] { 0, 1 }, installed.Select(n => n.DeviceNumber));
@@ -31,7 +31,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J1_MissingDeviceThrowsAndLeavesNoneSelected()
+        public void MissingDeviceThrowsAndLeavesNoneSelected()
         {
             using (var ctrl = new FirmwareCtrls())
             {
@@ -44,7 +44,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J2_DeviceControl()
+        public void DeviceControl()
         {
             using (var ctrl = new FirmwareCtrls())
             {
@@ -96,7 +96,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J3_LoadProfileLoadsOntoTheSelectedDevice()
+        public void LoadProfileLoadsOntoTheSelectedDevice()
         {
             string path = Path.GetTempFileName();
             try
@@ -115,7 +115,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J3_StateStreamRestoresDeviceAndSettings()
+        public void StateStreamRestoresDeviceAndSettings()
         {
             var stream = new MemoryStream();
             using (var ctrl = new InstantAiCtrl())
@@ -136,7 +136,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J4_DriverHelpers()
+        public void DriverHelpers()
         {
             var text = new StringBuilder();
             Assert.Equal(ErrorCode.Success, LordaViaApi.AdxEnumToString("SignalDrop", 7, 256, text));
@@ -171,7 +171,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J5_FirmwareLoadAndOverwrite()
+        public void FirmwareLoadAndOverwrite()
         {
             string path = Path.GetTempFileName();
             try

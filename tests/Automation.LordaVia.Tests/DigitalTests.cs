@@ -6,11 +6,11 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J11-J14: instant and buffered digital input and output; DO port p drives DI port p.
+    // Instant and buffered digital input and output; DO port p drives DI port p.
     public class DigitalTests
     {
         [Fact]
-        public void J12_InstantDoWritesWhatTheInputReads()
+        public void InstantDoWritesWhatTheInputReads()
         {
             using (var dout = new InstantDoCtrl())
             using (var din = new InstantDiCtrl())
@@ -38,7 +38,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J11_InstantDiSnapEventsFromTheWiredOutput()
+        public void InstantDiSnapEventsFromTheWiredOutput()
         {
             using (var dout = new InstantDoCtrl())
             using (var din = new InstantDiCtrl())
@@ -83,7 +83,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J13_BufferedDiSamplesTheWiredOutput()
+        public void BufferedDiSamplesTheWiredOutput()
         {
             using (var dout = new InstantDoCtrl())
             using (var bdi = new BufferedDiCtrl())
@@ -141,7 +141,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J14_BufferedDoWritesItsDataOnTheWiredInput()
+        public void BufferedDoWritesItsDataOnTheWiredInput()
         {
             using (var dout = new InstantDoCtrl())
             using (var bdo = new BufferedDoCtrl())
@@ -201,7 +201,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J13_BufferErrors()
+        public void BufferedDiBufferErrors()
         {
             using (var bdi = new BufferedDiCtrl())
             {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Automation.LordaVia.Tests
 {
-    // J26-J27: the low-level layer of part 001 ("BioDaq.dll" through the stand-in).
+    // The low-level layer of part 001 ("BioDaq.dll" through the stand-in).
     public class LowLevelTests
     {
         static T Module<T>(LordaViaDevice dev, ModuleType type) where T : LordaViaModule
@@ -18,7 +18,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J26_EnumeratesDevicesAndModules()
+        public void EnumeratesDevicesAndModules()
         {
             var devices = new List<string>();
             LordaViaEnumerator.EnumerateDevices(a => { devices.Add(a.DeviceNumber + ":" + a.Description); return true; });
@@ -34,7 +34,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J26_DeviceOpenModulesRegistersPrivateRegionReset()
+        public void DeviceOpenModulesRegistersPrivateRegionReset()
         {
             LordaViaDevice dev, byDesc;
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open("DemoDevice,BID#1", AccessMode.ModeWrite, out byDesc));
@@ -74,7 +74,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J27_AiReadsWhatAoDrivesBufferedAndScaled()
+        public void AiReadsWhatAoDrivesBufferedAndScaled()
         {
             LordaViaDevice dev;
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open(0, AccessMode.ModeWrite, out dev));
@@ -110,7 +110,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J27_AoWritesRawAndBuffered()
+        public void AoWritesRawAndBuffered()
         {
             LordaViaDevice dev;
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open(0, AccessMode.ModeWrite, out dev));
@@ -139,7 +139,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J27_DioPortsBitsReadBackAndBuffered()
+        public void DioPortsBitsReadBackAndBuffered()
         {
             LordaViaDevice dev;
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open(1, AccessMode.ModeWrite, out dev));
@@ -182,7 +182,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J27_CountersCountMeasureAndPutOut()
+        public void CountersCountMeasureAndPutOut()
         {
             LordaViaDevice dev;
             Assert.Equal(ErrorCode.Success, LordaViaDevice.Open(0, AccessMode.ModeWrite, out dev));
@@ -240,7 +240,7 @@ namespace Automation.LordaVia.Tests
         }
 
         [Fact]
-        public void J26_MissingDeviceModuleOrClosedDeviceGivesErrors()
+        public void MissingDeviceModuleOrClosedDeviceGivesErrors()
         {
             LordaViaDevice dev;
             Assert.Equal(ErrorCode.ErrorDeviceNotExist, LordaViaDevice.Open(7, AccessMode.ModeRead, out dev));
