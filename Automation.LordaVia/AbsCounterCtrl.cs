@@ -68,7 +68,7 @@ namespace Automation.LordaVia
 		public ErrorCode Read(Int32 count, Int32[] buffer)
 		{
 			// buffer must hold at least count elements; the length is not checked here.
-			return (ErrorCode)TAbsCounterCtrl.Read(NativeCtrl, count, buffer);
+			return TAbsCounterCtrl.Read(NativeCtrl, count, buffer);
 		}
 
 		/// <summary>Reads the counter status of one channel.</summary>
@@ -83,7 +83,7 @@ namespace Automation.LordaVia
 		/// <summary>Reads the counter status of the given count of channels.</summary>
 		public ErrorCode StatusRead(Int32 count, Int32[] buffer)
 		{
-			return (ErrorCode)TAbsCounterCtrl.StatusRead(NativeCtrl, count, buffer);
+			return TAbsCounterCtrl.StatusRead(NativeCtrl, count, buffer);
 		}
 
 		protected override CounterCapability WantedCapability()

@@ -579,7 +579,7 @@ namespace Automation.LordaVia
 
             // Native ids are offset by channel number, so the channel is subtracted to recover the
             // base event id.
-            switch ((EventId)(args.Id - args.Channel))
+            switch (args.Id - args.Channel)
             {
                 case EventId.EvtCiDataReady:
                     handlers = m_dataReady;

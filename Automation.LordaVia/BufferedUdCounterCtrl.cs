@@ -440,7 +440,7 @@ namespace Automation.LordaVia
             // The native Id includes the channel number as an offset. Subtracting the channel
             // gives the base event id. For example, DataReady on channel 2 arrives as
             // EvtCiDataReady + 2.
-            switch ((EventId)(args.Id - args.Channel))
+            switch (args.Id - args.Channel)
             {
                 case EventId.EvtCiDataReady:      handlers = m_dataReady; break;
                 case EventId.EvtCiOverrun:        handlers = m_overrun; break;

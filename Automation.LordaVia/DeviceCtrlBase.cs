@@ -239,7 +239,7 @@ namespace Automation.LordaVia
         {
             // Reassigning the current selection closes and reopens the device, which refreshes the
             // cached configuration. In write modes nothing happens, and Success is still returned.
-            if (Initialized && (int)m_selectedDevice.DeviceMode == (int)AccessMode.ModeRead)
+            if (Initialized && m_selectedDevice.DeviceMode == AccessMode.ModeRead)
                 SelectedDevice = m_selectedDevice;
 
             return ErrorCode.Success;
@@ -571,7 +571,7 @@ namespace Automation.LordaVia
             {
                 // A null streamer is ignored. Any failure while restoring is swallowed, so loading
                 // a stale or mismatched state never throws out of the designer.
-                DeviceStateStreamer streamer = (DeviceStateStreamer)value;
+                DeviceStateStreamer streamer = value;
                 if (streamer != null)
                 {
                     try

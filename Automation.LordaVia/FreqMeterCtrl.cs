@@ -78,7 +78,7 @@ namespace Automation.LordaVia
                 // not negative.
                 if (!Initialized || ChannelStart < 0)
                 {
-                    DaqException.xthrow((ErrorCode)ErrorCode.ErrorFuncNotInited);
+                    DaqException.xthrow(ErrorCode.ErrorFuncNotInited);
                 }
                 Channels[ChannelStart].FmMethod = value;
             }
@@ -106,7 +106,7 @@ namespace Automation.LordaVia
             {
                 if (!Initialized || ChannelStart < 0)
                 {
-                    DaqException.xthrow((ErrorCode)ErrorCode.ErrorFuncNotInited);
+                    DaqException.xthrow(ErrorCode.ErrorFuncNotInited);
                 }
                 Channels[ChannelStart].CollectionPeriod = value;
             }

@@ -500,7 +500,7 @@ namespace Automation.LordaVia
             EventHandler<DiSnapEventArgs> handlers = null;
             // The native id is offset by the source number, so subtracting SrcNum gives the base
             // event; for example, base id plus 2 from source 2 maps back to the base id.
-            switch ((EventId)args.Id - args.SrcNum)
+            switch (args.Id - args.SrcNum)
             {
                 case EventId.EvtDiInterrupt:
                     handlers = m_interrupt;

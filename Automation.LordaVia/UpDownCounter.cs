@@ -94,7 +94,7 @@ namespace Automation.LordaVia {
                 // ErrorFuncNotInited is thrown. The value goes to the ChannelStart slot.
                 if (!Initialized || Channel < 0)
                 {
-                    DaqException.xthrow((ErrorCode)ErrorCode.ErrorFuncNotInited);
+                    DaqException.xthrow(ErrorCode.ErrorFuncNotInited);
                 }
                 Channels[ChannelStart].CountingType = value;
             }
@@ -122,7 +122,7 @@ namespace Automation.LordaVia {
                 // initialized and a channel is set.
                 if (!Initialized || Channel < 0)
                 {
-                    DaqException.xthrow((ErrorCode)ErrorCode.ErrorFuncNotInited);
+                    DaqException.xthrow(ErrorCode.ErrorFuncNotInited);
                 }
                 Channels[ChannelStart].InitialValue = value;
             }
@@ -149,7 +149,7 @@ namespace Automation.LordaVia {
                 // Throws ErrorFuncNotInited until the control is initialized and a channel is set.
                 if (!Initialized || Channel < 0)
                 {
-                    DaqException.xthrow((ErrorCode)ErrorCode.ErrorFuncNotInited);
+                    DaqException.xthrow(ErrorCode.ErrorFuncNotInited);
                 }
                 Channels[ChannelStart].ResetTimesByIndex = value;
             }

@@ -501,9 +501,9 @@ namespace Automation.LordaVia
             }
 
             m_conversionDataSet.ClockSource = (SignalDrop)info.GetInt32("cnvtClkSrc");
-            m_conversionDataSet.ClockRate = (double)info.GetDouble("cnvtClkRate");
-            m_conversionDataSet.ChannelStart = (int)info.GetInt32("channelStart");
-            m_conversionDataSet.ChannelCount = (int)info.GetInt32("channelCount");
+            m_conversionDataSet.ClockRate = info.GetDouble("cnvtClkRate");
+            m_conversionDataSet.ChannelStart = info.GetInt32("channelStart");
+            m_conversionDataSet.ChannelCount = info.GetInt32("channelCount");
             // A missing channel map raises SerializationException, which is swallowed so older
             // saved data without the key still loads. The previous map is kept.
             try
@@ -516,9 +516,9 @@ namespace Automation.LordaVia
             // Conversion settings are pushed to the native object before the record settings are
             // read, so a missing record key leaves conversion already applied.
             m_conversionDataSet.SaveTo(TWaveformAiCtrl.getConversion(NativeCtrl));
-            m_recordDataSet.SectionLength = (int)info.GetInt32("sectLength");
-            m_recordDataSet.SectionCount = (int)info.GetInt32("sectCount");
-            m_recordDataSet.Cycles = (int)info.GetInt32("cycles");
+            m_recordDataSet.SectionLength = info.GetInt32("sectLength");
+            m_recordDataSet.SectionCount = info.GetInt32("sectCount");
+            m_recordDataSet.Cycles = info.GetInt32("cycles");
             m_recordDataSet.SaveTo(TWaveformAiCtrl.getRecord(NativeCtrl));
 
             for (int i = 0; i < Features.TriggerCount; i++)
@@ -529,12 +529,12 @@ namespace Automation.LordaVia
                 {
                     m_triggersDataSet[i].Source = (SignalDrop)info.GetInt32("trig" + i + "Src");
                     m_triggersDataSet[i].Edge = (ActiveSignal)info.GetInt32("trig" + i + "Edge");
-                    m_triggersDataSet[i].Level = (double)info.GetDouble("trig" + i + "Level");
-                    m_triggersDataSet[i].Action = (TriggerAction)(int)info.GetInt32("trig" + i + "Action");
-                    m_triggersDataSet[i].DelayCount = (int)info.GetInt32("trig" + i + "DelayPerChan");
-                    m_triggersDataSet[i].HysteresisIndex = (double)info.GetDouble("trig" + i + "HysteresisIndex");
-                    m_triggersDataSet[i].FilterType = (FilterType)(int)info.GetInt32("trig" + i + "FilterType");
-                    m_triggersDataSet[i].FilterCutoffFreq = (double)info.GetDouble("trig" + i + "FilterCutoffFreq");
+                    m_triggersDataSet[i].Level = info.GetDouble("trig" + i + "Level");
+                    m_triggersDataSet[i].Action = (TriggerAction)info.GetInt32("trig" + i + "Action");
+                    m_triggersDataSet[i].DelayCount = info.GetInt32("trig" + i + "DelayPerChan");
+                    m_triggersDataSet[i].HysteresisIndex = info.GetDouble("trig" + i + "HysteresisIndex");
+                    m_triggersDataSet[i].FilterType = (FilterType)info.GetInt32("trig" + i + "FilterType");
+                    m_triggersDataSet[i].FilterCutoffFreq = info.GetDouble("trig" + i + "FilterCutoffFreq");
                 }
                 catch (SerializationException)
                 {
