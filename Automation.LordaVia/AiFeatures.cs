@@ -595,8 +595,7 @@ namespace Automation.LordaVia {
 
         internal ValueRange getTriggerSourceVrg(int trigger) {
             // ValueRange comes straight back from the native call, with no array conversion.
-            ValueRange vrg = TAiFeatures.getTriggerSourceVrg(m_nativeObj, trigger);
-            return vrg;
+            return TAiFeatures.getTriggerSourceVrg(m_nativeObj, trigger);
         }
 
         internal double getTriggerHysteresisIndexMax(int trigger) {

@@ -328,9 +328,8 @@ namespace Automation.LordaVia
             }
 
             // The scan port channel limit is taken as the device port count.
-            int channelCountMax = Features.PortCount;
             m_scanPortDataSet = new ScanPortDataSet(
-                TBufferedDoCtrl.getScanPort(NativeCtrl), channelCountMax);
+                TBufferedDoCtrl.getScanPort(NativeCtrl), Features.PortCount);
 
             m_convertClockDataSet = new ConvertClockDataSet(
                 TBufferedDoCtrl.getConvertClock(NativeCtrl));

@@ -221,9 +221,7 @@ namespace Automation.LordaVia
         /// </summary>
         public virtual object[] GetSupportedValues(System.ComponentModel.ITypeDescriptorContext context)
         {
-            string name;
-            name = context.PropertyDescriptor.Name;
-            if (name == "ValueRange")
+            if (context.PropertyDescriptor.Name == "ValueRange")
             {
                 return ListablePropertyItem.BuildItems(m_owner.Features.ValueRanges);
             }

@@ -306,8 +306,7 @@ namespace Automation.LordaVia
         [Browsable(false)]
         public ErrorCode LoadProfile(String fileName)
         {
-            ErrorCode ret = TDaqCtrlBase.LoadProfile( NativeCtrl, fileName );
-            return ret;
+            return TDaqCtrlBase.LoadProfile( NativeCtrl, fileName );
         }
 
 

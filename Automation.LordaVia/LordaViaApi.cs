@@ -236,9 +236,7 @@ namespace Automation.LordaVia
         public static string AdxEnumToString(string typeName, Int32 value)
         {
             StringBuilder sbuf = new StringBuilder(256);
-            ErrorCode ret;
-            ret = LordaViaApi.AdxEnumToString(typeName, value, 256, sbuf);
-            if (ret != ErrorCode.Success)
+            if (LordaViaApi.AdxEnumToString(typeName, value, 256, sbuf) != ErrorCode.Success)
             {
                 return value.ToString();
             }

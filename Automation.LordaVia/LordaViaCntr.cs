@@ -64,8 +64,7 @@ namespace Automation.LordaVia
             // enough.
             fixed (int* pValue = &cntrValue)
             {
-                ErrorCode errorCode = LordaViaApi.AdxEventCountRead(Handle, cntr, 1, pValue);
-                return errorCode;
+                return LordaViaApi.AdxEventCountRead(Handle, cntr, 1, pValue);
             }
         }
 
@@ -87,8 +86,7 @@ namespace Automation.LordaVia
             // pointer is passed on.
             fixed (int* pValue = cntrValue)
             {
-                ErrorCode errorCode = LordaViaApi.AdxEventCountRead(Handle, cntrStart, cntrCount, pValue);
-                return errorCode;
+                return LordaViaApi.AdxEventCountRead(Handle, cntrStart, cntrCount, pValue);
             }
         }
 
@@ -157,8 +155,7 @@ namespace Automation.LordaVia
             // Pins the out double so the native read for one channel writes into it.
             fixed (double* pValue = &frequency)
             {
-                ErrorCode errorCode = LordaViaApi.AdxFrequencyMeasureRead(Handle, cntr, 1, pValue);
-                return errorCode;
+                return LordaViaApi.AdxFrequencyMeasureRead(Handle, cntr, 1, pValue);
             }
         }
 
@@ -181,8 +178,7 @@ namespace Automation.LordaVia
             // The array must hold at least cntrCount doubles.
             fixed (double* pFrequency = frequency)
             {
-                ErrorCode errorCode = LordaViaApi.AdxFrequencyMeasureRead(Handle, cntrStart, cntrCount, pFrequency);
-                return errorCode;
+                return LordaViaApi.AdxFrequencyMeasureRead(Handle, cntrStart, cntrCount, pFrequency);
             }
         }
 
@@ -230,8 +226,7 @@ namespace Automation.LordaVia
             fixed (double* pHiPeriod = &hiPeriod)
             fixed (double* pLowPeriod = &lowPeriod)
             {
-                ErrorCode errorCode = LordaViaApi.AdxPwmInRead(Handle, cntr, 1, pHiPeriod, pLowPeriod);
-                return errorCode;
+                return LordaViaApi.AdxPwmInRead(Handle, cntr, 1, pHiPeriod, pLowPeriod);
             }
         }
 
@@ -262,8 +257,7 @@ namespace Automation.LordaVia
             fixed (double* pHiPeriod = hiPeriod)
             fixed (double* pLowPeriod = lowPeriod)
             {
-                ErrorCode errorCode = LordaViaApi.AdxPwmInRead(Handle, cntrStart, groupCount, pHiPeriod, pLowPeriod);
-                return errorCode;
+                return LordaViaApi.AdxPwmInRead(Handle, cntrStart, groupCount, pHiPeriod, pLowPeriod);
             }
         }
 
@@ -351,8 +345,7 @@ namespace Automation.LordaVia
             // Pins the out int so the native read for one channel writes into it.
             fixed (int* pValue = &upDownCount)
             {
-                ErrorCode errorCode = LordaViaApi.AdxUpDownCountRead(Handle, cntr, 1, pValue);
-                return errorCode;
+                return LordaViaApi.AdxUpDownCountRead(Handle, cntr, 1, pValue);
             }
         }
 
@@ -378,8 +371,7 @@ namespace Automation.LordaVia
             // The array must hold at least cntrCount ints.
             fixed (int* pValue = upDownCount)
             {
-                ErrorCode errorCode = LordaViaApi.AdxUpDownCountRead(Handle, cntrStart, cntrCount, pValue);
-                return errorCode;
+                return LordaViaApi.AdxUpDownCountRead(Handle, cntrStart, cntrCount, pValue);
             }
         }
 
@@ -408,8 +400,7 @@ namespace Automation.LordaVia
         public ErrorCode CounterSnapStart(EventId id, int cntrStart, int cntrCount, out IntPtr loadValues, out IntPtr holdValues)
         {
             // Both buffers are native pointers handed back to the caller and not freed here.
-            ErrorCode errorCode = LordaViaApi.AdxCounterSnapStart(Handle, id, cntrStart, cntrCount, out loadValues, out holdValues);
-            return errorCode;
+            return LordaViaApi.AdxCounterSnapStart(Handle, id, cntrStart, cntrCount, out loadValues, out holdValues);
         }
 
         /// <summary>
@@ -425,8 +416,7 @@ namespace Automation.LordaVia
         public ErrorCode CounterSnapStop(EventId id)
         {
             // Stops the counter snap started with the same event id.
-            ErrorCode errorCode = LordaViaApi.AdxCounterSnapStop(Handle, id);
-            return errorCode;
+            return LordaViaApi.AdxCounterSnapStop(Handle, id);
         }
 
         #region Counter compare methods
@@ -453,8 +443,7 @@ namespace Automation.LordaVia
             // not exceed buffer.Length.
             fixed (int* pBuffer = buffer)
             {
-                ErrorCode errorCode = LordaViaApi.AdxCounterCompareSetTable(Handle, cntr, dataCount, pBuffer);
-                return errorCode;
+                return LordaViaApi.AdxCounterCompareSetTable(Handle, cntr, dataCount, pBuffer);
             }
         }
 

@@ -35,8 +35,7 @@ namespace Automation.LordaVia
             // variable; the call asks for exactly one port.
             fixed (byte* pData = &data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDiReadPorts(Handle, port, 1, pData);
-                return errorCode;
+                return LordaViaApi.AdxDiReadPorts(Handle, port, 1, pData);
             }
         }
 
@@ -64,8 +63,7 @@ namespace Automation.LordaVia
             // pointer.
             fixed (byte* pData = data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDiReadPorts(Handle, portStart, portCount, pData);
-                return errorCode;
+                return LordaViaApi.AdxDiReadPorts(Handle, portStart, portCount, pData);
             }
         }
 
@@ -77,8 +75,7 @@ namespace Automation.LordaVia
         {
             fixed (byte* pData = &data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDiReadBit(Handle, port, bit, pData);
-                return errorCode;
+                return LordaViaApi.AdxDiReadBit(Handle, port, bit, pData);
             }
         }
 
@@ -99,8 +96,7 @@ namespace Automation.LordaVia
         {
             // Taking the address of the by-value parameter needs no fixed block, since a parameter
             // lives on the stack and cannot be moved by the collector.
-            ErrorCode errorCode = LordaViaApi.AdxDoWritePorts(Handle, port, 1, &data);
-            return errorCode;
+            return LordaViaApi.AdxDoWritePorts(Handle, port, 1, &data);
         }
 
         /// <summary>
@@ -127,8 +123,7 @@ namespace Automation.LordaVia
             // portCount before the pointer is passed on.
             fixed (byte* pData = data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDoWritePorts(Handle, portStart, portCount, pData);
-                return errorCode;
+                return LordaViaApi.AdxDoWritePorts(Handle, portStart, portCount, pData);
             }
         }
 
@@ -138,8 +133,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode DoWriteBit(int port, int bit, byte data)
         {
-            ErrorCode errorCode = LordaViaApi.AdxDoWriteBit(Handle, port, bit, data);
-            return errorCode;
+            return LordaViaApi.AdxDoWriteBit(Handle, port, bit, data);
         }
 
         /// <summary>
@@ -162,8 +156,7 @@ namespace Automation.LordaVia
             // pins.
             fixed (byte* pData = &data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDoReadBackPorts(Handle, port, 1, pData);
-                return errorCode;
+                return LordaViaApi.AdxDoReadBackPorts(Handle, port, 1, pData);
             }
         }
 
@@ -189,8 +182,7 @@ namespace Automation.LordaVia
             // The array must hold at least portCount bytes, as in the multi-port DiRead.
             fixed (byte* pData = data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDoReadBackPorts(Handle, portStart, portCount, pData);
-                return errorCode;
+                return LordaViaApi.AdxDoReadBackPorts(Handle, portStart, portCount, pData);
             }
         }
 
@@ -201,8 +193,7 @@ namespace Automation.LordaVia
         {
             fixed (byte* pData = &data)
             {
-                ErrorCode errorCode = LordaViaApi.AdxDoReadBackBit(Handle, port, bit, pData);
-                return errorCode;
+                return LordaViaApi.AdxDoReadBackBit(Handle, port, bit, pData);
             }
         }
 
@@ -212,8 +203,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode DiSnapStart(EventId id, int portStart, int portCount, out IntPtr buffer)
         {
-            ErrorCode errorCode = LordaViaApi.AdxDiSnapStart(Handle, id, portStart, portCount, out buffer);
-            return errorCode;
+            return LordaViaApi.AdxDiSnapStart(Handle, id, portStart, portCount, out buffer);
         }
 
         /// <summary>
@@ -221,8 +211,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode DiSnapStop(EventId id)
         {
-            ErrorCode errorCode = LordaViaApi.AdxDiSnapStop(Handle, id);
-            return errorCode;
+            return LordaViaApi.AdxDiSnapStop(Handle, id);
         }
 
         #endregion
@@ -235,8 +224,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDiPrepare(int dataCount, out IntPtr data)
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDiPrepare(Handle, dataCount, out data);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDiPrepare(Handle, dataCount, out data);
         }
 
         /// <summary>
@@ -244,8 +232,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDiRunOnce(bool asynchronous)
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDiRunOnce(Handle, Convert.ToInt32(asynchronous));
-            return errorCode;
+            return LordaViaApi.AdxBufferedDiRunOnce(Handle, Convert.ToInt32(asynchronous));
         }
 
         /// <summary>
@@ -253,8 +240,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDiRun()
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDiRun(Handle);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDiRun(Handle);
         }
 
         /// <summary>
@@ -262,8 +248,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDiStop()
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDiStop(Handle);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDiStop(Handle);
         }
 
         /// <summary>
@@ -271,8 +256,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDiRelease()
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDiRelease(Handle);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDiRelease(Handle);
         }
         #endregion
 
@@ -284,8 +268,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDoPrepare(int dataCount, out IntPtr data)
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDoPrepare(Handle, dataCount, out data);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDoPrepare(Handle, dataCount, out data);
         }
 
         /// <summary>
@@ -293,8 +276,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDoRunOnce(bool asynchronous)
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDoRunOnce(Handle, Convert.ToInt32(asynchronous));
-            return errorCode;
+            return LordaViaApi.AdxBufferedDoRunOnce(Handle, Convert.ToInt32(asynchronous));
         }
 
         /// <summary>
@@ -302,8 +284,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDoRun()
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDoRun(Handle);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDoRun(Handle);
         }
 
         /// <summary>
@@ -311,8 +292,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDoStop(int action)
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDoStop(Handle, action);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDoStop(Handle, action);
         }
 
         /// <summary>
@@ -320,8 +300,7 @@ namespace Automation.LordaVia
         /// </summary>
         public ErrorCode BfdDoRelease()
         {
-            ErrorCode errorCode = LordaViaApi.AdxBufferedDoRelease(Handle);
-            return errorCode;
+            return LordaViaApi.AdxBufferedDoRelease(Handle);
         }
 
         #endregion

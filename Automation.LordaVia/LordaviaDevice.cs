@@ -289,8 +289,7 @@ namespace Automation.LordaVia
             // and is not checked against data.Length.
             fixed (byte* dataPtr = data)
             {
-                ErrorCode ret = LordaViaApi.AdxDeviceReadPorts(this.Handle, startAddress, length, dataPtr);
-                return ret;
+                return LordaViaApi.AdxDeviceReadPorts(this.Handle, startAddress, length, dataPtr);
             }
         }
 
@@ -307,8 +306,7 @@ namespace Automation.LordaVia
             // against data.Length.
             fixed(byte* dataPtr = data)
             {
-                ErrorCode ret = LordaViaApi.AdxDeviceWritePorts(this.Handle, startAddress, length, dataPtr);
-                return ret;
+                return LordaViaApi.AdxDeviceWritePorts(this.Handle, startAddress, length, dataPtr);
             }
         }
 
@@ -325,8 +323,7 @@ namespace Automation.LordaVia
             // check.
             fixed (byte* dataPtr = data)
             {
-                ErrorCode ret = LordaViaApi.AdxDevicePrivateRegionRead(this.Handle, signature, length, dataPtr);
-                return ret;
+                return LordaViaApi.AdxDevicePrivateRegionRead(this.Handle, signature, length, dataPtr);
             }
         }
 
@@ -343,8 +340,7 @@ namespace Automation.LordaVia
             // check.
             fixed (byte* dataPtr = data)
             {
-                ErrorCode ret = LordaViaApi.AdxDevicePrivateRegionWrite(this.Handle, signature, length, dataPtr);
-                return ret;
+                return LordaViaApi.AdxDevicePrivateRegionWrite(this.Handle, signature, length, dataPtr);
             }
         }
 

@@ -150,9 +150,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.OsClockPolarities, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.OsClockPolarities, value));
 
                 m_dataset.ClockPolarity[this.Channel] = (int)value;
                 TOsChannel.setClockPolarity(m_nativeObj, value);
@@ -177,9 +176,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.OsGateSources[this.Channel], value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.OsGateSources[this.Channel], value));
 
                 m_dataset.GateSource[this.Channel] = (int)value;
                 TOsChannel.setGateSource(m_nativeObj, value);
@@ -204,9 +202,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.OsGatePolarities, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.OsGatePolarities, value));
 
                 m_dataset.GatePolarity[this.Channel] = (int)value;
                 TOsChannel.setGatePolarity(m_nativeObj, value);
@@ -231,9 +228,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.OsOutSignals, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.OsOutSignals, value));
 
                 m_dataset.OutSignal[this.Channel] = (int)value;
                 TOsChannel.setOutSignal(m_nativeObj, value);

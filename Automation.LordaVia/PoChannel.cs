@@ -120,9 +120,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.PoGatePolarities, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.PoGatePolarities, value));
 
                 m_dataset.GatePolarity[this.Channel] = (int)value;
                 TPoChannel.setGatePolarity(m_nativeObj, value);
@@ -176,9 +175,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.PoOutSignals, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.PoOutSignals, value));
 
                 m_dataset.OutSignal[this.Channel] = (int)value;
                 TPoChannel.setOutSignal(m_nativeObj, value);
@@ -242,8 +240,7 @@ namespace Automation.LordaVia
                 // Trigger sources are listed per channel; the channel number indexes the feature
                 // array.
                 SignalDrop[] validValues = m_owner.Features.PoTriggerSources[this.Channel];
-                ErrorCode errorCode = Utils.CheckValue(validValues, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(validValues, value));
 
                 m_dataset.TrgSource[this.Channel] = (int)value;
                 TPoChannel.setTriggerSource(m_nativeObj, value);
@@ -294,9 +291,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.PoTriggerActions, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.PoTriggerActions, value));
 
                 m_dataset.TrgAction[this.Channel] = (int)value;
                 TPoChannel.setTriggerAction(m_nativeObj, value);

@@ -196,8 +196,7 @@ namespace Automation.LordaVia
         /// </returns>
         protected override bool InitializeControl()
         {
-            bool result = base.InitializeControl();
-            if (result == false)
+            if (!base.InitializeControl())
             {
                 return false;
             }

@@ -108,9 +108,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.TmrGatePolarities, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.TmrGatePolarities, value));
 
                 m_dataset.GatePolarity[this.Channel] = (int)value;
                 TTmrChannel.setGatePolarity(m_nativeObj, value);
@@ -166,9 +165,8 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                ErrorCode errorCode = Utils.CheckValue(
-                    m_owner.Features.TmrOutSignals, value);
-                DaqException.xthrow(errorCode);
+                DaqException.xthrow(Utils.CheckValue(
+                    m_owner.Features.TmrOutSignals, value));
 
                 m_dataset.OutSignal[this.Channel] = (int)value;
                 TTmrChannel.setOutSignal(m_nativeObj, value);
