@@ -499,7 +499,7 @@ namespace Automation.LordaVia
                 m_scanClockDataSet = new ScanClockDataSet(TBufferedAiCtrl.getScanClock(NativeCtrl));
             // Always four slots to match getTrigger's fixed range, but only the first TriggerCount
             // are filled; higher slots stay null.
-            m_triggersDataSet = new TriggerDataSet[4];
+            m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_TRIG_COUNT];
             for (int i = 0; i < Features.TriggerCount; i++)
             {
                 m_triggersDataSet[i] = new TriggerDataSet(TBufferedAiCtrl.getTrigger(NativeCtrl, i));
@@ -703,10 +703,10 @@ namespace Automation.LordaVia
         {
             // Indices 4 and up, or at or above TriggerCount, return null; a negative index throws
             // from the array access.
-            if (trigIdx >= 4 || trigIdx >= Features.TriggerCount) return null;
+            if (trigIdx >= LordaViaApi.MAX_TRIG_COUNT || trigIdx >= Features.TriggerCount) return null;
             if (m_triggers == null)
             {
-                m_triggers = new Trigger[4];
+                m_triggers = new Trigger[LordaViaApi.MAX_TRIG_COUNT];
             }
             if (m_triggers[trigIdx] == null)
             {

@@ -80,7 +80,7 @@ namespace Automation.LordaVia
 			m_cnvtClockDataSet = new ConvertClockDataSet(TBufferedDiCtrl.getConvertClock(NativeCtrl));
 
 			// Always two slots, but only the first DiTriggerCount are filled.
-			m_triggersDataSet = new TriggerDataSet[2];
+			m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_DIO_TRIG_COUNT];
 			for (int i = 0; i < this.Features.DiTriggerCount; ++i)
 				m_triggersDataSet[i] = new TriggerDataSet(TBufferedDiCtrl.getTrigger(NativeCtrl, i));
 

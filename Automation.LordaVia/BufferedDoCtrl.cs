@@ -129,7 +129,7 @@ namespace Automation.LordaVia
                 // Trigger and Trigger1 both create the shared two-slot array, so either one may be
                 // read first.
                 if (m_triggers == null) {
-                    m_triggers = new Trigger[2];
+                    m_triggers = new Trigger[LordaViaApi.MAX_DIO_TRIG_COUNT];
                 }
                 if (m_triggers[0] == null && m_triggersDataSet != null && m_triggersDataSet[0] != null) {
                     // m_triggersDataSet is null until InitializeControl runs, so the trigger stays
@@ -148,7 +148,7 @@ namespace Automation.LordaVia
             get
             {
                 if (m_triggers == null) {
-                    m_triggers = new Trigger[2];
+                    m_triggers = new Trigger[LordaViaApi.MAX_DIO_TRIG_COUNT];
                 }
                 if (m_triggers[1] == null && m_triggersDataSet != null && m_triggersDataSet[1] != null) {
                     m_triggers[1] = new Trigger(
@@ -336,7 +336,7 @@ namespace Automation.LordaVia
 
             // Always two slots, but only the first DoTriggerCount are filled; with a count of 1,
             // slot 1 stays null.
-            m_triggersDataSet = new TriggerDataSet[2];
+            m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_DIO_TRIG_COUNT];
             for (int i = 0; i < Features.DoTriggerCount; ++i) {
                 m_triggersDataSet[i] = new TriggerDataSet(TBufferedDoCtrl.getTrigger(NativeCtrl, i));
             }

@@ -417,9 +417,9 @@ namespace Automation.LordaVia
             m_chanDataset = new PiChannelDataSet(TBfdPwMeterCtrl.getChannels(NativeCtrl));
             // Four trigger slots are allocated, matching the limit in getTrigger, even if the
             // device reports fewer triggers.
-            m_triggers = new Trigger[4];
-            m_triggersDataSet = new TriggerDataSet[4];
-            for (var i = 0; i < 4; ++i)
+            m_triggers = new Trigger[LordaViaApi.MAX_TRIG_COUNT];
+            m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_TRIG_COUNT];
+            for (var i = 0; i < LordaViaApi.MAX_TRIG_COUNT; ++i)
             {
                 m_triggersDataSet[i] = new TriggerDataSet(TBfdPwMeterCtrl.getTrigger(NativeCtrl, i));
             }
@@ -626,7 +626,7 @@ namespace Automation.LordaVia
         protected
         Trigger getTrigger(int idx)
         {
-            if (idx >= 4 || !Initialized)
+            if (idx >= LordaViaApi.MAX_TRIG_COUNT || !Initialized)
                 return null;
 
             // Wrappers are created lazily and cached per slot.

@@ -424,9 +424,9 @@ namespace Automation.LordaVia
             // Space for four triggers is always allocated, whatever the device reports. getTrigger
             // depends on this fixed size, while serialization only walks Features.TriggerCount of
             // them.
-            m_triggers = new Trigger[4];
-            m_triggersDataSet = new TriggerDataSet[4];
-            for (int i = 0; i < 4; ++i)
+            m_triggers = new Trigger[LordaViaApi.MAX_TRIG_COUNT];
+            m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_TRIG_COUNT];
+            for (int i = 0; i < LordaViaApi.MAX_TRIG_COUNT; ++i)
             {
                 m_triggersDataSet[i] = new TriggerDataSet(TBfdPwModulatorCtrl.getTrigger(NativeCtrl, i));
             }
@@ -557,7 +557,7 @@ namespace Automation.LordaVia
             {
                 // The same delegate instance is passed to every registration and removal, so the
                 // native side can match removals to earlier registrations.
-                TDaqCtrlBase.addEventHandler(NativeCtrl, id, m_nativeDelegate, new IntPtr(0));
+                TDaqCtrlBase.addEventHandler(NativeCtrl, id, m_nativeDelegate, IntPtr.Zero);
             }
         }
 
@@ -572,7 +572,7 @@ namespace Automation.LordaVia
             // Removing a handler that was never added leaves the registration in place.
             if (handlers == null)
             {
-                TDaqCtrlBase.removeEventHandler(NativeCtrl, id, m_nativeDelegate, new IntPtr(0));
+                TDaqCtrlBase.removeEventHandler(NativeCtrl, id, m_nativeDelegate, IntPtr.Zero);
             }
         }
 
@@ -638,7 +638,7 @@ namespace Automation.LordaVia
         {
             // Indices 4 and above, or any index before initialization, return null. Trigger
             // objects are created lazily and cached for each index.
-            if (idx >= 4 || !Initialized)
+            if (idx >= LordaViaApi.MAX_TRIG_COUNT || !Initialized)
             {
                 return null;
             }

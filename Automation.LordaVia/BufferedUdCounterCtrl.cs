@@ -302,9 +302,9 @@ namespace Automation.LordaVia
 
             // Four trigger slots are always allocated, independent of Features.TriggerCount.
             // getTrigger relies on this bound of 4.
-            m_triggers = new Trigger[4];
-            m_triggersDataSet = new TriggerDataSet[4];
-            for (int i = 0; i < 4; ++i)
+            m_triggers = new Trigger[LordaViaApi.MAX_TRIG_COUNT];
+            m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_TRIG_COUNT];
+            for (int i = 0; i < LordaViaApi.MAX_TRIG_COUNT; ++i)
             {
                 m_triggersDataSet[i]   = new TriggerDataSet (TBfdUdCounterCtrl.getTrigger (NativeCtrl, i));
             }
@@ -473,7 +473,7 @@ namespace Automation.LordaVia
         {
             // Indexes 4 and above, or any index before initialization, return null. Negative
             // indexes are not checked here.
-            if (idx >= 4 || !Initialized)
+            if (idx >= LordaViaApi.MAX_TRIG_COUNT || !Initialized)
                 return null;
             if (m_triggers[idx] == null)
                 m_triggers[idx] = new Trigger(this, m_triggersDataSet[idx], TBfdUdCounterCtrl.getTrigger(NativeCtrl, idx), idx);

@@ -215,10 +215,10 @@ namespace Automation.LordaVia {
         [Browsable(false)]
         public string Description {
             get {
-                // The capacity of 64 is both the builder size and the length given to the driver,
-                // so the two must change together. The status code of the call is ignored.
-                StringBuilder sb = new StringBuilder(64);
-                TDeviceCtrl.getDescription(NativeCtrl, 64, sb);
+                // DEVICE_DESC_MAX_LEN is both the builder size and the length given to the driver.
+                // The status code of the call is ignored.
+                StringBuilder sb = new StringBuilder(LordaViaApi.DEVICE_DESC_MAX_LEN);
+                TDeviceCtrl.getDescription(NativeCtrl, LordaViaApi.DEVICE_DESC_MAX_LEN, sb);
                 return sb.ToString();
             }
             // value.Length is sent as the length, so a null value throws before the driver is

@@ -445,7 +445,7 @@ namespace Automation.LordaVia
                 // GetLength reports bytes. Dividing by 4 gives the number of 32-bit entries, so 12
                 // bytes gives 3 addresses. Null is returned instead of an empty array when nothing
                 // is reported.
-                int count = (Device.Property.GetLength(PropertyId.CFG_DeviceBaseAddresses) / 4);
+                int count = (Device.Property.GetLength(PropertyId.CFG_DeviceBaseAddresses) / sizeof(int));
                 if (count > 0)
                 {
                     int[] bas = new int[count];
@@ -464,7 +464,7 @@ namespace Automation.LordaVia
         {
             get
             {
-                int count = (Device.Property.GetLength(PropertyId.CFG_DeviceInterrupts) / 4);
+                int count = (Device.Property.GetLength(PropertyId.CFG_DeviceInterrupts) / sizeof(int));
                 if (count > 0)
                 {
                     int[] interrupts = new int[count];
@@ -485,7 +485,7 @@ namespace Automation.LordaVia
             {
                 // The byte length is divided by 4 to get int entries, as for BaseAddresses. Each
                 // raw int is then cast to the TerminalBoard enum.
-                int length = (Device.Property.GetLength(PropertyId.CFG_DeviceSupportedTerminalBoardTypes) / 4);
+                int length = (Device.Property.GetLength(PropertyId.CFG_DeviceSupportedTerminalBoardTypes) / sizeof(int));
                 if (length > 0)
                 {
                     int[] types = new int[length];
@@ -506,7 +506,7 @@ namespace Automation.LordaVia
         {
             get
             {
-                int length = (Device.Property.GetLength(PropertyId.CFG_DeviceSupportedEvents) / 4);
+                int length = (Device.Property.GetLength(PropertyId.CFG_DeviceSupportedEvents) / sizeof(int));
                 if (length > 0)
                 {
                     int[] events = new int[length];
@@ -816,7 +816,7 @@ namespace Automation.LordaVia
                 {
                     // The length is in bytes and the text is UTF-16, so 40 bytes gives a
                     // 20-character buffer.
-                    char[] descBuffer = new char[byteLen / 2];
+                    char[] descBuffer = new char[byteLen / sizeof(char)];
                     device.Property.Get(PropertyId.CFG_Description, byteLen, descBuffer);
                     m_selectedDevice.Description = new string(
                         descBuffer, 0, System.Array.IndexOf(descBuffer, '\0'));
@@ -905,11 +905,11 @@ namespace Automation.LordaVia
         {
             // NotifyPropertyChanged is passed on every write. It tells the driver whether to
             // signal EvtPropertyChanged for this change.
-            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, 4/* sizeof(int32) */, &data, NotifyPropertyChanged);
+            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, sizeof(int), &data, NotifyPropertyChanged);
         }
         public unsafe ErrorCode Set(PropertyId id, double data)
         {
-            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, 8/* sizeof(double) */, &data, NotifyPropertyChanged);
+            return LordaViaApi.AdxPropertyWrite(m_parent.Handle, id, sizeof(double), &data, NotifyPropertyChanged);
         }
         public unsafe ErrorCode Set(PropertyId id, MathInterval data)
         {
@@ -919,7 +919,7 @@ namespace Automation.LordaVia
         public unsafe ErrorCode Get(PropertyId id, out int data)
         {
             int value = 0;
-            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, 4/* sizeof(int32) */, &value, null, null);
+            ErrorCode err = LordaViaApi.AdxPropertyRead(m_parent.Handle, id, sizeof(int), &value, null, null);
             data = value;
             return err;
         }
@@ -928,7 +928,7 @@ namespace Automation.LordaVia
         {
             fixed (int* ptr = data)
             {
-                return LordaViaApi.AdxPropertyRead(m_parent.Handle, id, count * 4/* sizeof(int32) */, ptr, null, null);
+                return LordaViaApi.AdxPropertyRead(m_parent.Handle, id, count * sizeof(int), ptr, null, null);
             }
         }
         // For text, byteLength is the buffer size in bytes (UTF-16, 2 bytes per char), as given by GetLength.

@@ -160,13 +160,13 @@ namespace Automation.LordaVia {
 			Object value = null;
 			if (context.PropertyDescriptor.Name == "Direction") {
 				Byte portType = m_owner.Features.PortsType[Port];
-				if (portType == 3 || portType == 2) {
+				if (portType == (byte)DioPortType.Port8255A || portType == (byte)DioPortType.PortDio) {
 					value = new DioPortDir[]{DioPortDir.Input, DioPortDir.Output};
-				} else if (portType == 4) {
+				} else if (portType == (byte)DioPortType.Port8255C) {
 					value = new DioPortDir[]{DioPortDir.Input, DioPortDir.Output, DioPortDir.LoutHin, DioPortDir.LinHout};
-				} else if (portType == 0) {
+				} else if (portType == (byte)DioPortType.PortDi) {
 					value = new DioPortDir[]{DioPortDir.Input};
-				}else if (portType == 1) {
+				}else if (portType == (byte)DioPortType.PortDo) {
 					value = new DioPortDir[]{DioPortDir.Output};
 				}
 			}
@@ -183,12 +183,12 @@ namespace Automation.LordaVia {
 		internal bool IsPortDirValid(int port, byte value) {
 			//check if port support this dir
 			byte type = m_owner.Features.PortsType[port];
-			if (type == 5) {
+			if (type == (byte)DioPortType.PortIndvdlDio) {
 				return true;
 			}
-			if (type == 3 || type == 2) {
+			if (type == (byte)DioPortType.Port8255A || type == (byte)DioPortType.PortDio) {
 				return (value == (byte)DioPortDir.Input) || (value == (byte)DioPortDir.Output) ;
-			} else if (type == 4) {
+			} else if (type == (byte)DioPortType.Port8255C) {
 				switch (value) {
 				case (byte)DioPortDir.Input:
 				case (byte)DioPortDir.Output:

@@ -11,17 +11,17 @@ namespace Automation.LordaVia
         /// <summary>
         /// The name of the device edge.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = LordaViaApi.ETH_EDGE_STR_MAX_LEN)]
         public string  EdgeName;
         /// <summary>
         /// The account of the edge service.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = LordaViaApi.ETH_EDGE_STR_MAX_LEN)]
         public string  Account;
         /// <summary>
         /// The password for the edge.
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 256)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = LordaViaApi.ETH_EDGE_STR_MAX_LEN)]
         public string  Access;
     }
 

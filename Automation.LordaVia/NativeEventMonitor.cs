@@ -257,7 +257,7 @@ namespace Automation.LordaVia
             {
                 // The timeout is infinite and the context is exited. The WaitTimeout branch only
                 // guards the loop and is not expected to run.
-                int index = WaitHandle.WaitAny(handles, -1, true);
+                int index = WaitHandle.WaitAny(handles, Timeout.Infinite, true);
                 if (index == WaitHandle.WaitTimeout)
                 {
                     continue;

@@ -425,7 +425,7 @@ namespace Automation.LordaVia
 
             // Always four slots, matching the four trigger properties, but only the first
             // Features.TriggerCount are filled; slots beyond it stay null.
-            m_triggersDataSet = new TriggerDataSet[4];
+            m_triggersDataSet = new TriggerDataSet[LordaViaApi.MAX_TRIG_COUNT];
             for (int i = 0; i < Features.TriggerCount; i++)
             {
                 m_triggersDataSet[i] = new TriggerDataSet(
@@ -652,14 +652,14 @@ namespace Automation.LordaVia
         /// </summary>
         protected Trigger getTrigger(int trigIdx)
         {
-            if (trigIdx >= 4 || trigIdx >= Features.TriggerCount || m_triggersDataSet == null)
+            if (trigIdx >= LordaViaApi.MAX_TRIG_COUNT || trigIdx >= Features.TriggerCount || m_triggersDataSet == null)
             {
                 return null;
             }
 
             if (m_triggers == null)
             {
-                m_triggers = new Trigger[4];
+                m_triggers = new Trigger[LordaViaApi.MAX_TRIG_COUNT];
             }
             if (m_triggers[trigIdx] == null)
             {
