@@ -101,7 +101,7 @@ namespace Automation.LordaVia
 
                 // Negative values become 0; larger ones are capped at ChannelCountMax - 1 and
                 // rounded down to a multiple of ChannelStartBase, so with base 4 and max 16, 14
-                // becomes 12.
+                // becomes 12. A base of 0 is treated as 1.
                 if (value < 0)
                 {
                     value = 0;
@@ -113,6 +113,8 @@ namespace Automation.LordaVia
                         value = maxCount - 1;
 
                     int startBase = (int)m_owner.ReadFeature("ChannelStartBase");
+                    if (startBase == 0)
+                        startBase = 1;
                     if (value % startBase != 0)
                     {
                         value = (value / startBase) * startBase;
@@ -235,6 +237,8 @@ namespace Automation.LordaVia
                 case "ChannelStart":
                     {
                         int enableGroup = (int)m_owner.ReadFeature("ChannelStartBase");
+                        if (enableGroup == 0)
+                            enableGroup = 1;
                         int maxChanCount = (int)m_owner.ReadFeature("ChannelCountMax");
                         // Start values are 0, base, 2*base and so on below the maximum; with max
                         // 16 and base 4 the list is 0, 4, 8, 12.
