@@ -57,7 +57,7 @@ namespace Automation.LordaVia {
         /// </summary>
         [Obsolete("The property is obsolete. Use 'ConnectionTypes' instead.")]
         public AiChannelType ChannelType {
-            // ConstectionTypes is the replacement named in the Obsolete message.
+            // ConnectionTypes is the replacement named in the Obsolete message.
             get { return TAiFeatures.getChannelType(m_nativeObj); }
         }
 

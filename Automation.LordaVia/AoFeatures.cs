@@ -99,9 +99,9 @@ namespace Automation.LordaVia
         {
             get
             {
-                MathInterval iterval;
-                TAoFeatures.getConvertClockRange(m_nativeObj, out iterval);
-                return iterval;
+                MathInterval interval;
+                TAoFeatures.getConvertClockRange(m_nativeObj, out interval);
+                return interval;
             }
         }
 
@@ -140,9 +140,9 @@ namespace Automation.LordaVia
         {
             get
             {
-                MathInterval iterval;
-                TAoFeatures.getTriggerDelayRange(m_nativeObj, 0, out iterval);
-                return iterval;
+                MathInterval interval;
+                TAoFeatures.getTriggerDelayRange(m_nativeObj, 0, out interval);
+                return interval;
             }
         }
 
@@ -176,9 +176,9 @@ namespace Automation.LordaVia
         {
             get
             {
-                MathInterval iterval;
-                TAoFeatures.getTriggerDelayRange(m_nativeObj, 1, out iterval);
-                return iterval;
+                MathInterval interval;
+                TAoFeatures.getTriggerDelayRange(m_nativeObj, 1, out interval);
+                return interval;
             }
         }
 

@@ -688,9 +688,9 @@ namespace Automation.LordaVia
 		{
 			get
 			{
-				MathInterval rang;
-				TCntrFeatures.getNoiseFilterBlockTimeRange(m_nativeObj, out rang);
-				return rang;
+				MathInterval range;
+				TCntrFeatures.getNoiseFilterBlockTimeRange(m_nativeObj, out range);
+				return range;
 			}
 		}
 

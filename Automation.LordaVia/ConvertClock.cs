@@ -117,27 +117,27 @@ namespace Automation.LordaVia
                 {
                     DaqException.xthrow(ErrorCode.ErrorFuncBusy);
                 }
-                MathInterval rate;
+                MathInterval range;
                 if (m_owner is BufferedDiCtrl)
                 {
-                    rate = (MathInterval)m_owner.ReadFeature("DiConvertClockRange");
+                    range = (MathInterval)m_owner.ReadFeature("DiConvertClockRange");
                     
                 }
                 else if (m_owner is BufferedDoCtrl)
                 {
-                    rate = (MathInterval)m_owner.ReadFeature("DoConvertClockRange");
+                    range = (MathInterval)m_owner.ReadFeature("DoConvertClockRange");
                 }
                 else
                 {
-                    rate = (MathInterval)m_owner.ReadFeature("ConvertClockRange");
+                    range = (MathInterval)m_owner.ReadFeature("ConvertClockRange");
                 }
-                if (value < rate.Min)
+                if (value < range.Min)
                 {
-                    value = rate.Min;
+                    value = range.Min;
                 }
-                else if (value > rate.Max)
+                else if (value > range.Max)
                 {
-                    value = rate.Max;
+                    value = range.Max;
                 }
 
                 m_dataset.Rate = value;

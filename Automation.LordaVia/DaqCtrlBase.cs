@@ -380,8 +380,8 @@ namespace Automation.LordaVia
                 // The forwarding handler is hooked onto Device only when the first subscriber
                 // arrives and unhooked when the last leaves. This keeps exactly one hookup, so
                 // each event is raised once.
-                bool wasEmpty = m_devReomved == null;
-                m_devReomved += value;
+                bool wasEmpty = m_devRemoved == null;
+                m_devRemoved += value;
 
                 if (wasEmpty)
                 {
@@ -391,8 +391,8 @@ namespace Automation.LordaVia
 
             remove
             {
-                m_devReomved -= value;
-                if (m_devReomved == null)
+                m_devRemoved -= value;
+                if (m_devRemoved == null)
                 {
                     Device.Removed -= new EventHandler<DeviceEventArgs>(OnDeviceEvent);
                 }
@@ -466,7 +466,7 @@ namespace Automation.LordaVia
         }
 
         
-        private event System.EventHandler<DeviceEventArgs> m_devReomved;
+        private event System.EventHandler<DeviceEventArgs> m_devRemoved;
         private event System.EventHandler<DeviceEventArgs> m_devRecnnted;
         private event System.EventHandler<DeviceEventArgs> m_devPropChged;
         
@@ -480,7 +480,7 @@ namespace Automation.LordaVia
             switch (args.Id)
             {
                 case EventId.EvtDeviceRemoved:
-                    invoked = m_devReomved;
+                    invoked = m_devRemoved;
                     break;
                 case EventId.EvtDeviceReconnected:
                     invoked = m_devRecnnted;

@@ -80,7 +80,7 @@ namespace Automation.LordaVia
             StringBuilder descBuffer = new StringBuilder(256);
             int deviceNumber = -1;
             int index = 0;
-            int packageSize = 0;
+            int subDeviceCount = 0;
 
             ErrorCode ret;
             while (true)
@@ -89,7 +89,7 @@ namespace Automation.LordaVia
                 // the list, and the call's error code is not checked for that. The wrapper appends
                 // the description, so the buffer is emptied first.
                 descBuffer.Length = 0;
-                ret = LordaViaApi.AdxDeviceGetLinkageInfo(-1, index, out deviceNumber, descBuffer, out packageSize);
+                ret = LordaViaApi.AdxDeviceGetLinkageInfo(-1, index, out deviceNumber, descBuffer, out subDeviceCount);
                 if(deviceNumber == -1)
                 {
                     return ErrorCode.ErrorDeviceNotExist;

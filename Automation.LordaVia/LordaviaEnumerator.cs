@@ -31,7 +31,7 @@ namespace Automation.LordaVia
             int deviceIndex = 0;
             int deviceNum;
             StringBuilder descBuffer = new StringBuilder(256);
-            int deviceSize;
+            int subDeviceCount;
             ErrorCode ret;
 
             bool continued = true;
@@ -46,7 +46,7 @@ namespace Automation.LordaVia
                 // other number is skipped and the next index is tried. The wrapper appends the
                 // description, so the buffer is emptied first.
                 descBuffer.Length = 0;
-                ret = LordaViaApi.AdxDeviceGetLinkageInfo(-1, deviceIndex++, out deviceNum, descBuffer, out deviceSize);
+                ret = LordaViaApi.AdxDeviceGetLinkageInfo(-1, deviceIndex++, out deviceNum, descBuffer, out subDeviceCount);
 
                 if (deviceNum == -1)
                     return;

@@ -128,9 +128,9 @@ namespace Automation.LordaVia
                 // The native event is registered only on the first subscriber, so it is never
                 // registered twice. The ticks of every channel of the control come through the
                 // counter-0 id; the event arguments name the channel.
-                bool abscent = (m_timerTick == null);
+                bool first = (m_timerTick == null);
                 m_timerTick += value;
-                if (abscent)
+                if (first)
                 {
                     TDaqCtrlBase.addEventHandler(NativeCtrl, EventId.EVT_TMR_CNT0_OVERFLOW, m_nativeDelegate, IntPtr.Zero);
                 }

@@ -205,11 +205,11 @@ namespace Automation.LordaVia
                     DaqException.xthrow(ErrorCode.ErrorFuncBusy);
                 // Values are compared as unsigned, so a negative delay counts as a very large one
                 // and clamps to Max rather than Min.
-                MathInterval MaxInterval = (MathInterval)m_owner.ReadFeature(m_featNames[2]);
-                if ((uint)value < MaxInterval.Min)
-                    value = (int)(uint)MaxInterval.Min;
-                else if ((uint)value > MaxInterval.Max)
-                    value = (int)(uint)MaxInterval.Max;
+                MathInterval range = (MathInterval)m_owner.ReadFeature(m_featNames[2]);
+                if ((uint)value < range.Min)
+                    value = (int)(uint)range.Min;
+                else if ((uint)value > range.Max)
+                    value = (int)(uint)range.Max;
                 m_dataset.DelayCount = value;
                 TTrigger.setDelayCount(m_nativeObj, value);
             }
@@ -276,11 +276,11 @@ namespace Automation.LordaVia
                     DaqException.xthrow(ErrorCode.ErrorFuncBusy);
                 // Out-of-range cutoffs clamp silently to the nearest end rather than raising an
                 // error.
-                MathInterval MaxInterval = (MathInterval)m_owner.ReadFeature("TriggerFilterCutoffFreqRange");
-                if (value < MaxInterval.Min)
-                    value = MaxInterval.Min;
-                else if (value > MaxInterval.Max)
-                    value = MaxInterval.Max;
+                MathInterval range = (MathInterval)m_owner.ReadFeature("TriggerFilterCutoffFreqRange");
+                if (value < range.Min)
+                    value = range.Min;
+                else if (value > range.Max)
+                    value = range.Max;
                 m_dataset.FilterCutoffFreq = value;
                 TTrigger.setFilterCutoffFreq(m_nativeObj, value);
             }
@@ -306,23 +306,23 @@ namespace Automation.LordaVia
         object[] IListableProperty.GetSupportedValues(ITypeDescriptorContext context)
         {
             object propValue = null;
-            string description = null;
+            string featureName = null;
             switch (context.PropertyDescriptor.Name)
             {
                 case "Edge":
                     propValue = GetTriggerEdges();
                     break;
                 case "Source":
-                    description = m_featNames[0];
+                    featureName = m_featNames[0];
                     break;
                 case "Action":
-                    description = m_featNames[1];
+                    featureName = m_featNames[1];
                     break;
                 default:
                     break;
             }
-            if (description != null)
-                propValue = m_owner.ReadFeature(description);
+            if (featureName != null)
+                propValue = m_owner.ReadFeature(featureName);
 
             return (propValue != null) ? ListablePropertyItem.BuildItems(propValue) : null;
         }

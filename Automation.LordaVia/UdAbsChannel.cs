@@ -142,23 +142,23 @@ namespace Automation.LordaVia{
                 if (!m_owner.CanEditProperty){
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                MathInterval thirsty = m_owner.Features.CcpHiPeriodRange;
+                MathInterval range = m_owner.Features.CcpHiPeriodRange;
                 // Each period is clamped into the device's supported range rather than rejected;
                 // for example, with a range of 0.1 to 10 a requested HiPeriod of 20 is stored as
                 // 10, with no error.
-                if(value.HiPeriod < thirsty.Min){
-                    value.HiPeriod = thirsty.Min;
+                if(value.HiPeriod < range.Min){
+                    value.HiPeriod = range.Min;
                 }
-                else if(value.HiPeriod > thirsty.Max){
-                    value.HiPeriod = thirsty.Max;
+                else if(value.HiPeriod > range.Max){
+                    value.HiPeriod = range.Max;
                 }
 
-                thirsty = m_owner.Features.CcpLoPeriodRange;
-                if(value.LoPeriod < thirsty.Min){
-                    value.LoPeriod = thirsty.Min;
+                range = m_owner.Features.CcpLoPeriodRange;
+                if(value.LoPeriod < range.Min){
+                    value.LoPeriod = range.Min;
                 }
-                else if(value.LoPeriod > thirsty.Max){
-                    value.LoPeriod = thirsty.Max;
+                else if(value.LoPeriod > range.Max){
+                    value.LoPeriod = range.Max;
                 }
                 m_dataset.PulseWidth[Channel] = value;
                 // The clamped value is both cached and sent, so reading the property back returns
@@ -245,17 +245,17 @@ namespace Automation.LordaVia{
                 if (!m_owner.CanEditProperty){
                     DaqException.xthrow(ErrorCode.ErrorPrivilegeNotHeld);
                 }
-                MathInterval thirsty = m_owner.Features.PoOutCountRange;
+                MathInterval range = m_owner.Features.PoOutCountRange;
                 // The comparison is done as unsigned, so a negative count such as -1 is read as
                 // 4294967295 and is clamped down to the range maximum instead of up to the
                 // minimum.
-                if((UInt32)value < thirsty.Min){
+                if((UInt32)value < range.Min){
                     // The clamped value is cast back through UInt32 so that a range bound above
                     // Int32.MaxValue keeps its bit pattern in the signed field.
-                    value = (Int32)(UInt32)thirsty.Min;
+                    value = (Int32)(UInt32)range.Min;
                 }
-                else if((UInt32)value > thirsty.Max){
-                    value = (Int32)(UInt32)thirsty.Max;
+                else if((UInt32)value > range.Max){
+                    value = (Int32)(UInt32)range.Max;
                 }
 
                 m_dataset.OutCount[Channel] = value;

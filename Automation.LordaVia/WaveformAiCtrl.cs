@@ -553,9 +553,9 @@ namespace Automation.LordaVia
         {
             // The native callback is registered only when the first handler for this event id is
             // added; later additions just extend the managed list.
-            bool registerService = (handlers == null);
+            bool first = (handlers == null);
             handlers = (EventHandler<BfdAiEventArgs>)Delegate.Combine(handlers, x);
-            if (registerService)
+            if (first)
             {
                 TDaqCtrlBase.addEventHandler(NativeCtrl, id, m_nativeDelegate, IntPtr.Zero);
             }
