@@ -100,7 +100,7 @@ namespace Automation.LordaVia {
 							Int32 ch1 = i;
 							Int32 ch2 = GetCoupledChan(ch1);
 							m_dataset.SignalType[ch1] = m_dataset.SignalType[ch2] = (Int32)value;
-							//Bug#0004391, copy VrgType when "differential" is setting
+							//copy VrgType when "differential" is setting
 							if (value == AiSignalType.Differential) {
 								// For differential, the partner takes the range of the lower-half
 								// channel so both ends of the pair match.
@@ -112,7 +112,7 @@ namespace Automation.LordaVia {
 						// channel, before it is overwritten on the next line.
 						Int32 coupled = GetCoupledChan(Channel);
 						m_dataset.SignalType[Channel] = m_dataset.SignalType[coupled] = (Int32)value;
-						//Bug#0004391, copy VrgType when "differential" is setting
+						//copy VrgType when "differential" is setting
 						if ((value == AiSignalType.Differential) && (Channel != coupled)) {
 							// With odd/even pairing, coupled|1 and coupled&~1 are the odd and even
 							// members, e.g. coupled 5 copies slot 4 into slot 5, whichever of the
