@@ -44,7 +44,7 @@ typedef struct AdxMod {
     int status[1024];               /* last status of each event id (AdxEventGetLastStatus) */
     Ev ev[1024];                    /* wait handle of each event id */
     /* a buffered operation; DIO: buf[0] DI, buf[1] DO */
-    void *buf[2]; int count[2]; int once; volatile int run; pthread_t worker; int hasWorker;
+    void *buf[2]; int count[2]; int flags; volatile int run; pthread_t worker; int hasWorker;
     int64_t base[CNTR_CH];          /* counter: edges at start */
     int cmode[CNTR_CH];             /* counter: what each counter does (0 idle, 1 one-shot ...) */
     Snap snap[DI_PORTS * 8];        /* DIO, counter: snaps on DiintOfChannel0 + line */
@@ -528,7 +528,7 @@ static int iprop(AdxMod *m, int id) { return (int)pval(m, m->dev, pdesc(m->type,
 static void bfd_step(AdxMod *m, int i)
 {
     Dev *d = m->dev->d;
-    void *buf = m->buf[m->once >> 1];
+    void *buf = m->buf[m->flags >> 1];
     if (m->type == MOD_AI) {
         int ch = iprop(m, CFG_ScanChannelStart) + i % iprop(m, CFG_ScanChannelCount);
         const VrgInfo *v = ch_vrg(m, ch % AI_CH);
@@ -543,8 +543,8 @@ static void bfd_step(AdxMod *m, int i)
         d->ao[ch] = x;
         unlock();
     } else {
-        /* DIO: once >= 2 marks buffered DO, else buffered DI */
-        if (m->once & 2) {
+        /* DIO: flags >= 2 marks buffered DO, else buffered DI */
+        if (m->flags & 2) {
             int p = (iprop(m, CFG_DoScanPortStart) + i % iprop(m, CFG_DoScanPortCount)) % DO_PORTS;
             dev_write_do(d, p, ((uint8_t *)buf)[i]);
         } else {
@@ -559,13 +559,13 @@ static void bfd_step(AdxMod *m, int i)
 static int ev_ready(AdxMod *m)
 {
     return m->type == MOD_AI ? EvtBufferedAiDataReady : m->type == MOD_AO ? EvtBufferedAoDataTransmitted
-         : (m->once & 2) ? EvtBufferedDoDataTransmitted : EvtBufferedDiDataReady;
+         : (m->flags & 2) ? EvtBufferedDoDataTransmitted : EvtBufferedDiDataReady;
 }
 
 static int ev_stopped(AdxMod *m)
 {
     return m->type == MOD_AI ? EvtBufferedAiStopped : m->type == MOD_AO ? EvtBufferedAoStopped
-         : (m->once & 2) ? EvtBufferedDoStopped : EvtBufferedDiStopped;
+         : (m->flags & 2) ? EvtBufferedDoStopped : EvtBufferedDiStopped;
 }
 
 /* one pass over the buffer, or passes until stopped */
@@ -573,10 +573,10 @@ static void *bfd_worker(void *arg)
 {
     AdxMod *m = arg;
     do {
-        for (int i = 0; i < m->count[m->once >> 1] && m->run; i++) bfd_step(m, i);
-        ev_set(mod_raise(m, ev_ready(m), m->count[m->once >> 1]));
-        if (!(m->once & 1)) sleep_ms(10);
-    } while (m->run && !(m->once & 1));
+        for (int i = 0; i < m->count[m->flags >> 1] && m->run; i++) bfd_step(m, i);
+        ev_set(mod_raise(m, ev_ready(m), m->count[m->flags >> 1]));
+        if (!(m->flags & 1)) sleep_ms(10);
+    } while (m->run && !(m->flags & 1));
     ev_set(mod_raise(m, ev_stopped(m), 1));
     return NULL;
 }
@@ -604,7 +604,7 @@ static ErrorCode bfd_run(void *h, int type, int flags, int async)
     if (!m) return ErrorHandleNotValid;
     if (!m->buf[flags >> 1]) return ErrorFuncNotInited;
     mod_stop(m);
-    m->once = flags;
+    m->flags = flags;
     m->run = 1;
     if (!async) { bfd_worker(m); m->run = 0; return Success; }
     m->hasWorker = pthread_create(&m->worker, NULL, bfd_worker, m) == 0;

@@ -283,8 +283,8 @@ API ErrorCode TAiCtrlBase_runSensorCalibration(Ctrl *c, int ch, void *data)
 /* ---- features of buffered acquisition ---- */
 typedef struct MathInterval { int32_t type; double min, max; } MathInterval;
 static const int AI_CLOCK_SOURCES[] = { 1 };                      /* internal clock */
-static const int AI_TRIG_SOURCES[] = { 0, 16, 17, 18, 19, 20, 21, 22, 23 };   /* none, AI channel k */
-static const int AI_TRIG_ACTIONS[] = { 0, 1 };                    /* none, start */
+static const int AI_TRIG_SOURCES[] = { 0, SIG_AI0, SIG_AI0 + 1, SIG_AI0 + 2, SIG_AI0 + 3, SIG_AI0 + 4, SIG_AI0 + 5, SIG_AI0 + 6, SIG_AI0 + 7 };   /* none, AI channel k */
+static const int AI_TRIG_ACTIONS[] = { 0, TRIG_ACT_START };       /* none, start */
 
 static void interval(MathInterval *x, double lo, double hi) { if (x) { x->type = 0; x->min = lo; x->max = hi; } }
 
@@ -434,7 +434,7 @@ static void *acq_worker(void *arg)
     Ctrl *c = arg;
     Acq *a = acq_of(c);
     Dev *d = ctrl_dev(c);
-    if (a->trigAction == 1 && a->trigSrc >= 16) {   /* wait for the edge across the level */
+    if (a->trigAction == TRIG_ACT_START && a->trigSrc >= SIG_AI0) {   /* wait for the edge across the level */
         if (!trigger_crossed(d, a->trigSrc, a->trigEdge, a->trigLevel, ctrl_running, c)) return NULL;
         a->marks++;
         double delay = a->trigDelay * a->period;
@@ -608,7 +608,7 @@ API ErrorCode TWaveformAiCtrl_GetData(Ctrl *c, int dt, int count, void *buffer, 
     if (markCount) {
         int n = *markCount;
         *markCount = 0;
-        if (n > 0 && markBuf && a->trigAction == 1 && a->trigSrc >= 16 && first == 0 && e >= 0) {
+        if (n > 0 && markBuf && a->trigAction == TRIG_ACT_START && a->trigSrc >= SIG_AI0 && first == 0 && e >= 0) {
             markBuf[0] = (DataMark){ 0, a->trigSrc, 0 };
             *markCount = 1;
         }

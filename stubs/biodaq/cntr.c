@@ -44,7 +44,7 @@ typedef struct Cntr {
 static void cntr_stop(Ctrl *c);
 static void cntr_free(Ctrl *c) { free(c->ext); c->ext = NULL; }
 
-static Cntr *X(Ctrl *c)
+static Cntr *cntr_ext(Ctrl *c)
 {
     lock();
     if (!c->ext) {
@@ -150,7 +150,7 @@ static ErrorCode set_enabled(Ctrl *c, int on)
 {
     Dev *d = ctrl_dev(c);
     if (!d) return ErrorFuncNotInited;
-    Cntr *x = X(c);
+    Cntr *x = cntr_ext(c);
     int s = ch_start(c), n = ch_count(c);
     if (s < 0 && on) return ErrorFuncNotInited;
     if (!on) ctrl_join(c);
@@ -188,7 +188,7 @@ void bfd_map_from_start(Ctrl *c);   /* bfdcntr.c: a buffered counter's map follo
 static void cntr_stop(Ctrl *c) { if (c->ext && ((Cntr *)c->ext)->enabled) set_enabled(c, 0); }
 
 /* ---- TCntrCtrlBase ---- */
-API Obj *TCntrCtrlBase_getFeatures(Ctrl *c) { return c ? &X(c)->feat : NULL; }
+API Obj *TCntrCtrlBase_getFeatures(Ctrl *c) { return c ? &cntr_ext(c)->feat : NULL; }
 API int TCntrCtrlBase_getChannelStart(Ctrl *c) { return ch_start(c); }
 API int TCntrCtrlBase_getChannelCount(Ctrl *c) { return ch_count(c); }
 API uint8_t TCntrCtrlBase_getEnabled(Ctrl *c) { return c->ext && ((Cntr *)c->ext)->enabled; }
@@ -199,7 +199,7 @@ API ErrorCode TCntrCtrlBase_setChannelStart(Ctrl *c, int v)
 {
     if (!ctrl_dev(c)) return ErrorDeviceNotOpened;
     if (v >= CNTR_CH) return ErrorParamOutOfRange;
-    if (X(c)->enabled) return ErrorFuncBusy;
+    if (cntr_ext(c)->enabled) return ErrorFuncBusy;
     pset(&c->o, "ChannelStart", v);
     bfd_map_from_start(c);
     return Success;
@@ -209,7 +209,7 @@ API ErrorCode TCntrCtrlBase_setChannelCount(Ctrl *c, int v)
 {
     if (!ctrl_dev(c)) return ErrorDeviceNotOpened;
     if (v <= 0 || v > CNTR_CH) return ErrorParamOutOfRange;
-    if (X(c)->enabled) return ErrorFuncBusy;
+    if (cntr_ext(c)->enabled) return ErrorFuncBusy;
     pset(&c->o, "ChannelCount", v);
     bfd_map_from_start(c);
     return Success;
@@ -318,7 +318,7 @@ LIST(AbsLatchSignalEdges, ABSLATCH, 2)
 /* ---- the channels: settings stored and read back ---- */
 static TArray *get_channels(Ctrl *c)
 {
-    Cntr *x = X(c);
+    Cntr *x = cntr_ext(c);
     x->chans = (TArray){ CNTR_CH, sizeof(Obj), (char *)chans(c), 0 };
     return &x->chans;
 }
@@ -404,7 +404,7 @@ API TArray *TAbsCounterCtrl_getChannels(Ctrl *c) { return get_channels(c); }
     if (count <= 0 || count > CNTR_CH) return ErrorParamOutOfRange; \
     int s = ch_start(c); \
     if (s < 0) return ErrorFuncNotInited; \
-    Cntr *x = X(c); (void)x
+    Cntr *x = cntr_ext(c); (void)x
 
 API ErrorCode TEventCounterCtrl_Read(Ctrl *c, int count, int32_t *buf)
 {
@@ -463,7 +463,7 @@ API ErrorCode TUdCounterCtrl_ValueReset(Ctrl *c)
 {
     Dev *d = ctrl_dev(c);
     if (!d) return ErrorFuncNotInited;
-    Cntr *x = X(c);
+    Cntr *x = cntr_ext(c);
     lock();
     for (int k = 0; k < CNTR_CH; k++) { x->base[k] = d->edges[k]; x->held[k] = (int32_t)pget(&chans(c)[k], "InitialValue", 0); }
     unlock();
@@ -474,7 +474,7 @@ API ErrorCode TUdCounterCtrl_SnapStart(Ctrl *c, int src)
 {
     if (!ctrl_dev(c)) return ErrorFuncNotInited;
     if (src < DiintOfChannel0 || src >= DiintOfChannel0 + CNTR_CH) return ErrorParamNotSpted;
-    Cntr *x = X(c);
+    Cntr *x = cntr_ext(c);
     lock();
     int i = 0;
     while (i < x->nsnap && x->snap[i] != src) i++;
@@ -487,7 +487,7 @@ API ErrorCode TUdCounterCtrl_SnapStart(Ctrl *c, int src)
 API ErrorCode TUdCounterCtrl_SnapStop(Ctrl *c, int src)
 {
     if (!ctrl_dev(c)) return ErrorFuncNotInited;
-    Cntr *x = X(c);
+    Cntr *x = cntr_ext(c);
     lock();
     for (int i = 0; i < x->nsnap; i++)
         if (x->snap[i] == src) { x->snap[i] = x->snap[--x->nsnap]; break; }
@@ -499,7 +499,7 @@ static ErrorCode cmp_add(Ctrl *c, int ch, int count, const int *table, int start
 {
     if (!ctrl_dev(c)) return ErrorFuncNotInited;
     if (ch < 0 || ch >= CNTR_CH) return ErrorParamOutOfRange;
-    Cntr *x = X(c);
+    Cntr *x = cntr_ext(c);
     lock();
     if (reset > 0) x->ncmp[ch] = x->cmpNext[ch] = 0;
     int n = x->ncmp[ch];

@@ -42,13 +42,13 @@ API ErrorCode TConvertClock_setRate(Obj *o, double v) { SET_IF(o, "rate", v, v >
 /* ---- trigger: source 0 is none; a trigger on AI channel k (16 + k) fires on its edge across the
  * level; action 0 none, 1 start (acquisition starts DelayCount scans after the trigger) ---- */
 API int TTrigger_getSource(Obj *o) { return (int)pget(o, "src", 0); }
-API ErrorCode TTrigger_setSource(Obj *o, int v) { SET_IF(o, "src", v, v == 0 || (v >= 16 && v < 16 + AI_CH)); }
+API ErrorCode TTrigger_setSource(Obj *o, int v) { SET_IF(o, "src", v, v == 0 || (v >= SIG_AI0 && v < SIG_AI0 + AI_CH)); }
 API int TTrigger_getEdge(Obj *o) { return (int)pget(o, "edge", 1); }
 API ErrorCode TTrigger_setEdge(Obj *o, int v) { SET_IF(o, "edge", v, v == 1 || v == 2); }   /* rising, falling */
 API double TTrigger_getLevel(Obj *o) { return pget(o, "level", 0); }
 API ErrorCode TTrigger_setLevel(Obj *o, double v) { SET_IF(o, "level", v, v >= -10 && v <= 10); }
 API int TTrigger_getAction(Obj *o) { return (int)pget(o, "action", 0); }
-API ErrorCode TTrigger_setAction(Obj *o, int v) { SET_IF(o, "action", v, v == 0 || v == 1); }
+API ErrorCode TTrigger_setAction(Obj *o, int v) { SET_IF(o, "action", v, v == 0 || v == TRIG_ACT_START); }
 API int TTrigger_getDelayCount(Obj *o) { return (int)pget(o, "delay", 0); }
 API ErrorCode TTrigger_setDelayCount(Obj *o, int v) { SET_IF(o, "delay", v, v >= 0 && v <= 1000000); }
 API double TTrigger_getHysteresisIndex(Obj *o) { return pget(o, "hyst", 0); }

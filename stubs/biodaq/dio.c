@@ -332,7 +332,7 @@ API uint8_t TDioFeatures_getDoRetriggerable(Obj *f) { (void)f; return 0; }
 
 /* one trigger, the start trigger (common.c): source none or AI channel k (16 + k), action none or
  * start; a second trigger index has none of it */
-static const int TRIG_SOURCES[] = { 0, 16, 17, 18, 19, 20, 21, 22, 23 };
+static const int TRIG_SOURCES[] = { 0, SIG_AI0, SIG_AI0 + 1, SIG_AI0 + 2, SIG_AI0 + 3, SIG_AI0 + 4, SIG_AI0 + 5, SIG_AI0 + 6, SIG_AI0 + 7 };
 static const int TRIG_ACTIONS[] = { 0, TRIG_ACT_START };
 static TArray *trig_list(int t, int n, const int *v) { return t == 0 ? arr_ints(n, v) : arr_new(0, sizeof(int)); }
 static void trig_delay(int t, DioInterval *x) { x->type = 0; x->min = 0; x->max = t == 0 ? 1000000 : 0; }
