@@ -122,8 +122,11 @@ namespace Automation.LordaVia.Tests
         {
             using (var dout = Select(new InstantDoCtrl()))
             using (var ao = Select(new InstantAoCtrl()))
-            using (var ud = Select(new BufferedUdCounterCtrl()))
+            using (var ud = new BufferedUdCounterCtrl())
             {
+                Assert.Null(ud.Trigger);                   // no device selected yet
+                Assert.Null(ud.Trigger1);
+                Select(ud);
                 Assert.Equal(ErrorCode.Success, ao.Write(0, 0.0));
                 ud.ChannelStart = 3;
                 ud.ChannelCount = 2;                       // channels 3 and 0, wrapping past the last counter
